@@ -5,7 +5,6 @@ using UnityEngine;
 
 using JetBrains.Annotations;
 
-using selreVan.UserInterface;
 
 using Profiles;
 using UserInterface;

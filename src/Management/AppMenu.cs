@@ -1342,12 +1342,12 @@ namespace Management
         /// </summary>
         public void SkipTutorial()
         {
-            Managers.Profiles.Player.LastGame.Car = (byte) AppRunner.CarType.PoliceChargerLo;
+            Managers.Profiles.Player.LastGame.Car = (byte) AppRunner.CarType.None;
             Managers.Profiles.Player.LastGame.GameMode = (int) AppRunner.GameModeType.TimeAttack;
             Managers.Profiles.Player.LastGame.Stage = (int) AppRunner.StageType.SimpleParking;
             Managers.Profiles.Player.LastGame.Level = 1;
 
-            Managers.Runner.Car = AppRunner.CarType.PoliceChargerLo;
+            Managers.Runner.Car = (byte) AppRunner.CarType.None;
             Managers.Runner.GameMode = AppRunner.GameModeType.TimeAttack;
             Managers.Runner.Stage = AppRunner.StageType.SimpleParking;
             Managers.Runner.Level = 1;

@@ -100,7 +100,7 @@ namespace Management
             OpenIABEventManager.consumePurchaseFailedEvent -= consumePurchaseFailedEvent;
         }
 
-        public static void BuyItem( string sku, int amount )
+        public static void BuyItem( string sku, int amount = 0 )
         {
             var now = DateTime.Now;
 

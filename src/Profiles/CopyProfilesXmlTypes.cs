@@ -424,9 +424,9 @@ namespace Profiles
   [Serializable]
   public class ProfileValetParking
   {
-    [XmlAttribute("a")]
+    [XmlElement("a")]
     public DateTime? LastWork;
-    [XmlAttribute("b")]
+    [XmlElement("b")]
     public DateTime? NextWork;
     [XmlAttribute("c")]
     public UInt16 CurrentStreak;

@@ -200,7 +200,7 @@ namespace Profiles
             Player.Version = gameVersion;
         }
 
-        public void Save( bool player, bool options )
+        public void Save( bool player = true, bool options = false )
         {
             if (player)
             {
@@ -227,7 +227,7 @@ namespace Profiles
             InformAboutChanges( 0, 0, xp );
         }
 
-        public void ActionEarn( int stars, int coins, int xp )
+        public void ActionEarn( int stars, int coins, int xp = 0 )
         {
             Player.OwnedCoins += coins;
             Player.OwnedStars += stars;
@@ -252,7 +252,7 @@ namespace Profiles
             Save( true, false );
         }
 
-        public void ActionSpend( int stars, int coins, int earnXp )
+        public void ActionSpend( int stars = 0, int coins = 0, int earnXp = 0 )
         {
             Player.OwnedCoins -= coins;
             Player.OwnedStars -= stars;

@@ -25,7 +25,7 @@ namespace Stages
       CoinsWorldsBest = 0;
       ExpBestTime = 0;
       ExpFirstTry = 0;
-      if (gameMode == AppRunner.GameModeType.GetTheKeys)
+      if (gameMode == AppRunner.GameModeType.TimeAttack)
       {
         // A new best adds carBonus, and a world's best adds carBonus times WorldsBestExperience.
         // The sum is multiplied by ExperienceMultiplier.

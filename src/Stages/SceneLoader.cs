@@ -43,9 +43,9 @@ namespace Stages
       GoogleAnalytics.SendView(appRunner.Stage.ToString());
       GoogleAnalytics.Dispatch();
 
-      // Scores are fetched only for GetTheKeys with a network available; otherwise _scoresWww
+      // Scores are fetched only for Time Attack with a network available; otherwise _scoresWww
       // stays null and GameManager receives null.
-      if(appRunner.GameMode == AppRunner.GameModeType.GetTheKeys && Application.internetReachability != NetworkReachability.NotReachable)
+      if(appRunner.GameMode == AppRunner.GameModeType.TimeAttack && Application.internetReachability != NetworkReachability.NotReachable)
       {
         var data = new Dictionary<string, object>
           {

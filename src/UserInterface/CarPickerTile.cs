@@ -1,6 +1,7 @@
 using System.Linq;
 using Base;
 using Management;
+using static UserInterface.UserInterfaceHelper;
 
 namespace UserInterface
 {

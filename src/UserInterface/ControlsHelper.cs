@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using Management;
-using Management.DataContainers;
 using Stages;
 
 namespace UserInterface

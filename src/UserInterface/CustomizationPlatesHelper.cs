@@ -3,7 +3,6 @@ using System.IO;
 using Plugins.Google.Analytics;
 using UnityEngine;
 
-using Car;
 using Base;
 using UserInterface.Dragging;
 
@@ -191,7 +190,7 @@ namespace UserInterface
                 WWW www = new WWW("file://" + GameVariables.ProfileFolder + "plates.png");
                 yield return www;
 
-                Parts.SetLicensePlate(www.texture);
+                Car.Parts.SetLicensePlate(www.texture);
             }
         }
 

@@ -5,7 +5,6 @@ using Plugins.Google.Analytics;
 using UnityEngine;
 using UserInterface.Dragging;
 
-using Car;
 using Base;
 
 namespace UserInterface
@@ -255,8 +254,8 @@ namespace UserInterface
             DraggablePanel.widgetsAreStatic = false;
             // The colour becomes the body colour and is added to the owned colours in both the car
             // data and the local list, so the tile unlocks at once.
-            Owned.BodyColorNr = _selectedColorNr;
-            Owned.AddColor(_selectedColorNr);
+            Car.Owned.BodyColorNr = _selectedColorNr;
+            Car.Owned.AddColor(_selectedColorNr);
 
             Managers.Profiles.Player.Statistics.Totals.ChangedColor++;
 
@@ -292,7 +291,7 @@ namespace UserInterface
                 CurrentTileIcon.localPosition = _currentLocalPos;
                 repaintTileScript.LockedIcon.SetActive(false);
             }
-            Owned.BodyColorNr = _selectedColorNr;
+            Car.Owned.BodyColorNr = _selectedColorNr;
 
             ShowScene(SceneType.CarCustomization);
         }
@@ -302,7 +301,7 @@ namespace UserInterface
             AcceptPanel.Button.isEnabled = false;
             
             // Choosing the colour already on the body costs nothing and only leaves the screen.
-            if (Owned.BodyColorNr != _selectedColorNr)
+            if (Car.Owned.BodyColorNr != _selectedColorNr)
             {
                 if (Managers.Profiles.Player.UnlockedFeatures.FreeRepaints > 0)
                 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Management;
-using Management.DataContainers;
 using Plugins.Google.Analytics;
 using UnityEngine;
 using UserInterface.Dragging;

@@ -46,7 +46,7 @@ namespace UserInterface
                 Slider.ForceUpdate();
 
                 TimeHolder.SetActive(_showTime);
-                TimeNow.text = Base.BaseBehaviour.FormatTime(Managers.AppGameGui.GameManager.FlashbackChange(1));
+                TimeNow.text = global::Base.BaseBehaviour.FormatTime(Managers.AppGameGui.GameManager.FlashbackChange(1));
 
                 // The sound loop starts muted and is unmuted only while the slider keeps moving.
                 Managers.AppGameGui.GameManager.FlashBackStart();
@@ -110,7 +110,7 @@ namespace UserInterface
 
                 if (_showTime)
                 {
-                    TimeNow.text = Base.BaseBehaviour.FormatTime(Managers.AppGameGui.GameManager.FlashbackChange(UISlider.current.value));
+                    TimeNow.text = global::Base.BaseBehaviour.FormatTime(Managers.AppGameGui.GameManager.FlashbackChange(UISlider.current.value));
                 }
                 else
                 {

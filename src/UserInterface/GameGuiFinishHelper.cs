@@ -140,7 +140,7 @@ namespace UserInterface
 
             // Flashback button
 
-            var flashbackState = RunInfo.ParkAction == GameRunInfo.ParkActionType.Crashed ? GameGuiFailure.FailureTileState.Enabled : RunInfo.ParkAction == GameRunInfo.ParkActionType.TooSlow ? GameGuiFailure.FailureTileState.Locked : GameGuiFailure.FailureTileState.Locked2;
+            var flashbackState = RunInfo.ParkAction == GameRunInfo.ParkActionType.Crashed ? GameGuiFailure.FailureTileState.Enabled : RunInfo.ParkAction == GameRunInfo.ParkActionType.TooSlow ? GameGuiFailure.FailureTileState.Disabled : GameGuiFailure.FailureTileState.Disabled;
 
             if (RunInfo.GameMode == AppRunner.GameModeType.ValetParking && RunInfo.ParkFailure)
                 flashbackState = GameGuiFailure.FailureTileState.Hidden;
@@ -176,10 +176,10 @@ namespace UserInterface
                 // The free-skip count and coin cost are only shown when the level had no earlier
                 // progress and the skip is unpaid; otherwise both are 0 and the skip is free, as
                 // in BtnSkipLevel.
-                FailureSkipLevel.Reset(RunInfo.ParkFailure ? (UserInterfaceHelper.Managers.AppGameGui.GameManager.PracticeMode ? GameGuiFailure.FailureTileState.Locked : GameGuiFailure.FailureTileState.Enabled) : GameGuiFailure.FailureTileState.Locked2, RunInfo.ProgressOld == 0 && !_skipAlreadyPaid ? UserInterfaceHelper.Managers.Profiles.Player.UnlockedFeatures.FreeSkipLevel : 0, RunInfo.ProgressOld == 0 && !_skipAlreadyPaid ? UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.SkipLevel : 0, RunInfo.StageType == AppRunner.StageType.NewbiesArea);
+                FailureSkipLevel.Reset(RunInfo.ParkFailure ? (UserInterfaceHelper.Managers.AppGameGui.GameManager.PracticeMode ? GameGuiFailure.FailureTileState.Disabled : GameGuiFailure.FailureTileState.Enabled) : GameGuiFailure.FailureTileState.Disabled, RunInfo.ProgressOld == 0 && !_skipAlreadyPaid ? UserInterfaceHelper.Managers.Profiles.Player.UnlockedFeatures.FreeSkipLevel : 0, RunInfo.ProgressOld == 0 && !_skipAlreadyPaid ? UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.SkipLevel : 0, RunInfo.StageType == AppRunner.StageType.NewbiesArea);
             }
             else if (RunInfo.GameMode == AppRunner.GameModeType.FreeRide)
-                FailureSkipLevel.Reset(RunInfo.ParkFailure ? GameGuiFailure.FailureTileState.Locked : GameGuiFailure.FailureTileState.Locked2, 0, 0, false);
+                FailureSkipLevel.Reset(RunInfo.ParkFailure ? GameGuiFailure.FailureTileState.Disabled : GameGuiFailure.FailureTileState.Disabled, 0, 0, false);
             else if (RunInfo.GameMode == AppRunner.GameModeType.ValetParking)
                 FailureSkipLevel.Reset(GameGuiFailure.FailureTileState.Hidden, 0, 0, false);
 
@@ -251,7 +251,7 @@ namespace UserInterface
             // In the tutorial, skipping is offered after a failure on any level but the last, once
             // the player has tried more than twice or already has progress on the level.
             var showSkipLevel = RunInfo.ParkFailure && !RunInfo.LastLevel && (RunInfo.Attempt > 2 || RunInfo.ProgressOld + RunInfo.ProgressNew > 0);
-            FailureSkipLevel.Reset(showSkipLevel ? GameGuiFailure.FailureTileState.Enabled : GameGuiFailure.FailureTileState.Locked2, 0, 0, false);
+            FailureSkipLevel.Reset(showSkipLevel ? GameGuiFailure.FailureTileState.Enabled : GameGuiFailure.FailureTileState.Disabled, 0, 0, false);
 
             switch (RunInfo.ParkAction)
             {
@@ -460,7 +460,7 @@ namespace UserInterface
                     // Every tutorial level must have been beaten
 
                     if (UserInterfaceHelper.Managers.Profiles.Player.Levels.All(l => l.ProgressPoints != 0))
-                        AppRunner.Achieve(new[] { AppRunner.AchievementsTypes.TutorialCompleted });
+                        AppRunner.Achieve(new[] { AppRunner.AchievementsTypes.TutorialDone });
                     
                     UserInterfaceHelper.Managers.Profiles.Player.TutorialDone = true;
                     // The tutorial level progress and cars are discarded so the real game begins

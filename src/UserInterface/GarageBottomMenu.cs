@@ -21,9 +21,9 @@ namespace UserInterface
         public void RefreshBottomMenu()
         {
             bool owned = Management.AppRunner.CarInfo.Owned != null;
-            // The TNT car is excluded from upgrades even when owned; it is bought with every
+            // The HotRod car is excluded from upgrades even when owned; it is bought with every
             // upgrade already at 3.
-            BtnUpgrades.IsEnabled = owned && (Management.AppRunner.CarInfo.Type != (int)Management.AppRunner.CarType.TNT);
+            BtnUpgrades.IsEnabled = owned && (Management.AppRunner.CarInfo.Type != (int)Management.AppRunner.CarType.HotRod);
             BtnCustomization.IsEnabled = owned;
             BtnMechanic.IsEnabled = owned;
             BtnDrive.IsEnabled = owned;

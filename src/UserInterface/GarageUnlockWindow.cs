@@ -147,9 +147,9 @@ namespace UserInterface
                 // Unlock the car
                 if (this._starsCost <= Managers.Profiles.Player.OwnedStars && this._coinsCost <= Managers.Profiles.Player.OwnedCoins)
                 {
-                    // TNT starts with all upgrades at 3, matching its upgrades button being
+                    // HotRod starts with all upgrades at 3, matching its upgrades button being
                     // disabled in the bottom menu.
-                    bool isTNT = CarType == (int)AppRunner.CarType.TNT;
+                    bool isTNT = CarType == (int)AppRunner.CarType.HotRod;
 
                     // The new car starts with full fuel at upgrade level 0 values and owns only
                     // its default colour and rim set.

@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
 using Base;
-using CGTespresso;
 using Cars;
 using Management;
 using Plugins.Google.Analytics;
 using Profiles;
 using UnityEngine;
+using static UserInterface.UserInterfaceHelper;
 
 namespace UserInterface
 {
@@ -709,7 +709,7 @@ namespace UserInterface
                 Car.Owned.CurrentDamage = 0;
                 Managers.Profiles.Player.UnlockedFeatures.UnlimitedFuelRepairSeconds += 600;
                 Managers.Profiles.Save();
-                GoogleAnalytics.SendEvent("mechanic", "ufr", "free");
+                GoogleAnalytics.SendEvent("mechanic", "ufr", "free", 0);
                 // Only one toolbar exists at a time, so the menu toolbar is preferred and the
                 // in-game one is used otherwise.
                 if (Managers.AppMenu != null)

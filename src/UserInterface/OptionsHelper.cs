@@ -348,23 +348,23 @@ namespace UserInterface
 		}
 
 		/// <summary>
-		/// Calls GetLevel with Motorcycle6 for time attack levels 1–50 under both skills, free ride
-		/// level 1 under both skills, and lost in action levels 1–31. The listed stages are then
-		/// marked complete.
+		/// Calls GetLevel with the selected car for time attack levels 1–50 of both parking stages,
+		/// free ride level 1 of both, and lost in action levels 1–31 of the maze. The listed stages
+		/// are then marked complete.
 		/// </summary>
 		private void BtnDevUnlockAll()
 		{
 			for (var i = 1; i <= 50; i++)
 			{
-				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.TimeAttack, (byte)AppRunner.SkillType.Nitro, (byte)AppRunner.CarItemType.Motorcycle6, i);
-				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.TimeAttack, (byte)AppRunner.SkillType.NitroEng, (byte)AppRunner.CarItemType.Motorcycle6, i);
+				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.TimeAttack, (byte)AppRunner.StageType.SimpleParking, Managers.Runner.Car, i);
+				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.TimeAttack, (byte)AppRunner.StageType.Supermarket, Managers.Runner.Car, i);
 			}
 
-			Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.FreeRide, (byte)AppRunner.SkillType.Nitro, (byte)AppRunner.CarItemType.Motorcycle6, 1);
-			Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.FreeRide, (byte)AppRunner.SkillType.NitroEng, (byte)AppRunner.CarItemType.Motorcycle6, 1);
+			Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.FreeRide, (byte)AppRunner.StageType.SimpleParking, Managers.Runner.Car, 1);
+			Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.FreeRide, (byte)AppRunner.StageType.Supermarket, Managers.Runner.Car, 1);
 
 			for (var i = 1; i <= 31; i++)
-				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.LostInAction, (byte)AppRunner.SkillType.Engine, (byte)AppRunner.CarItemType.Motorcycle6, i);
+				Managers.Profiles.Player.GetLevel((byte)AppRunner.GameModeType.LostInAction, (byte)AppRunner.StageType.AmazingMaze, Managers.Runner.Car, i);
 
 			DevUnlockStage(AppRunner.StageType.SimpleParking, AppRunner.GameModeType.TimeAttack);
 			DevUnlockStage(AppRunner.StageType.Supermarket, AppRunner.GameModeType.TimeAttack);
@@ -376,10 +376,10 @@ namespace UserInterface
 		private void DevUnlockStage(AppRunner.StageType s, AppRunner.GameModeType m)
 		{
 			// Skips an existing entry, so repeated presses add no duplicate stages.
-			if (Managers.Profiles.Player.CompletedStages.Any(c => c.StageType == (byte) s && c.GameMode == (byte) m && c.Car == (byte) AppRunner.CarItemType.Motorcycle6))
+			if (Managers.Profiles.Player.CompletedStages.Any(c => c.StageType == (byte) s && c.GameMode == (byte) m && c.Car == Managers.Runner.Car))
 				return;
 
-			Managers.Profiles.Player.CompletedStages.Add(new ProfilePlayerStage((byte)s, (byte)m, (byte)AppRunner.CarItemType.Motorcycle6));
+			Managers.Profiles.Player.CompletedStages.Add(new ProfilePlayerStage((byte)s, (byte)m, Managers.Runner.Car));
 		}
 	}
 }

@@ -1,6 +1,6 @@
 namespace UserInterface
 {
-	using Base;
+	using global::Base;
 	using UnityEngine;
 
 	public class RateSurveyQuestion : BaseBehaviour

@@ -5,7 +5,7 @@ using Management;
 using Profiles;
 using Stages;
 using UnityEngine;
-using GameLocalization;
+using static UserInterface.GameLocalization;
 
 #pragma warning disable 1591  // XML summary comment
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UserInterfaceHelper;
-using UserInterfaceHelper.Managers.Currency;
 
 namespace UserInterface
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Base;
 using UnityEngine;
-using UserInterfaceHelper;
 
 namespace UserInterface
 {

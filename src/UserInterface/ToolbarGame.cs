@@ -1,5 +1,4 @@
 using UnityEngine;
-using UserInterfaceHelper;
 using Management;
 
 namespace UserInterface

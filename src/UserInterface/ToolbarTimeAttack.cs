@@ -1,7 +1,6 @@
 using Base;
 using Management;
 using UnityEngine;
-using UserInterfaceHelper;
 
 namespace UserInterface
 {

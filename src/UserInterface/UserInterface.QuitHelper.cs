@@ -43,9 +43,9 @@ namespace UserInterface
 
 		private void BtnQuitNo()
 		{
-			// Going back returns to the level map once the tutorial is done, otherwise to car
-			// selection.
-			this.ShowScene(UserInterfaceHelper.Managers.Profiles.Player.TutorialDone ? SceneType.Menu_LevelMap : SceneType.Menu_CarSelection);
+			// Going back returns to the main menu once the tutorial is done, otherwise to the
+			// tutorial window.
+			this.ShowScene(UserInterfaceHelper.Managers.Profiles.Player.TutorialDone ? SceneType.MainMenu : SceneType.TutorialWindow);
 		}
 
 		private void BtnQuitYes()

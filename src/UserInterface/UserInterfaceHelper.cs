@@ -348,7 +348,7 @@ namespace UserInterface
 		/// Helper method for showing tooltip and set it to be active.
 		/// </summary>
 		/// <param name="tooltip">Tooltip game object reference.</param>
-		protected System.Collections.IEnumerator ShowTooltip( GameObject tooltip, float delay )
+		protected System.Collections.IEnumerator ShowTooltip( GameObject tooltip, float delay = 0f )
 		{
 			// The wait runs before activation, so a tooltip stays hidden for the whole delay.
 			yield return new WaitForSeconds( delay );

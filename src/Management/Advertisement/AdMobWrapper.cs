@@ -1,6 +1,7 @@
 using GoogleMobileAds.Api;
 using UnityEngine;
-using UserInterface.UserInterfaceHelper;
+using UserInterface;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

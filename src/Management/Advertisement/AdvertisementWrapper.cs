@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UserInterface;
-using UserInterface.UserInterfaceHelper;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UserInterface.UserInterfaceHelper;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

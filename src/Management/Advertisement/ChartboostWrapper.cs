@@ -2,7 +2,7 @@ using System;
 using Base;
 using Chartboost;
 using UserInterface;
-using UserInterface.UserInterfaceHelper;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
-using UserInterface.UserInterfaceHelper;
+using UserInterface;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

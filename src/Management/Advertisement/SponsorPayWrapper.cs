@@ -1,7 +1,7 @@
 using Profiles;
 using SponsorPay;
 using UnityEngine;
-using UserInterface.UserInterfaceHelper;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

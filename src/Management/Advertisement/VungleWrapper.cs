@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Plugins.Vungle;
 using UnityEngine;
 using UserInterface;
-using UserInterface.UserInterfaceHelper;
+using static UserInterface.UserInterfaceHelper;
 
 namespace Management.Advertisement
 {

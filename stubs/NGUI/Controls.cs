@@ -1,0 +1,349 @@
+// Stand-in for NGUI's interactive controls: UIProgressBar / UISlider / UIScrollBar, UIToggle,
+// UIPopupList (each keeps its value and, when it changes, sets its static `current` and runs
+// onChange), UIButtonMessage, UIImageButton, UIPlaySound (react to the OnClick that the start
+// program sends with SendMessage("OnClick")), UIScrollView / UIDraggablePanel, UIGrid and UITable.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class UIProgressBar : MonoBehaviour
+{
+	/// <summary>The bar whose onChange callbacks are running (null otherwise).</summary>
+	public static UIProgressBar current;
+
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	/// <summary>When a sprite is given, ForceUpdate sets its fillAmount to the value.</summary>
+	public UIWidget foregroundWidget;
+
+	protected float mValue = 1f;
+
+	/// <summary>0..1; a change runs onChange.</summary>
+	public float value
+	{
+		get { return mValue; }
+		set
+		{
+			float v = value < 0f ? 0f : (value > 1f ? 1f : value);
+			if (mValue == v) return;
+			mValue = v;
+			ForceUpdate();
+			var before = current;
+			current = this;
+			try { EventDelegate.Execute(onChange); }
+			finally { current = before; }
+		}
+	}
+
+	public void ForceUpdate()
+	{
+		var sprite = foregroundWidget as UIBasicSprite;
+		if (sprite != null) sprite.fillAmount = mValue;
+	}
+}
+
+public partial class UISlider : UIProgressBar
+{
+}
+
+public partial class UIScrollBar : UISlider
+{
+	public float barSize = 1f;
+
+	public UIScrollBar() { mValue = 0f; }
+}
+
+public partial class UIToggle : MonoBehaviour
+{
+	/// <summary>The toggle whose onChange callbacks are running (null otherwise).</summary>
+	public static UIToggle current;
+
+	/// <summary>Enabled toggles, for radio groups.</summary>
+	public static List<UIToggle> list = new List<UIToggle>();
+
+	/// <summary>Non-zero: turning this on turns the others of the same group off.</summary>
+	public int group;
+	public bool optionCanBeNone;
+	/// <summary>Shown (alpha 1) while on, hidden (alpha 0) while off.</summary>
+	public UIWidget activeSprite;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	bool mIsActive;
+
+	public bool value { get { return mIsActive; } set { Set(value); } }
+
+	public bool isChecked { get { return value; } set { this.value = value; } }
+
+	public static UIToggle GetActiveToggle(int group)
+	{
+		foreach (var t in list)
+			if (t != null && t.group == group && t.mIsActive) return t;
+		return null;
+	}
+
+	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
+	void OnDisable() { list.Remove(this); }
+
+	/// <summary>A click flips the toggle; an active radio option stays on unless optionCanBeNone.</summary>
+	void OnClick()
+	{
+		if (!enabled) return;
+		if (mIsActive && group != 0 && !optionCanBeNone) return;
+		value = !value;
+	}
+
+	void Set(bool state)
+	{
+		if (mIsActive == state) return;
+		if (state && group != 0)
+		{
+			if (!list.Contains(this)) list.Add(this);
+			foreach (var t in list.ToArray())
+				if (t != null && t != this && t.group == group && t.mIsActive) t.Set(false);
+		}
+		mIsActive = state;
+		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
+		var before = current;
+		current = this;
+		try { EventDelegate.Execute(onChange); }
+		finally { current = before; }
+	}
+}
+
+public partial class UIPopupList : MonoBehaviour
+{
+	/// <summary>The list whose onChange callbacks are running (null otherwise).</summary>
+	public static UIPopupList current;
+
+	public List<string> items = new List<string>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	/// <summary>When given, shows the selected item (localized if isLocalized).</summary>
+	public UILabel textLabel;
+	public bool isLocalized;
+
+	string mSelected;
+
+	/// <summary>The selected item; a change runs onChange.</summary>
+	public string value
+	{
+		get { return mSelected; }
+		set
+		{
+			if (mSelected == value) return;
+			mSelected = value;
+			if (textLabel != null) textLabel.text = isLocalized && value != null ? Localization.Localize(value) : value;
+			var before = current;
+			current = this;
+			try { EventDelegate.Execute(onChange); }
+			finally { current = before; }
+		}
+	}
+}
+
+/// <summary>Sends functionName to target (or its own object) with this button's object as argument.</summary>
+public partial class UIButtonMessage : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+
+	public GameObject target;
+	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
+	public bool includeChildren;
+
+	void OnClick() { if (trigger == Trigger.OnClick) Send(); }
+	void OnDoubleClick() { if (trigger == Trigger.OnDoubleClick) Send(); }
+	void OnHover(bool isOver) { if ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut)) Send(); }
+	void OnPress(bool isPressed) { if ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease)) Send(); }
+
+	/// <summary>Nothing is sent while this component is disabled or its UIImageButton is disabled.</summary>
+	public void Send()
+	{
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
+		var button = GetComponent<UIImageButton>();
+		if (button != null && !button.isEnabled) return;
+
+		GameObject to = target != null ? target : gameObject;
+		if (includeChildren)
+		{
+			foreach (var t in to.GetComponentsInChildren<Transform>())
+				t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+		else
+		{
+			to.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
+
+/// <summary>A sprite button: isEnabled says whether it takes clicks; its sprite follows the state.</summary>
+public partial class UIImageButton : MonoBehaviour
+{
+	public UISprite target;
+	public string normalSprite;
+	public string hoverSprite;
+	public string pressedSprite;
+	public string disabledSprite;
+
+	bool mEnabled = true;
+
+	public bool isEnabled
+	{
+		get { return mEnabled; }
+		set
+		{
+			mEnabled = value;
+			if (target != null)
+			{
+				var name = value ? normalSprite : disabledSprite;
+				if (!string.IsNullOrEmpty(name)) target.spriteName = name;
+			}
+		}
+	}
+}
+
+/// <summary>Plays audioClip through NGUITools.PlaySound on a click (or on Play()).</summary>
+public partial class UIPlaySound : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, Custom }
+
+	public AudioClip audioClip;
+	public Trigger trigger = Trigger.OnClick;
+	public float volume = 1f;
+	public float pitch = 1f;
+
+	void OnClick()
+	{
+		if (trigger != Trigger.OnClick) return;
+		var button = GetComponent<UIImageButton>();
+		if (button != null && !button.isEnabled) return;
+		Play();
+	}
+
+	public void Play()
+	{
+		if (enabled) NGUITools.PlaySound(audioClip, volume, pitch);
+	}
+}
+
+/// <summary>A scrollable area. Nothing scrolls here; ResetPosition only counts its calls.</summary>
+public partial class UIScrollView : MonoBehaviour
+{
+	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+
+	public Movement movement = Movement.Horizontal;
+	public UIScrollBar horizontalScrollBar;
+	public UIScrollBar verticalScrollBar;
+
+	public int resetCount;
+
+	public void ResetPosition() { resetCount++; }
+	public void UpdateScrollbars(bool recalculateBounds) { }
+}
+
+/// <summary>NGUI 2's name of the scroll view.</summary>
+public partial class UIDraggablePanel : UIScrollView
+{
+}
+
+/// <summary>Places its active children on a grid of cellWidth x cellHeight (in name order if sorted).</summary>
+public partial class UIGrid : MonoBehaviour
+{
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	/// <summary>Cells per line; 0 = one line.</summary>
+	public int maxPerLine;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+	public bool sorted;
+	public bool hideInactive = true;
+	public bool repositionNow;
+
+	void Start() { Reposition(); }
+
+	void Update()
+	{
+		if (repositionNow) { repositionNow = false; Reposition(); }
+	}
+
+	internal static List<Transform> Children(Transform parent, bool hideInactive, bool sorted)
+	{
+		var result = new List<Transform>();
+		foreach (Transform t in parent)
+			if (!hideInactive || t.gameObject.activeSelf) result.Add(t);
+		if (sorted) result.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		return result;
+	}
+
+	public void Reposition()
+	{
+		int x = 0, y = 0;
+		foreach (var t in Children(transform, hideInactive, sorted))
+		{
+			float z = t.localPosition.z;
+			t.localPosition = arrangement == Arrangement.Horizontal
+				? new Vector3(cellWidth * x, -cellHeight * y, z)
+				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
+		}
+	}
+}
+
+/// <summary>
+/// Places its active children in rows of `columns` (0 = one row), each cell as large as the
+/// largest widget under the child, plus padding.
+/// </summary>
+public partial class UITable : MonoBehaviour
+{
+	public enum Direction { Down, Up }
+
+	public int columns;
+	public Direction direction = Direction.Down;
+	public Vector2 padding;
+	public bool sorted;
+	public bool hideInactive = true;
+	public bool repositionNow;
+
+	void Start() { Reposition(); }
+
+	void Update()
+	{
+		if (repositionNow) { repositionNow = false; Reposition(); }
+	}
+
+	static Vector2 SizeOf(Transform t)
+	{
+		float w = 0f, h = 0f;
+		foreach (var widget in t.GetComponentsInChildren<UIWidget>())
+		{
+			var s = widget.localSize;
+			w = Math.Max(w, s.x);
+			h = Math.Max(h, s.y);
+		}
+		return new Vector2(w, h);
+	}
+
+	public void Reposition()
+	{
+		var children = UIGrid.Children(transform, hideInactive, sorted);
+		int cols = columns > 0 ? columns : Math.Max(1, children.Count);
+		int rows = (children.Count + cols - 1) / cols;
+		var colWidth = new float[cols];
+		var rowHeight = new float[Math.Max(1, rows)];
+		for (int i = 0; i < children.Count; i++)
+		{
+			var s = SizeOf(children[i]);
+			colWidth[i % cols] = Math.Max(colWidth[i % cols], s.x);
+			rowHeight[i / cols] = Math.Max(rowHeight[i / cols], s.y);
+		}
+		for (int i = 0; i < children.Count; i++)
+		{
+			int c = i % cols, r = i / cols;
+			float x = padding.x, y = padding.y;
+			for (int k = 0; k < c; k++) x += colWidth[k] + padding.x * 2f;
+			for (int k = 0; k < r; k++) y += rowHeight[k] + padding.y * 2f;
+			var t = children[i];
+			t.localPosition = new Vector3(x, direction == Direction.Down ? -y : y, t.localPosition.z);
+		}
+	}
+}

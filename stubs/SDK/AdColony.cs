@@ -1,0 +1,53 @@
+// Stand-in for the AdColony video-for-virtual-currency plugin (namespace Plugins.AdColony).
+// Nothing is shown: a configured zone has a video while AdColony.Available is true, and ShowV4VC
+// reports the video watched through OnV4VCResult(true, currency name, amount) at once. The
+// currency name of a zone comes from ZoneCurrencies (set by the start program; the zone id if unset).
+using System.Collections.Generic;
+
+namespace Plugins.AdColony
+{
+	public delegate void V4VCResultDelegate(bool success, string currencyName, int amount);
+
+	public static class AdColony
+	{
+		/// <summary>Set by the game: told the outcome of each video.</summary>
+		public static V4VCResultDelegate OnV4VCResult;
+
+		/// <summary>Stand-in: whether videos are available (default true).</summary>
+		public static bool Available = true;
+		/// <summary>Stand-in: zone id -> currency name reported for it.</summary>
+		public static readonly Dictionary<string, string> ZoneCurrencies = new Dictionary<string, string>();
+		/// <summary>Stand-in: amount reported for a watched video.</summary>
+		public static int RewardAmount;
+		/// <summary>Record: zone ids of the videos shown, in order.</summary>
+		public static readonly List<string> ShownZones = new List<string>();
+
+		public static string AppVersion { get; private set; }
+		public static string AppId { get; private set; }
+		public static string[] ZoneIds { get; private set; }
+		public static bool Configured { get; private set; }
+
+		public static void Configure(string appVersion, string appId, params string[] zoneIds)
+		{
+			AppVersion = appVersion;
+			AppId = appId;
+			ZoneIds = zoneIds;
+			Configured = true;
+		}
+
+		public static bool IsV4VCAvailable(string zoneId) { return Configured && Available; }
+
+		public static bool IsVideoAvailable(string zoneId) { return IsV4VCAvailable(zoneId); }
+
+		/// <summary>Shows (records) the video and reports it watched; false when none is available.</summary>
+		public static bool ShowV4VC(bool popupResult, string zoneId)
+		{
+			ShownZones.Add(zoneId);
+			if (!IsV4VCAvailable(zoneId)) return false;
+			string name;
+			if (zoneId == null || !ZoneCurrencies.TryGetValue(zoneId, out name)) name = zoneId;
+			if (OnV4VCResult != null) OnV4VCResult(true, name, RewardAmount);
+			return true;
+		}
+	}
+}

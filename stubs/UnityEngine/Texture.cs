@@ -1,0 +1,318 @@
+// Stand-in for the Unity engine: textures. Texture2D keeps its pixels; EncodeToPNG writes a real PNG
+// and LoadImage reads one back (8-bit, non-interlaced; other images keep only their size).
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12,
+        RGBA4444 = 13, BGRA32 = 14, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34
+    }
+
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7 }
+    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+
+    public partial class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; } = 1;
+        public float mipMapBias { get; set; }
+    }
+
+    public partial class Texture2D : Texture
+    {
+        Color32[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.width = Math.Max(1, width);
+            this.height = Math.Max(1, height);
+            this.format = format;
+            mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(this.width, this.height), 2)) : 1;
+            pixels = new Color32[this.width * this.height];
+        }
+
+        public TextureFormat format { get; private set; }
+        public int mipmapCount { get; private set; }
+
+        public static Texture2D whiteTexture => Filled(new Color32(255, 255, 255, 255));
+        public static Texture2D blackTexture => Filled(new Color32(0, 0, 0, 255));
+
+        static Texture2D Filled(Color32 c)
+        {
+            var t = new Texture2D(4, 4);
+            for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c;
+            return t;
+        }
+
+        int Index(int x, int y)
+        {
+            x = Math.Max(0, Math.Min(width - 1, x));
+            y = Math.Max(0, Math.Min(height - 1, y));
+            return y * width + x;
+        }
+
+        public Color GetPixel(int x, int y) { return pixels[Index(x, y)]; }
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
+        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
+
+        public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var result = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return result;
+        }
+
+        public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
+
+        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
+            pixels = (Color32[])colors.Clone();
+        }
+
+        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        public void Compress(bool highQuality) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
+
+        public bool Resize(int width, int height)
+        {
+            this.width = Math.Max(1, width);
+            this.height = Math.Max(1, height);
+            pixels = new Color32[this.width * this.height];
+            return true;
+        }
+
+        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
+        {
+            this.format = format;
+            return Resize(width, height);
+        }
+
+        internal override Object CloneAsset()
+        {
+            var t = (Texture2D)MemberwiseClone();
+            t.pixels = (Color32[])pixels.Clone();
+            return t;
+        }
+
+        // ---- PNG ----
+
+        static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
+        public byte[] EncodeToPNG()
+        {
+            var raw = new MemoryStream();
+            for (int row = 0; row < height; row++)
+            {
+                raw.WriteByte(0);
+                int y = height - 1 - row;   // PNG rows go top-down, texture rows bottom-up
+                for (int x = 0; x < width; x++)
+                {
+                    var c = pixels[y * width + x];
+                    raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a);
+                }
+            }
+            var compressed = new MemoryStream();
+            using (var z = new ZLibStream(compressed, CompressionLevel.Optimal, true))
+                raw.WriteTo(z);
+
+            var png = new MemoryStream();
+            png.Write(Signature, 0, Signature.Length);
+            var header = new byte[13];
+            WriteInt(header, 0, width);
+            WriteInt(header, 4, height);
+            header[8] = 8;   // bit depth
+            header[9] = 6;   // RGBA
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", compressed.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        public byte[] EncodeToJPG(int quality = 75) { return EncodeToPNG(); }
+
+        // Reads a PNG (size and pixels). Returns false when the data is not a PNG.
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 33) return false;
+            for (int i = 0; i < 8; i++) if (data[i] != Signature[i]) return false;
+            int w = ReadInt(data, 16), h = ReadInt(data, 20);
+            if (w <= 0 || h <= 0) return false;
+            int depth = data[24], colorType = data[25], interlace = data[28];
+            Resize(w, h);
+            if (depth != 8 || interlace != 0) return true;
+            try { DecodePixels(data, colorType); }
+            catch (Exception) { }
+            return true;
+        }
+
+        void DecodePixels(byte[] data, int colorType)
+        {
+            var idat = new MemoryStream();
+            byte[] palette = null;
+            int pos = 8;
+            while (pos + 8 <= data.Length)
+            {
+                int len = ReadInt(data, pos);
+                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
+                if (type == "IDAT") idat.Write(data, pos + 8, len);
+                else if (type == "PLTE") { palette = new byte[len]; Array.Copy(data, pos + 8, palette, 0, len); }
+                else if (type == "IEND") break;
+                pos += 12 + len;
+            }
+            int channels = colorType == 0 ? 1 : colorType == 2 ? 3 : colorType == 3 ? 1 : colorType == 4 ? 2 : 4;
+            int stride = width * channels;
+            var raw = new MemoryStream();
+            idat.Position = 0;
+            using (var z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(raw);
+            var bytes = raw.ToArray();
+            var prev = new byte[stride];
+            var line = new byte[stride];
+            for (int row = 0; row < height; row++)
+            {
+                int start = row * (stride + 1);
+                int filter = bytes[start];
+                for (int i = 0; i < stride; i++)
+                {
+                    int a = i >= channels ? line[i - channels] : 0, b = prev[i], c = i >= channels ? prev[i - channels] : 0;
+                    int x = bytes[start + 1 + i];
+                    switch (filter)
+                    {
+                        case 1: x += a; break;
+                        case 2: x += b; break;
+                        case 3: x += (a + b) / 2; break;
+                        case 4:
+                            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
+                            x += pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
+                            break;
+                    }
+                    line[i] = (byte)x;
+                }
+                int y = height - 1 - row;
+                for (int px = 0; px < width; px++)
+                {
+                    int o = px * channels;
+                    Color32 col;
+                    switch (colorType)
+                    {
+                        case 0: col = new Color32(line[o], line[o], line[o], 255); break;
+                        case 2: col = new Color32(line[o], line[o + 1], line[o + 2], 255); break;
+                        case 3:
+                            int k = line[o] * 3;
+                            col = palette != null && k + 2 < palette.Length ? new Color32(palette[k], palette[k + 1], palette[k + 2], 255) : new Color32(0, 0, 0, 255);
+                            break;
+                        case 4: col = new Color32(line[o], line[o], line[o], line[o + 1]); break;
+                        default: col = new Color32(line[o], line[o + 1], line[o + 2], line[o + 3]); break;
+                    }
+                    pixels[y * width + px] = col;
+                }
+                var t = prev; prev = line; line = t;
+            }
+        }
+
+        static int ReadInt(byte[] b, int o) { return (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3]; }
+
+        static void WriteInt(byte[] b, int o, int v)
+        {
+            b[o] = (byte)(v >> 24); b[o + 1] = (byte)(v >> 16); b[o + 2] = (byte)(v >> 8); b[o + 3] = (byte)v;
+        }
+
+        static void WriteChunk(Stream s, string type, byte[] body)
+        {
+            var len = new byte[4];
+            WriteInt(len, 0, body.Length);
+            s.Write(len, 0, 4);
+            var typeBytes = System.Text.Encoding.ASCII.GetBytes(type);
+            s.Write(typeBytes, 0, 4);
+            s.Write(body, 0, body.Length);
+            uint crc = Crc32(Crc32(0xFFFFFFFFu, typeBytes), body) ^ 0xFFFFFFFFu;
+            var crcBytes = new byte[4];
+            WriteInt(crcBytes, 0, (int)crc);
+            s.Write(crcBytes, 0, 4);
+        }
+
+        static uint[] crcTable;
+
+        static uint Crc32(uint crc, byte[] data)
+        {
+            if (crcTable == null)
+            {
+                var table = new uint[256];
+                for (uint n = 0; n < 256; n++)
+                {
+                    uint c = n;
+                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                    table[n] = c;
+                }
+                crcTable = table;
+            }
+            foreach (var b in data) crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+            return crc;
+        }
+    }
+
+    public partial class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public bool isCubemap { get; set; }
+        bool created;
+
+        public bool Create() { created = true; return true; }
+        public void Release() { created = false; }
+        public bool IsCreated() { return created; }
+        public void DiscardContents() { }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+        {
+            return new RenderTexture(width, height, depthBuffer, format);
+        }
+
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    public partial class Cubemap : Texture
+    {
+        public Cubemap(int size, TextureFormat format, bool mipmap)
+        {
+            width = size;
+            height = size;
+            this.format = format;
+        }
+
+        public TextureFormat format { get; private set; }
+        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+    }
+}

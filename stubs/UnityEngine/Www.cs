@@ -1,0 +1,176 @@
+// Stand-in for the Unity engine: WWW and WWWForm. Requests are real HTTP (GET, or POST of the
+// form's fields as application/x-www-form-urlencoded) run on a background task; "file://" URLs
+// read the local file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+
+    public sealed partial class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+
+        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
+
+        public byte[] data
+        {
+            get
+            {
+                var body = string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+                return Encoding.UTF8.GetBytes(body);
+            }
+        }
+
+        // The fields as added (stand-in: lets tests read what was sent).
+        public IReadOnlyList<KeyValuePair<string, string>> Fields => fields;
+    }
+
+    public sealed partial class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static int pending;
+
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        volatile bool doneValue;
+        byte[] data = new byte[0];
+        string errorValue;
+        Texture2D textureValue;
+
+        // Requests still running (stand-in: the start program may run frames until this is 0).
+        public static int PendingRequests => Volatile.Read(ref pending);
+
+        public WWW(string url) : this(url, (byte[])null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0], form?.headers) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            responseHeaders = new Dictionary<string, string>();
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                ReadFile(url);
+                return;
+            }
+            Interlocked.Increment(ref pending);
+            Task.Run(() => Send(url, postData, headers));
+        }
+
+        public string url { get; private set; }
+        public bool isDone => doneValue;
+        public float progress => doneValue ? 1f : 0f;
+        public float uploadProgress => doneValue ? 1f : 0f;
+        public int bytesDownloaded => doneValue ? data.Length : 0;
+        public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
+        public Dictionary<string, string> responseHeaders { get; private set; }
+        public string error => doneValue ? errorValue : null;
+        public byte[] bytes => doneValue ? data : new byte[0];
+
+        public string text
+        {
+            get
+            {
+                if (!doneValue) return "";
+                using (var reader = new StreamReader(new MemoryStream(data), Encoding.UTF8, true))
+                    return reader.ReadToEnd();
+            }
+        }
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (!doneValue) return null;
+                if (textureValue == null)
+                {
+                    textureValue = new Texture2D(2, 2);
+                    if (!textureValue.LoadImage(data)) textureValue = new Texture2D(8, 8);
+                }
+                return textureValue;
+            }
+        }
+
+        public Texture2D textureNonReadable => texture;
+
+        public void LoadImageIntoTexture(Texture2D tex) { if (doneValue) tex.LoadImage(data); }
+
+        public void Dispose() { cancel.Cancel(); }
+
+        public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
+
+        void ReadFile(string fileUrl)
+        {
+            string path;
+            try { path = new Uri(fileUrl).LocalPath; }
+            catch (UriFormatException) { path = fileUrl.Substring("file://".Length); }
+            try
+            {
+                data = File.ReadAllBytes(path);
+            }
+            catch (Exception e)
+            {
+                errorValue = "Couldn't open file " + path + ": " + e.Message;
+            }
+            doneValue = true;
+        }
+
+        async Task Send(string requestUrl, byte[] postData, Dictionary<string, string> headers)
+        {
+            try
+            {
+                var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, requestUrl);
+                if (postData != null)
+                {
+                    request.Content = new ByteArrayContent(postData);
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+                }
+                if (headers != null)
+                    foreach (var h in headers)
+                    {
+                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (request.Content != null)
+                            {
+                                request.Content.Headers.Remove("Content-Type");
+                                request.Content.Headers.TryAddWithoutValidation("Content-Type", h.Value);
+                            }
+                        }
+                        else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+                using (var response = await client.SendAsync(request, cancel.Token).ConfigureAwait(false))
+                {
+                    data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    var heads = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (var h in response.Headers.Concat(response.Content.Headers)) heads[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+                    heads["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    responseHeaders = heads;
+                    if (!response.IsSuccessStatusCode) errorValue = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                errorValue = (e.InnerException ?? e).Message;
+                if (string.IsNullOrEmpty(errorValue)) errorValue = e.GetType().Name;
+            }
+            finally
+            {
+                doneValue = true;
+                Interlocked.Decrement(ref pending);
+            }
+        }
+    }
+}
