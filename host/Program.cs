@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -43,6 +45,8 @@ namespace Host
         public static void Start(string folder)
         {
             GameVariables.ProfileFolder = Path.Combine(Path.GetFullPath(folder), "profile") + "/";
+            // The device's accounts: the profile belongs to one of them.
+            Plugins.Google.Android.GoogleAndroid.Emails = Scenes.Inspector["Device"]["Emails"].ToObject<string[]>();
             Engine.SceneBuilder = Scenes.Build;
             Application.LoadLevel(Scenes.First);
         }
@@ -62,7 +66,7 @@ namespace Host
                     Frames(Mathf.CeilToInt(seconds / Step));
                     return "advanced " + words[1] + " s, time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture);
                 case "send":
-                    Find(words[1]).SendMessage(words[2], words.Length > 3 ? Argument(string.Join(" ", words.Skip(3))) : null);
+                    Send(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                     Frames(1);
                     return "sent " + words[2] + " to " + words[1];
                 case "click":
@@ -115,19 +119,39 @@ namespace Host
             return found;
         }
 
-        /// <summary>A handler's argument: an object's path, a number or a text.</summary>
-        private static object Argument(string text)
+        /// <summary>
+        /// What a button's UIButtonMessage does: calls the handler of that name on the object's
+        /// components, with the argument converted to what it takes (an object's path, a number,
+        /// an enum member or a text).
+        /// </summary>
+        public static void Send(GameObject target, string handler, string argument)
         {
-            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i))
-                return i;
-            try
+            var sent = false;
+            foreach (var component in target.GetComponents<MonoBehaviour>())
             {
-                return Find(text);
+                var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(m => m.Name == handler && m.GetParameters().Length <= 1);
+                if (method == null)
+                    continue;
+                var parameters = method.GetParameters();
+                var args = parameters.Length == 0 ? new object[0] : new[] { Convert(argument, parameters[0].ParameterType) };
+                if (method.Invoke(component, args) is IEnumerator routine)
+                    component.StartCoroutine(routine);
+                sent = true;
             }
-            catch (ArgumentException)
-            {
+            if (!sent)
+                throw new ArgumentException("no handler " + handler + " on " + target.name);
+        }
+
+        private static object Convert(string text, Type type)
+        {
+            if (type == typeof(GameObject))
+                return text == null ? null : Find(text);
+            if (type.IsEnum)
+                return Enum.Parse(type, text);
+            if (type == typeof(string))
                 return text;
-            }
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         /// <summary>What the screen shows: the active labels' texts and sprites' names.</summary>
@@ -137,6 +161,8 @@ namespace Host
             var menu = UnityEngine.Object.FindObjectOfType<Management.AppMenu>();
             if (menu != null)
                 text.Append(", screen " + menu.ActiveScene);
+            var panels = UnityEngine.Object.FindObjectsOfType<UserInterface.UserInterfaceHelper>().Where(p => p.IsVisible).Select(p => p.name);
+            text.Append("\npanels: " + string.Join(", ", panels));
             var roots = under != null ? new[] { under } : Engine.RootGameObjects.ToArray();
             foreach (var root in roots)
             {

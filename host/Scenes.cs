@@ -32,6 +32,26 @@ namespace Host
         });
 
         private static readonly Queue<Component> ToWire = new Queue<Component>();
+        private static readonly List<Action> Links = new List<Action>();
+        private static string _scene;
+        private static Dictionary<string, Type> _types;
+
+        /// <summary>A component type of the game, NGUI or the engine by its short name.</summary>
+        private static Type TypeNamed(string name)
+        {
+            if (_types == null)
+            {
+                _types = new Dictionary<string, Type>();
+                foreach (var type in typeof(AppRunner).Assembly.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes()))
+                    _types.TryAdd(type.Name, type);
+            }
+            return _types[name];
+        }
+
+        private static JToken Section(string section, string key)
+        {
+            return Inspector[section]?[key];
+        }
 
         public static JObject Inspector
         {
@@ -46,6 +66,7 @@ namespace Host
         /// <summary>Builds the scene of that name: Engine.SceneBuilder.</summary>
         public static void Build(string scene)
         {
+            _scene = scene;
             switch (scene)
             {
                 case First:
@@ -72,6 +93,9 @@ namespace Host
             }
             while (ToWire.Count > 0)
                 Wire(ToWire.Dequeue());
+            foreach (var link in Links)
+                link();
+            Links.Clear();
         }
 
         /// <summary>The managers that live across scenes (KeepSingleInstance keeps the first).</summary>
@@ -114,6 +138,8 @@ namespace Host
             for (var t = type; t != null && t.Assembly == type.Assembly; t = t.BaseType)
                 if (Inspector[t.Name] is JObject values)
                     Populate(component, values);
+            if (Inspector["Scenes"]?[_scene]?[type.Name] is JObject overrides)
+                Populate(component, overrides);
             if (IsGameType(type))
                 ToWire.Enqueue(component);
             return component;
@@ -137,8 +163,8 @@ namespace Host
                 fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
                                 && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), false)));
-            // A panel's widgets hang under its InterfaceObject, so that one comes first.
-            return fields.OrderBy(f => f.Name == "InterfaceObject" ? 0 : 1);
+            // A panel's widgets hang under its InterfaceObject (or Panel, Parent), so that one comes first.
+            return fields.OrderBy(f => IsPanel(f) ? 0 : 1);
         }
 
         /// <summary>Fills the null references of a component as its scene would.</summary>
@@ -153,31 +179,52 @@ namespace Host
             {
                 var type = field.FieldType;
                 var value = field.GetValue(holder);
-                var key = field.DeclaringType.Name + "." + field.Name;
-                if (type.IsArray && Referable(type.GetElementType()))
+                var key = KeyFor(holder.GetType(), field);
+                var element = type.IsArray ? type.GetElementType()
+                    : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                var concrete = Section("Lists", key)?.Select(t => TypeNamed((string)t)).ToList();
+                if (element != null && (Referable(element) || concrete != null))
                 {
-                    if (value != null && ((Array)value).Length > 0)
-                        continue;
-                    var array = Array.CreateInstance(type.GetElementType(), Count(key));
-                    for (var i = 0; i < array.Length; i++)
-                        array.SetValue(Make(type.GetElementType(), field.Name + i, owner, parent), i);
-                    field.SetValue(holder, array);
-                }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && Referable(type.GetGenericArguments()[0]))
-                {
-                    var list = (IList)(value ?? Activator.CreateInstance(type));
+                    var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                    if (value is IList given)
+                        foreach (var item in given)
+                            list.Add(item);
                     if (list.Count == 0)
-                        for (var i = 0; i < Count(key); i++)
-                            list.Add(Make(type.GetGenericArguments()[0], field.Name + i, owner, parent));
-                    field.SetValue(holder, list);
+                        for (var i = 0; i < (concrete?.Count ?? Count(key)); i++)
+                            list.Add(Make(concrete?[i] ?? element, field.Name + i, owner, parent, null, null, key + "[" + i + "]"));
+                    if (type.IsArray)
+                    {
+                        var array = Array.CreateInstance(element, list.Count);
+                        list.CopyTo(array, 0);
+                        field.SetValue(holder, array);
+                    }
+                    else
+                        field.SetValue(holder, list);
                 }
                 else if (Referable(type) && (value == null || value is Object o && !o))
                 {
-                    field.SetValue(holder, Make(type, field.Name, owner, parent, holder, field));
+                    // The game's own components (sub-panels) stay beside the panel, not inside it.
+                    var under = IsGameType(type) && typeof(Component).IsAssignableFrom(type) ? owner.gameObject : parent;
+                    field.SetValue(holder, Make(type, field.Name, owner, under, holder, field, key));
                 }
-                if (field.Name == "InterfaceObject" && field.GetValue(holder) is GameObject panel)
+                if (IsPanel(field) && field.GetValue(holder) is GameObject panel)
                     parent = panel;
             }
+        }
+
+        /// <summary>The data's key of a field: by the holder's type, else by the type declaring it.</summary>
+        private static string KeyFor(Type holder, FieldInfo field)
+        {
+            var key = holder.Name + "." + field.Name;
+            var sections = new[] { "Counts", "Lists", "Instances", "Components", "Children", "Links" };
+            if (holder == field.DeclaringType || sections.Any(n => Inspector[n] is JObject o && o.Properties().Any(p => p.Name == key || p.Name.StartsWith(key + ".") || p.Name.StartsWith(key + "["))))
+                return key;
+            return field.DeclaringType.Name + "." + field.Name;
+        }
+
+        private static bool IsPanel(FieldInfo field)
+        {
+            return field.FieldType == typeof(GameObject) && (field.Name == "InterfaceObject" || field.Name == "Panel" || field.Name == "Parent");
         }
 
         private static int Count(string key)
@@ -192,39 +239,99 @@ namespace Host
                 return true;
             if (typeof(Component).IsAssignableFrom(type))
                 return !type.IsAbstract;
+            if (typeof(Object).IsAssignableFrom(type))
+                return !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
             return IsGameType(type) && type.IsClass && !type.IsAbstract && type.IsSerializable
                    && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null;
         }
 
-        private static object Make(Type type, string name, Component owner, GameObject parent, object holder = null, FieldInfo field = null)
+        private static object Make(Type type, string name, Component owner, GameObject parent, object holder, FieldInfo field, string key)
         {
+            object made;
+            if (name.Contains("Prefab"))
+                parent = Holder(parent);
             if (type == typeof(GameObject))
             {
                 var go = Child(parent, name);
                 // A panel starts hidden: its Show(true) activates it.
                 if (name == "InterfaceObject" && owner is UserInterfaceHelper)
                     go.SetActive(false);
-                return go;
+                made = go;
             }
-            if (type == typeof(Transform))
-                return Child(parent, name).transform;
-            if (typeof(Component).IsAssignableFrom(type))
+            else if (type == typeof(Transform))
+                made = Child(parent, name).transform;
+            else if (typeof(Component).IsAssignableFrom(type))
             {
-                if (IsGameType(type) && !Repeated(holder, field))
+                if (IsGameType(type) && !Repeated(holder, field) && Section("Instances", key) == null)
                 {
                     var shared = Engine.AllGameObjects.SelectMany(g => g.GetComponents(type)).ToList();
                     if (shared.Count == 1)
                         return shared[0];
                 }
-                return Add(Child(parent, name), type);
+                made = Add(Child(parent, name), type);
             }
-            // A serializable class: its references hang under the same parent.
-            var instance = Activator.CreateInstance(type);
-            var key = type.Name;
-            if (Inspector[key] is JObject values)
-                Populate(instance, values);
-            WireFields(instance, owner, parent);
-            return instance;
+            else if (typeof(Object).IsAssignableFrom(type))
+                return Activator.CreateInstance(type);
+            else
+            {
+                // A serializable class: its references hang under the same parent.
+                made = Activator.CreateInstance(type);
+                if (Inspector[type.Name] is JObject values)
+                    Populate(made, values);
+            }
+            Dress(made, key);
+            if (!(made is GameObject) && !(made is Component))
+                WireFields(made, owner, parent);
+            return made;
+        }
+
+        /// <summary>What the data adds to the object made for a field: components, values, children, links.</summary>
+        private static void Dress(object made, string key)
+        {
+            var go = made as GameObject ?? (made as Component)?.gameObject;
+            if (go != null && Section("Components", key) is JArray components)
+                foreach (var name in components)
+                    if (go.GetComponent(TypeNamed((string)name)) == null)
+                        Add(go, TypeNamed((string)name));
+            if (Section("Instances", key) is JObject values)
+                Populate(made, values);
+            if (go != null && Section("Children", key) is JArray children)
+                foreach (JObject spec in children)
+                {
+                    var child = Child(go, (string)spec["name"]);
+                    foreach (var component in ((JObject)spec["components"]).Properties())
+                        Populate(Add(child, TypeNamed(component.Name)), (JObject)component.Value);
+                    if (spec["links"] is JObject links)
+                        foreach (var link in links.Properties())
+                            Link(child, link.Name, (string)link.Value);
+                }
+            if (go != null && Inspector["Links"] is JObject all)
+                foreach (var link in all.Properties().Where(l => l.Name.StartsWith(key + ".")))
+                    Link(go, link.Name.Substring(key.Length + 1), (string)link.Value, made as Component);
+        }
+
+        /// <summary>Points a GameObject field at the object of the one component of a type, once the scene is built.</summary>
+        private static void Link(GameObject go, string typeAndField, string target, Component component = null)
+        {
+            var parts = typeAndField.Split('.');
+            Links.Add(() =>
+            {
+                var holder = component != null && parts.Length == 1 ? component : go.GetComponent(TypeNamed(parts[0]));
+                var field = holder.GetType().GetField(parts[parts.Length - 1]);
+                var found = Engine.AllGameObjects.SelectMany(g => g.GetComponents(TypeNamed(target))).First();
+                field.SetValue(holder, field.FieldType == typeof(GameObject) ? (object)found.gameObject : found);
+            });
+        }
+
+        /// <summary>An inactive holder for prefabs: they are not in the scene, their copies are.</summary>
+        private static GameObject Holder(GameObject parent)
+        {
+            var holder = parent.transform.FindChild("(prefabs)");
+            if (holder != null)
+                return holder.gameObject;
+            var go = Child(parent, "(prefabs)");
+            go.SetActive(false);
+            return go;
         }
 
         /// <summary>True where the holder has several fields of this type, each its own object.</summary>

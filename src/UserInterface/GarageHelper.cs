@@ -33,6 +33,9 @@ namespace UserInterface
 
         private void Start()
         {
+            // Turned on then off at once, so the bottom buttons have run their Awake before the
+            // first Show sets them.
+            InterfaceObject.SetActive(true);
             InterfaceObject.SetActive(false);
             BottomMenu.TooltipSelectCar.SetActive(false);
         }

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Management;
+using Profiles;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Runs the game from the start program as a player would, in a fresh profile folder.</summary>
+    public static class Play
+    {
+        public static string NewFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "parking-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>A new start of the program: the engine and the game's static state as a new process has them.</summary>
+        public static string Start(string folder = null)
+        {
+            folder = folder ?? NewFolder();
+            Engine.Reset();
+            foreach (var type in typeof(AppRunner).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
+                type.TypeInitializer.Invoke(null, null);
+            OnePF.OpenIAB.ResetForTests();
+            Plugins.Google.Android.GoogleAndroid.ResetForTests();
+            Host.Program.Start(folder);
+            Run("seconds 3");
+            return folder;
+        }
+
+        /// <summary>Starts with a new profile and skips the tutorial: the main menu is up.</summary>
+        public static string StartToMainMenu(string folder = null)
+        {
+            folder = Start(folder);
+            if (!Profiles.Player.TutorialDone)
+            {
+                Run("send AppMenu/TutorialWindow BtnSkipTutorial");
+                Run("seconds 3");
+            }
+            return folder;
+        }
+
+        public static string Run(string command)
+        {
+            return Host.Program.Run(command);
+        }
+
+        public static AppMenu Menu
+        {
+            get { return UnityEngine.Object.FindObjectOfType<AppMenu>(); }
+        }
+
+        public static ProfileManager Profiles
+        {
+            get { return UnityEngine.Object.FindObjectOfType<ProfileManager>(); }
+        }
+    }
+}
