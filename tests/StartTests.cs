@@ -1,4 +1,7 @@
 using System.IO;
+using System.Linq;
+using Plugins.Google.Android;
+using UnityEngine;
 using Xunit;
 using static UserInterface.UserInterfaceHelper;
 
@@ -18,6 +21,58 @@ namespace Tests
             Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);
             Assert.Contains("CurrencyLabel: [*] 0  [@] 0", Play.Run("print"));
             Assert.True(File.Exists(Path.Combine(folder, "profile", "player.pref")));
+        }
+
+        [Fact]
+        public void BackKeyLeadsFromEachScreenToItsParent()
+        {
+            Play.StartToMainMenu();
+            SceneType Step(string command)
+            {
+                Play.Run(command);
+                Play.Run("seconds 2");
+                return Play.Menu.ActiveScene;
+            }
+
+            Assert.Equal(SceneType.Garage, Step("click AppMenu/MainMenu/InterfaceObject/BtnGarage"));
+            Assert.Equal(SceneType.CarPicker, Step("send AppMenu/GarageMenu BottomButtonClick CarPicker"));
+            Assert.Equal(SceneType.Garage, Step("back"));
+            Assert.Equal(SceneType.MainMenu, Step("back"));
+            Assert.Equal(SceneType.Store, Step("click AppMenu/MainMenu/InterfaceObject/BtnStore"));
+            Assert.Equal(SceneType.MainMenu, Step("back"));
+            Assert.Equal(SceneType.Profile, Step("click AppMenu/MainMenu/InterfaceObject/BtnProfile"));
+            Assert.Equal(SceneType.MainMenu, Step("back"));
+            Assert.Equal(SceneType.Quit, Step("back"));
+            Assert.Equal(SceneType.MainMenu, Step("back"));
+        }
+
+        [Fact]
+        public void QuittingFromTheDialogSavesAndSchedulesTheNotifications()
+        {
+            var folder = Play.StartToMainMenu();
+            Play.Run("back");
+            Play.Run("seconds 2");
+            Play.Run("send AppMenu/Quit BtnQuitYes");
+            Play.Run("seconds 3");
+
+            Assert.True(Engine.QuitRequested);
+            Assert.NotEmpty(Play.Profiles.Options.Notifications);
+            Assert.All(Play.Profiles.Options.Notifications, code => Assert.Contains(GoogleAndroid.Notifications, n => n.Code == code));
+            Assert.True(File.Exists(Path.Combine(folder, "profile", "options.pref")));
+        }
+
+        [Fact]
+        public void ASecondStartLoadsTheSavedProfile()
+        {
+            var folder = Play.StartToMainMenu();
+            var account = Play.Profiles.Player.AccountKey;
+            Play.Run("quit");
+
+            Play.Start(folder);
+
+            Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);
+            Assert.True(Play.Profiles.Player.TutorialDone);
+            Assert.Equal(account, Play.Profiles.Player.AccountKey);
         }
     }
 }
