@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Base;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Host
@@ -20,7 +21,21 @@ namespace Host
 
         public static int Main(string[] args)
         {
-            var folder = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".parking");
+            var folder = args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".parking");
+            foreach (var option in args.Where(a => a.StartsWith("--")))
+            {
+                // --server: the game server's stand-in with the data's "Server" section; --server=FILE: with that file's.
+                if (option == "--server" || option.StartsWith("--server="))
+                    Server = StartServer(option == "--server" ? (JObject)Scenes.Inspector["Server"] : JObject.Parse(File.ReadAllText(option.Substring("--server=".Length))));
+                // --notification=PAYLOAD: the game is started by tapping a notification with that payload.
+                else if (option.StartsWith("--notification="))
+                    Notification = option.Substring("--notification=".Length);
+                else
+                {
+                    Console.Error.WriteLine("unknown option " + option + " (known: --server, --server=FILE, --notification=PAYLOAD)");
+                    return 2;
+                }
+            }
             Start(folder);
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -38,7 +53,32 @@ namespace Host
             }
             if (!Engine.QuitRequested)
                 Console.WriteLine(Run("quit"));
+            Server?.Stop();
             return 0;
+        }
+
+        /// <summary>The game server's stand-in the next Start hands to AppRunner (none: every server job is skipped).</summary>
+        public static GameServer.Server Server;
+
+        /// <summary>The payload of the notification the player tapped, handed to the device at the next Start.</summary>
+        public static string Notification;
+
+        /// <summary>
+        /// Starts the game server's stand-in with the game's key and IV and this data: "User", the keys
+        /// each user/load answer holds (gifts, news, cars, store, economy, loop, ...); "Config", values
+        /// over AppConfig.Settings that the config request answers (no config request without it).
+        /// </summary>
+        public static GameServer.Server StartServer(JObject data)
+        {
+            Management.ConfigSettings config = null;
+            if (data?["Config"] is JObject values)
+            {
+                var settings = (JObject)Scenes.Inspector["AppConfig"]["Settings"].DeepClone();
+                settings.Merge(values, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                config = Scenes.FromData<Management.ConfigSettings>(settings);
+            }
+            var runner = Scenes.Inspector["AppRunner"];
+            return new GameServer.Server((string)runner["SecretKey"], (string)runner["SecretIv"], data?["User"] as JObject, config);
         }
 
         /// <summary>Starts the game: the profile folder, then the first scene.</summary>
@@ -47,7 +87,19 @@ namespace Host
             GameVariables.ProfileFolder = Path.Combine(Path.GetFullPath(folder), "profile") + "/";
             // The device's accounts: the profile belongs to one of them.
             Plugins.Google.Android.GoogleAndroid.Emails = Scenes.Inspector["Device"]["Emails"].ToObject<string[]>();
+            // The game server: the stand-in's address, or none.
+            Scenes.Inspector["AppRunner"]["GameServerUrl"] = Server?.Url;
+            Scenes.Inspector["AppRunner"]["GameServerConfigUrl"] = Server?.ConfigUrl;
+            // A tapped notification's payload, given to the device once.
+            Plugins.Google.Android.GoogleAndroid.TappedNotification = Notification;
+            Notification = null;
+            // The billing store's prices (SKU details) and the currency each AdColony zone reports.
+            foreach (var price in ((Newtonsoft.Json.Linq.JObject)Scenes.Inspector["Prices"]).Properties())
+                OnePF.OpenIAB.Prices[price.Name] = (string)price.Value;
+            foreach (var zone in ((Newtonsoft.Json.Linq.JObject)Scenes.Inspector["AdColonyStore"]).Properties().Where(p => p.Value is Newtonsoft.Json.Linq.JObject))
+                Plugins.AdColony.AdColony.ZoneCurrencies[(string)zone.Value["Id"]] = (string)zone.Value["CurrencyName"];
             Engine.SceneBuilder = Scenes.Build;
+            Driving.Reset();
             Application.LoadLevel(Scenes.First);
         }
 
@@ -77,16 +129,34 @@ namespace Host
                     Input.SetKeyDown(KeyCode.Escape);
                     Frames(1);
                     return "pressed back";
+                case "pause":
+                case "resume":
+                    // The player leaves the app (another app, the store page) or comes back to it.
+                    Engine.SendApplicationPause(words[0] == "pause");
+                    Frames(1);
+                    return words[0] == "pause" ? "paused" : "resumed";
+                case "type":
+                    // The on-screen keyboard the game opened: the text typed in, then done.
+                    var keyboard = TouchScreenKeyboard.Last;
+                    if (keyboard == null || !keyboard.active)
+                        return "no keyboard open";
+                    keyboard.Submit(line.Length > 5 ? line.Substring(5) : string.Empty);
+                    Frames(1);
+                    return "typed " + keyboard.text;
                 case "print":
                     return Screen(words.Length > 1 ? Find(words[1]) : null);
                 case "move":
                     var target = Find(words[1]);
                     var n = words.Skip(2).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-                    target.transform.position = new Vector3(n[0], n[1], n[2]);
-                    if (n.Length > 3)
-                        target.transform.eulerAngles = new Vector3(0, n[3], 0);
+                    // Triggers entered and left, an obstacle hit (the object stops before it): Driving.
+                    var hit = Driving.Move(target, new Vector3(n[0], n[1], n[2]), n.Length > 3 ? n[3] : (float?)null);
+                    // The driver's foot on the accelerator for the frame of the move.
+                    Input.SetAxis("Accelerate", 1);
                     Frames(1);
-                    return "moved " + words[1] + " to " + target.transform.position;
+                    Input.SetAxis("Accelerate", 0);
+                    return "moved " + words[1] + " to " + target.transform.position + (hit != null ? ", hit " + hit.name : "");
+                case "server":
+                    return ServerState(words.Length > 1 && words[1] == "stop");
                 case "quit":
                     Engine.Quit();
                     Engine.QuitRequested = true;
@@ -94,6 +164,23 @@ namespace Host
                 default:
                     return "unknown command " + words[0];
             }
+        }
+
+        /// <summary>What the game server's stand-in holds (users, best times, purchases); stops it first when asked.</summary>
+        private static string ServerState(bool stop)
+        {
+            if (Server == null)
+                return "no server";
+            if (stop)
+                Server.Stop();
+            var text = new StringBuilder("server " + Server.Url + (stop ? " stopped" : ""));
+            foreach (var user in Server.Users)
+                text.Append("\nuser " + user.Id + " '" + user.Name + "'");
+            foreach (var score in Server.Scores)
+                text.Append("\nscore car " + score.Car + " stage " + score.Stage + " level " + score.Level + ": " + score.Time + " by " + score.Pid);
+            foreach (var purchase in Server.Purchases)
+                text.Append("\npurchase " + purchase["sku"] + " " + purchase["oid"] + " by " + purchase["pid"]);
+            return text.ToString();
         }
 
         public static void Frames(int count)

@@ -27,9 +27,23 @@ namespace Host
         private static JObject _inspector;
         private static readonly JsonSerializer Json = JsonSerializer.Create(new JsonSerializerSettings
         {
-            Converters = { new StringEnumConverter() },
+            Converters = { new StringEnumConverter(), new MaterialConverter() },
             ObjectCreationHandling = ObjectCreationHandling.Replace
         });
+
+        /// <summary>A material in the data is named by a text: a blank material (no shader) of that name.</summary>
+        private class MaterialConverter : JsonConverter<Material>
+        {
+            public override Material ReadJson(JsonReader reader, Type objectType, Material existing, bool hasExisting, JsonSerializer serializer)
+            {
+                return reader.Value == null ? null : new Material((Shader)null) { name = (string)reader.Value };
+            }
+
+            public override void WriteJson(JsonWriter writer, Material value, JsonSerializer serializer)
+            {
+                writer.WriteValue(value?.name);
+            }
+        }
 
         private static readonly Queue<Component> ToWire = new Queue<Component>();
         private static readonly List<Action> Links = new List<Action>();
@@ -84,7 +98,7 @@ namespace Host
                     var stage = config.Stages.FirstOrDefault(s => s.SceneName == scene);
                     var car = config.Cars.FirstOrDefault(c => c.SceneName == scene);
                     if (stage != null)
-                        Root("Stage", typeof(Stages.SceneLoader), typeof(Stages.GameManager), typeof(Stages.StageManager));
+                        Stage();
                     else if (car != null)
                         Car(car);
                     else
@@ -121,6 +135,64 @@ namespace Host
             foreach (var component in go.GetComponents<Component>())
                 if (values[component.GetType().Name] is JObject v)
                     Populate(component, v);
+            // The body's collider, and the positioners at its four corners (front left, front right,
+            // rear left, rear right), by the car's data sheet.
+            var sheet = go.GetComponent<Cars.CarPrefab>().DataSheet;
+            var body = go.AddComponent<BoxCollider>();
+            body.center = new Vector3(0, sheet.OverallHeight / 2, 0);
+            body.size = new Vector3(sheet.OverallWidth, sheet.OverallHeight, sheet.OverallLength);
+            Links.Add(() =>
+            {
+                var corners = go.GetComponent<Cars.CarParts>().CarPositioners;
+                for (var i = 0; i < corners.Length; i++)
+                    corners[i].localPosition = new Vector3((i % 2 == 0 ? -0.5f : 0.5f) * sheet.OverallWidth, 0, (i < 2 ? 0.5f : -0.5f) * sheet.OverallLength);
+            });
+        }
+
+        /// <summary>
+        /// A stage's scene: the root "Stage" with SceneLoader, StageManager and GameManager; the car
+        /// goes under Stage/PlayerCar (CarController, its input, a rigidbody); the stage objects are
+        /// children named by their IDs; the prefabs wait in the inactive Stage/(prefabs), named by
+        /// their IDs and made as "Prefabs" says: tag, components, collider box, trigger, and the
+        /// parking place's zone size (its posts at the zone's corners).
+        /// </summary>
+        private static void Stage()
+        {
+            var root = Root("Stage", typeof(Stages.SceneLoader), typeof(Stages.StageManager), typeof(Stages.GameManager));
+            while (ToWire.Count > 0)
+                Wire(ToWire.Dequeue());
+            var manager = root.GetComponent<Stages.StageManager>();
+            foreach (var stageObject in manager.StageObjects)
+                stageObject.Object.name = stageObject.ID;
+            foreach (var prefab in manager.PrefabObjects)
+            {
+                var go = prefab.Object;
+                go.name = prefab.ID;
+                go.transform.parent = Holder(root).transform;
+                if (!(Inspector["Prefabs"]?[prefab.ID] is JObject spec))
+                    continue;
+                go.tag = (string)spec["tag"] ?? go.tag;
+                foreach (var name in spec["components"] ?? new JArray())
+                    Add(go, TypeNamed((string)name));
+                if (go.GetComponent<BoxCollider>() is BoxCollider box)
+                {
+                    if (spec["box"] is JObject values)
+                        Populate(box, values);
+                    box.isTrigger = (bool?)spec["trigger"] ?? false;
+                }
+                if (spec["zoneSize"] is JObject zone)
+                    Links.Add(() =>
+                    {
+                        var place = go.GetComponent<Stages.ParkingPlace>();
+                        var size = zone.ToObject<Vector3>();
+                        place.Zone.transform.localScale = size;
+                        place.ZoneDirection.transform.localScale = size;
+                        place.PostFL.transform.localPosition = new Vector3(-size.x / 2, 0, size.z / 2);
+                        place.PostFR.transform.localPosition = new Vector3(size.x / 2, 0, size.z / 2);
+                        place.PostRL.transform.localPosition = new Vector3(-size.x / 2, 0, -size.z / 2);
+                        place.PostRR.transform.localPosition = new Vector3(size.x / 2, 0, -size.z / 2);
+                    });
+            }
         }
 
         /// <summary>A root object holding these components, their inspector values applied.</summary>
@@ -143,6 +215,14 @@ namespace Host
             if (IsGameType(type))
                 ToWire.Enqueue(component);
             return component;
+        }
+
+        /// <summary>An object made from data values, as the inspector's values are applied.</summary>
+        public static T FromData<T>(JObject values) where T : new()
+        {
+            var made = new T();
+            Populate(made, values);
+            return made;
         }
 
         private static void Populate(object target, JObject values)
@@ -205,6 +285,9 @@ namespace Host
                 {
                     // The game's own components (sub-panels) stay beside the panel, not inside it.
                     var under = IsGameType(type) && typeof(Component).IsAssignableFrom(type) ? owner.gameObject : parent;
+                    // "Parents": an object the code shows without its panel hangs beside it ("."), or under another of the owner's.
+                    if (Section("Parents", key) is JValue beside)
+                        under = (string)beside == "." ? owner.gameObject : owner.transform.FindChild((string)beside).gameObject;
                     field.SetValue(holder, Make(type, field.Name, owner, under, holder, field, key));
                 }
                 if (IsPanel(field) && field.GetValue(holder) is GameObject panel)
@@ -240,7 +323,7 @@ namespace Host
             if (typeof(Component).IsAssignableFrom(type))
                 return !type.IsAbstract;
             if (typeof(Object).IsAssignableFrom(type))
-                return !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null;
+                return !type.IsAbstract && (type.GetConstructor(Type.EmptyTypes) != null || type == typeof(Material));
             return IsGameType(type) && type.IsClass && !type.IsAbstract && type.IsSerializable
                    && !typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null;
         }
@@ -271,17 +354,26 @@ namespace Host
                 made = Add(Child(parent, name), type);
             }
             else if (typeof(Object).IsAssignableFrom(type))
-                return Activator.CreateInstance(type);
+                // A material is a blank one (no shader): the code sets its textures and colours.
+                return type == typeof(Material) ? new Material((Shader)null) : Activator.CreateInstance(type);
             else
             {
                 // A serializable class: its references hang under the same parent.
                 made = Activator.CreateInstance(type);
                 if (Inspector[type.Name] is JObject values)
                     Populate(made, values);
+                // The scene's own values by type, as for its components.
+                if (Inspector["Scenes"]?[_scene]?[type.Name] is JObject overrides)
+                    Populate(made, overrides);
             }
             Dress(made, key);
             if (!(made is GameObject) && !(made is Component))
+            {
                 WireFields(made, owner, parent);
+                // Several fields of one class side by side (Refuel, Repair): each one's Parent object takes its field's name.
+                if (holder != null && Repeated(holder, field) && type.GetField("Parent")?.GetValue(made) is GameObject own && own.name == "Parent")
+                    own.name = name;
+            }
             return made;
         }
 

@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -26,8 +29,7 @@ namespace Tests
         {
             folder = folder ?? NewFolder();
             Engine.Reset();
-            foreach (var type in typeof(AppRunner).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
-                type.TypeInitializer.Invoke(null, null);
+            ResetStatics();
             OnePF.OpenIAB.ResetForTests();
             Plugins.Google.Android.GoogleAndroid.ResetForTests();
             Host.Program.Start(folder);
@@ -60,6 +62,39 @@ namespace Tests
         public static ProfileManager Profiles
         {
             get { return UnityEngine.Object.FindObjectOfType<ProfileManager>(); }
+        }
+
+        private static List<(FieldInfo Field, object Value)> _statics;
+
+        /// <summary>
+        /// The game's static fields as a new process has them: each type's initial values are
+        /// taken once, before the first start, and put back at every start (a fresh object or an
+        /// emptied list where the initial value is one).
+        /// </summary>
+        private static void ResetStatics()
+        {
+            if (_statics == null)
+            {
+                _statics = new List<(FieldInfo, object)>();
+                foreach (var type in typeof(AppRunner).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                {
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsLiteral)
+                            _statics.Add((field, field.GetValue(null)));
+                }
+            }
+            foreach (var (field, value) in _statics)
+            {
+                if (value is IList list && field.IsInitOnly)
+                    list.Clear();
+                else if (field.IsInitOnly)
+                    continue;
+                else if (value != null && !(value is string) && !value.GetType().IsValueType && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+                    field.SetValue(null, Activator.CreateInstance(value.GetType()));
+                else
+                    field.SetValue(null, value);
+            }
         }
     }
 }

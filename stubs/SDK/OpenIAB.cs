@@ -214,10 +214,11 @@ namespace OnePF
 			OpenIABEventManager.OnConsumePurchaseSucceeded(purchase);
 		}
 
-		/// <summary>Back to the first state: unpaid, no prices, nothing recorded.</summary>
+		/// <summary>Back to the first state: unpaid, no prices, nothing recorded, no one listening.</summary>
 		public static void ResetForTests()
 		{
 			_paid = false;
+			OpenIABEventManager.Clear();
 			Prices.Clear(); Calls.Clear(); Purchases.Clear(); Owned.Clear(); SkuMap.Clear();
 			StoreName = OpenIAB_Android.STORE_GOOGLE;
 			OrderIdPrefix = "GPA.";
@@ -240,6 +241,13 @@ public static class OpenIABEventManager
 	public static event Action<string> purchaseFailedEvent;
 	public static event Action<OnePF.Purchase> consumePurchaseSucceededEvent;
 	public static event Action<string> consumePurchaseFailedEvent;
+
+	/// <summary>No subscribers, as in a new process (the game's objects of an earlier start never unsubscribed).</summary>
+	internal static void Clear()
+	{
+		billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
+		purchaseSucceededEvent = null; purchaseFailedEvent = null; consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
+	}
 
 	internal static void OnBillingSupported() { billingSupportedEvent?.Invoke(); }
 	internal static void OnQueryInventorySucceeded(OnePF.Inventory inventory) { queryInventorySucceededEvent?.Invoke(inventory); }

@@ -1,0 +1,54 @@
+using System.IO;
+using System.Linq;
+using Profiles;
+using UserInterface;
+using Utils;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The options screen (job 11): saved to options.pref when it closes, applied at the next start.</summary>
+    public class OptionsTests
+    {
+        static string Run(params string[] commands) => commands.Select(c => Play.Run(c) + Play.Run("seconds 2")).ToList().Last();
+
+        [Fact]
+        public void ChangedOptionsAreSavedWhenTheScreenClosesAndAppliedAtTheNextStart()
+        {
+            var folder = Play.StartToMainMenu();
+            var file = Path.Combine(folder, "profile", "options.pref");
+            Run("click AppMenu/MainMenu/InterfaceObject/BtnSettings");
+            foreach (var option in new[] { "MuteSound", "MuteMusic", "Tilt", "InvertLayout", "Notifications" })
+                Play.Run("send AppMenu/Options Option" + option);
+            Play.Menu.Options.LanguageMenu.value = "lang_pl";
+            Assert.False(Serializer.Load<ProfileOptions>(file, Serializer.EncryptionType.Byte).Sound.MuteSound);
+
+            Run("back");
+            var saved = Serializer.Load<ProfileOptions>(file, Serializer.EncryptionType.Byte);
+            Assert.True(saved.Sound.MuteSound && saved.Sound.MuteMusic && saved.Controls.TiltSteering && saved.Graphics.InvertLayout);
+            Assert.Equal((false, "lang_pl"), (saved.ShowNotifications, saved.Language));
+
+            Play.Run("quit");
+            Play.Start(folder);
+            Assert.Equal(0f, NGUITools.soundVolume);
+            Assert.False(Play.Menu.MenuMusic.isPlaying);
+            Assert.Equal("lang_pl", Localization.instance.currentLanguage);
+            var screen = Run("click AppMenu/MainMenu/InterfaceObject/BtnSettings", "print AppMenu/Options");
+            foreach (var box in new[] { "MuteSound [checkbox_on]", "TiltSteering [checkbox_on]", "InvertLayout [checkbox_on]", "Notifications [checkbox_off]" })
+                Assert.Contains("Options/InterfaceObject/" + box, screen);
+
+            // Drive: ControlsHelper takes the mirrored layout and hides the wheel for tilt steering.
+            Run("back", "send AppMenu/MainMenu BottomButtonClick CarPicker",
+                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/CarImage",
+                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk",
+                "send AppMenu/MainMenu BottomButtonClick GameModePicker", "send AppMenu/GameMode GameModeTa",
+                "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1",
+                "send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1", "seconds 3",
+                "send AppGameGui/GameGui/WindowStartTa BtnStart");
+            var controls = UnityEngine.Object.FindObjectOfType<ControlsHelper>();
+            Assert.Same(controls.ControlsInverted.MainHolder, controls.InterfaceObject);
+            Assert.True(controls.InterfaceObject.activeSelf && !controls.SteeringWheel.gameObject.activeSelf);
+            Assert.Same(controls.SteeringWheel.transform.parent, controls.Brakes.transform.parent);
+        }
+    }
+}

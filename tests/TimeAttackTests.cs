@@ -1,0 +1,251 @@
+using System.Linq;
+using Management;
+using Stages;
+using Xunit;
+using static UserInterface.UserInterfaceHelper;
+
+namespace Tests
+{
+    /// <summary>
+    /// Jobs 13 and 14: the pickers and a Time Attack level of Simple Parking, played with the free
+    /// starter Listek (level 1: times 15/25/40 s, +5 s on normal; bay ahead at z 15; a wall at z 6).
+    /// </summary>
+    public class TimeAttackTests
+    {
+        private static string Run(string command) => Play.Run(command);
+        private static Profiles.ProfilePlayer Player => Play.Profiles.Player;
+        private static AppGameGui Gui => UnityEngine.Object.FindObjectOfType<AppGameGui>();
+        private static GameManager Game => UnityEngine.Object.FindObjectOfType<GameManager>();
+        private static GameRunInfo Finish => Gui.GameGui.WindowFinish.RunInfo;
+        private static Profiles.ProfilePlayerLevel Level(int number) => Player.Levels.First(l => l.LevelNumber == number);
+
+        /// <summary>A new start; the Listek unlocked in the garage; Drive, Time Attack, Simple Parking: the level picker.</summary>
+        private static string ToLevels(string folder = null)
+        {
+            AppRunner.GameConfig = null;
+            AppRunner.CarInfo = new Car();
+            folder = Play.StartToMainMenu(folder);
+            Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
+                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button", "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick",
+                "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
+            return folder;
+        }
+
+        private const string Stage = "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1";
+
+        /// <summary>Each command, then 3 s for the screens to switch.</summary>
+        private static void Do(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                Run(command);
+                Run("seconds 3");
+            }
+        }
+
+        private static void Pick(int level, string start = "BtnStart")
+        {
+            Do("send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_" + level, "seconds 2");
+            if (start != null)
+                Press(start, "WindowStartTa");
+        }
+
+        private static void Press(string button, string window = "WindowFinish") => Do("send AppGameGui/GameGui/" + window + " " + button);
+
+        /// <summary>Drives off, waits, then stops at the pose; the finish window has time to count up.</summary>
+        private static string Drive(float wait, string pose)
+        {
+            Run("move Stage/PlayerCar 0 0 1");
+            Run("seconds " + wait);
+            var moved = Run("move Stage/PlayerCar " + pose);
+            Run("seconds 8");
+            return moved;
+        }
+
+        [Fact]
+        public void PickersLockModesByPlayerLevelAndLevelsByResultsAndStartTheLevel()
+        {
+            ToLevels();
+            Assert.Equal(new[] { false, false, false, true }, Play.Menu.LevelPicker.GetComponentsInChildren<UserInterface.LevelTile>().Select(t => t.Locked));
+            Pick(4, null);
+            Assert.Equal(SceneType.StageLevels, Play.Menu.ActiveScene);
+            Do("back", "back", "send AppMenu/GameMode GameModeFr");
+            Assert.Equal(SceneType.GameModePicker, Play.Menu.ActiveScene);
+
+            Do("send AppMenu/GameMode GameModeTa", "send AppMenu/Scene/InterfaceObject/DiffHard set_value True", Stage);
+            Pick(1, null);
+            Assert.Equal(SceneType.GameWindowStartTimeAttack, Gui.ActiveScene);
+            var shown = Run("print AppGameGui/GameGui/WindowStartTa");
+            Assert.Contains("Title: LEVEL  1/4", shown);
+            Assert.Contains("TimeFirst: 00:15.00", shown);
+            Assert.NotNull(Host.Program.Find("Stage/PlayerCar/Car_Listek").GetComponent<Cars.CarPrefab>());
+        }
+
+        [Fact]
+        public void AQuickParkGivesThreeStarsExperienceAndABestTimeThatStayAndAReplayGivesNothing()
+        {
+            var folder = ToLevels();
+            Pick(1);
+            Assert.Equal(7, AppRunner.CarInfo.Owned.CurrentFuel);
+            Drive(1, "0 0 15");
+            Assert.Equal(GameRunInfo.ParkActionType.Parked, Finish.ParkAction);
+            Assert.Contains("Title: PARKED", Run("print AppGameGui/GameGui/WindowFinish"));
+            // Experience (10 from the unlock): 3 stars x 10, a new best time 10, the first try 10.
+            Assert.Equal(new[] { 3, 3, 60 }, new[] { Level(1).ProgressPoints, Player.OwnedStars, Player.Experience });
+            Assert.InRange(Level(1).BestTime, 1f, 2f);
+
+            Press("BtnRetry");
+            Press("BtnStart", "WindowStartTa");
+            Drive(3, "0 0 15");
+            Assert.Equal(new[] { 3, 3, 60 }, new[] { Level(1).ProgressPoints, Player.OwnedStars, Player.Experience });
+            Press("BtnFinish");
+            Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
+
+            Play.StartToMainMenu(folder);
+            Assert.Equal(3, Level(1).ProgressPoints);
+        }
+
+        [Theory]
+        [InlineData(24, 2, GameRunInfo.ParkActionType.Parked)]
+        [InlineData(40, 1, GameRunInfo.ParkActionType.Parked)]
+        [InlineData(50, 0, GameRunInfo.ParkActionType.TooSlow)]
+        public void StarsGoByTheLevelsThreeTimes(int seconds, int stars, GameRunInfo.ParkActionType action)
+        {
+            ToLevels();
+            Pick(1);
+            Drive(seconds, "0 0 15");
+            Assert.Equal(action, Finish.ParkAction);
+            Assert.Equal(new[] { stars, stars }, new[] { Level(1).ProgressPoints, Player.OwnedStars });
+        }
+
+        [Theory]
+        // Level 2's bay lies across the road (90°): lengthwise the car's corners stick out.
+        [InlineData(2, "8 0 18 90", true)]
+        [InlineData(2, "8 0 18 0", false)]
+        // Level 3 wants the car facing the bay's way (180°, within 45°).
+        [InlineData(3, "-8 0 22 200", true)]
+        [InlineData(3, "-8 0 22 0", false)]
+        public void AParkNeedsEveryCornerInTheBayAndTheHeadingWhereTheLevelSaysSo(int level, string pose, bool parked)
+        {
+            ToLevels();
+            Pick(level);
+            Drive(1, pose);
+            Assert.Equal(parked, Game.Parked);
+            Assert.Equal(parked ? SceneType.GameWindowFinish : SceneType.GameControls, Gui.ActiveScene);
+        }
+
+        [Fact]
+        public void PracticeUsesNoFuelGivesNoRewardAndRestartsTheLevel()
+        {
+            ToLevels();
+            Pick(1, "BtnPractice");
+            Drive(1, "0 0 15");
+            Assert.Equal(new[] { 8, 0 }, new[] { AppRunner.CarInfo.Owned.CurrentFuel, Player.OwnedStars });
+            Assert.Equal(SceneType.GameWindowStartTimeAttack, Gui.ActiveScene);
+        }
+
+        [Fact]
+        public void ACrashOpensTheFailureWindowAFreeFlashbackGoesOnAndTheMechanicShowsFuelAndDamage()
+        {
+            ToLevels();
+            Pick(1);
+            Assert.Contains("hit Wall", Drive(1, "8 0 6"));
+            Assert.Equal(GameRunInfo.ParkActionType.Crashed, Finish.ParkAction);
+            Assert.Contains("Title: CRASHED", Run("print AppGameGui/GameGui/WindowFinish"));
+            Assert.Equal(1, AppRunner.CarInfo.Owned.CurrentDamage);
+
+            Press("BtnFlashback");
+            Do("send AppGameGui/Flashback/InterfaceObject/Slider set_value 0.5", "send AppGameGui/Flashback BtnDone");
+            Assert.Equal(19, Player.UnlockedFeatures.FreeFlashbacks);
+            Assert.False(Game.Crashed);
+            Assert.Equal(0, AppRunner.CarInfo.Owned.CurrentDamage);
+
+            Drive(1, "8 0 6");
+            Press("BtnRetry");
+            Press("BtnStart", "WindowStartTa");
+            Do("back");
+            Assert.Equal(SceneType.GamePause, Gui.ActiveScene);
+            Do("send AppGameGui/Pause BtnMainMenu", "click AppMenu/GarageMenu/BtnMechanic");
+            var mechanic = Run("print AppMenu/Mechanic");
+            Assert.Contains("Refuel/CurrentLevel: 6/8", mechanic);
+            Assert.Contains("Repair/CurrentLevel: 9/10", mechanic);
+        }
+
+        [Fact]
+        public void PauseStopsTheClockAndResumes()
+        {
+            ToLevels();
+            Pick(1);
+            Run("move Stage/PlayerCar 0 0 1");
+            Do("back", "seconds 2");
+            Assert.True(Game.Paused);
+            Assert.Contains("Time: 00:00.0", Run("print AppGameGui/Toolbar"));
+            Do("send AppGameGui/Pause BtnResume");
+            Assert.False(Game.Paused);
+            Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
+        }
+
+        [Fact]
+        public void SkippingUsesTheFreeSkipThenCostsCoinsAndWithoutThemOpensTheNoMoneyWindow()
+        {
+            ToLevels();
+            Pick(1);
+            Drive(1, "8 0 6");
+            Press("BtnSkipLevel");
+            Assert.Equal(0, Player.UnlockedFeatures.FreeSkipLevel);
+            Assert.Contains("Title: LEVEL  2/4", Run("print AppGameGui/GameGui/WindowStartTa"));
+
+            Press("BtnStart", "WindowStartTa");
+            Drive(1, "8 0 6");
+            Press("BtnSkipLevel");
+            Assert.True(Gui.GameGui.WindowFinish.NoMoneyWindow.IsVisible);
+            Assert.Equal(2, Game.GetComponent<StageManager>().Level.Number);
+        }
+
+        [Fact]
+        public void AFirstTimeOnTheServerIsAWorldRecordWhoseCoinsBuyTheUnlimitedTimePowerUp()
+        {
+            Host.Program.Server = Host.Program.StartServer(new Newtonsoft.Json.Linq.JObject());
+            try
+            {
+                ToLevels();
+                Pick(1, "PowerupUnlimitedTime");
+                Assert.Equal(0, Player.OwnedCoins);
+                Press("BtnStart", "WindowStartTa");
+                Drive(1, "0 0 15");
+                Assert.True(Finish.WorldsBestTime);
+                Press("BtnWorldRecordOk");
+                Run("seconds 6");
+                // Experience: 10 (unlock) + 30 + 10 (best time) + 20 (world's best) + 10 (first try).
+                Assert.Equal(new[] { 10, 80 }, new[] { Player.OwnedCoins, Player.Experience });
+
+                Press("BtnNext");
+                Press("PowerupUnlimitedTime", "WindowStartTa");
+                Assert.Equal(5, Player.OwnedCoins);
+                Press("BtnStart", "WindowStartTa");
+                Drive(60, "8 0 18 90");
+                Assert.Equal(GameRunInfo.ParkActionType.Parked, Finish.ParkAction);
+                Assert.Equal(1, Level(2).ProgressPoints);
+            }
+            finally
+            {
+                Host.Program.Server.Stop();
+                Host.Program.Server = null;
+            }
+        }
+
+        [Fact]
+        public void WithoutFuelTheStartButtonLeadsToTheMechanic()
+        {
+            ToLevels();
+            Pick(1, null);
+            for (var i = 0; i < 8; i++)
+            {
+                Press("BtnStart", "WindowStartTa");
+                Do("back", "send AppGameGui/Pause BtnRestart");
+            }
+            Press("BtnStart", "WindowStartTa");
+            Assert.Equal(SceneType.CarMechanic, Gui.ActiveScene);
+        }
+    }
+}
