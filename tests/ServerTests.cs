@@ -23,24 +23,10 @@ namespace Tests
             Host.Program.Notification = null;
         }
 
-        /// <summary>
-        /// A new start. Play.Start's re-run of type initializers does nothing on this runtime, so the
-        /// static values of the types that have one and that these jobs set or read are put back here.
-        /// </summary>
-        private static string Start(string folder = null)
-        {
-            Play.ClearStatics();
-            AppRunner.GameConfig = null;
-            AppRunner.CarInfo = new Car();
-            AppRunner.ServerTime = null;
-            AppMenu.News = string.Empty;
-            return Play.Start(folder);
-        }
-
         /// <summary>Starts; the gifts are announced 3 s each before the tutorial window, which is skipped.</summary>
         private static string StartToMainMenu(int gifts = 0, string folder = null)
         {
-            folder = Start(folder);
+            folder = Play.Start(folder);
             Play.Run("seconds " + (1 + 3.5 * gifts));
             if (!Play.Profiles.Player.TutorialDone)
             {
@@ -79,21 +65,25 @@ namespace Tests
             Assert.InRange((DateTime.Now - AppRunner.ServerTime.Value).TotalSeconds, -5, 60);
         }
 
+        /// <summary>Runs each command, then 3 seconds.</summary>
+        private static void Go(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                Play.Run(command);
+                Play.Run("seconds 3");
+            }
+        }
+
         /// <summary>Unlocks the free Listek in the garage; Drive, Time Attack, Simple Parking, level 1: its start window.</summary>
         private static void ToLevelOne(bool unlock)
         {
-            Play.Run("click AppMenu/MainMenu/InterfaceObject/BtnGarage"); Play.Run("seconds 3");
+            Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage");
             if (unlock)
-            {
-                Play.Run("click AppMenu/GarageMenu/BtnCars"); Play.Run("seconds 3");
-                Play.Run("send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button"); Play.Run("seconds 3");
-                Play.Run("send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick"); Play.Run("seconds 2");
-                Play.Run("send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk"); Play.Run("seconds 3");
-            }
-            Play.Run("click AppMenu/GarageMenu/BtnDrive"); Play.Run("seconds 3");
-            Play.Run("send AppMenu/GameMode GameModeTa"); Play.Run("seconds 2");
-            Play.Run("send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1"); Play.Run("seconds 2");
-            Play.Run("send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1"); Play.Run("seconds 5");
+                Go("click AppMenu/GarageMenu/BtnCars", "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
+                    "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+            Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1",
+                "send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1");
         }
 
         /// <summary>Starts the level, drives off, parks after that many seconds; the finish window counts up.</summary>
@@ -123,7 +113,7 @@ namespace Tests
             ToLevelOne(unlock: false);
             Assert.Contains("WorldTime: " + Base.BaseBehaviour.FormatTime(score.Time * 0.01f), Play.Run("print AppGameGui/Toolbar"));
             Assert.False(Park(12).WorldsBestTime);
-            Play.Run("send AppGameGui/GameGui/WindowFinish BtnRetry"); Play.Run("seconds 2");
+            Go("send AppGameGui/GameGui/WindowFinish BtnRetry");
             var run = Park(1);
 
             Assert.True(run.WorldsBestTime);
@@ -166,14 +156,11 @@ namespace Tests
         {
             var server = Serve("{}");
             StartToMainMenu();
-            Play.Run("send AppMenu/Toolbar BtnStoreClick"); Play.Run("seconds 3");
             // The store's tutorial first: its free tile on the stars page opens the other pages.
-            Play.Run("send AppMenu/Store BtnStarsClick"); Play.Run("seconds 3");
-            Play.Run("send AppMenu/StoreStars/Tile1 BtnBuyClick"); Play.Run("seconds 3");
-            Play.Run("back"); Play.Run("seconds 3");
-            Play.Run("send AppMenu/Store BtnCoinsClick"); Play.Run("seconds 3");
+            Go("send AppMenu/Toolbar BtnStoreClick", "send AppMenu/Store BtnStarsClick", "send AppMenu/StoreStars/Tile1 BtnBuyClick", "back",
+                "send AppMenu/Store BtnCoinsClick");
             OnePF.OpenIAB.SetPaidForTests(true);
-            Play.Run("send AppMenu/StoreCoins/Tile1 BtnBuyClick"); Play.Run("seconds 2");
+            Go("send AppMenu/StoreCoins/Tile1 BtnBuyClick");
 
             var purchase = server.Purchases.Single();
             Assert.Equal(new object[] { "coins_100", 1L, 100L, OnePF.OpenIAB.Purchases.Single().OrderId, "0.99" },
@@ -205,7 +192,7 @@ namespace Tests
             var tapped = JObject.Parse(payload);
 
             Host.Program.Notification = payload;
-            Start(folder);
+            Play.Start(folder);
             Assert.Equal(SceneType.WelcomeBack, Play.Menu.ActiveScene);
             Play.Run("send AppMenu/WelcomeBack BtnGetRewardClick");
 

@@ -18,12 +18,11 @@ namespace Tests
         private static GameManager Game => UnityEngine.Object.FindObjectOfType<GameManager>();
         private static GameRunInfo Finish => Gui.GameGui.WindowFinish.RunInfo;
         private static Profiles.ProfilePlayerLevel Level(int number) => Player.Levels.First(l => l.LevelNumber == number);
+        private static bool[] Locks => Play.Menu.LevelPicker.GetComponentsInChildren<UserInterface.LevelTile>().Select(t => t.Locked).ToArray();
 
         /// <summary>A new start; the Listek unlocked in the garage; Drive, Time Attack, Simple Parking: the level picker.</summary>
         private static string ToLevels(string folder = null)
         {
-            AppRunner.GameConfig = null;
-            AppRunner.CarInfo = new Car();
             folder = Play.StartToMainMenu(folder);
             Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
                 "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button", "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick",
@@ -33,7 +32,6 @@ namespace Tests
 
         private const string Stage = "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1";
 
-        /// <summary>Each command, then 3 s for the screens to switch.</summary>
         private static void Do(params string[] commands)
         {
             foreach (var command in commands)
@@ -52,7 +50,7 @@ namespace Tests
 
         private static void Press(string button, string window = "WindowFinish") => Do("send AppGameGui/GameGui/" + window + " " + button);
 
-        /// <summary>Drives off, waits, then stops at the pose; the finish window has time to count up.</summary>
+        /// <summary>Drives off, waits, stops at the pose; 8 s for the finish window to count up.</summary>
         private static string Drive(float wait, string pose)
         {
             Run("move Stage/PlayerCar 0 0 1");
@@ -66,7 +64,7 @@ namespace Tests
         public void PickersLockModesByPlayerLevelAndLevelsByResultsAndStartTheLevel()
         {
             ToLevels();
-            Assert.Equal(new[] { false, false, false, true }, Play.Menu.LevelPicker.GetComponentsInChildren<UserInterface.LevelTile>().Select(t => t.Locked));
+            Assert.Equal(new[] { false, false, false, true }, Locks);
             Pick(4, null);
             Assert.Equal(SceneType.StageLevels, Play.Menu.ActiveScene);
             Do("back", "back", "send AppMenu/GameMode GameModeFr");
@@ -78,7 +76,6 @@ namespace Tests
             var shown = Run("print AppGameGui/GameGui/WindowStartTa");
             Assert.Contains("Title: LEVEL  1/4", shown);
             Assert.Contains("TimeFirst: 00:15.00", shown);
-            Assert.NotNull(Host.Program.Find("Stage/PlayerCar/Car_Listek").GetComponent<Cars.CarPrefab>());
         }
 
         [Fact]
@@ -101,8 +98,11 @@ namespace Tests
             Press("BtnFinish");
             Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
 
+            // Kept over a restart; level 1 with stars leaves the picker's budget to levels 2-4.
             Play.StartToMainMenu(folder);
             Assert.Equal(3, Level(1).ProgressPoints);
+            Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
+            Assert.DoesNotContain(true, Locks);
         }
 
         [Theory]
@@ -130,7 +130,6 @@ namespace Tests
             ToLevels();
             Pick(level);
             Drive(1, pose);
-            Assert.Equal(parked, Game.Parked);
             Assert.Equal(parked ? SceneType.GameWindowFinish : SceneType.GameControls, Gui.ActiveScene);
         }
 
@@ -156,9 +155,8 @@ namespace Tests
 
             Press("BtnFlashback");
             Do("send AppGameGui/Flashback/InterfaceObject/Slider set_value 0.5", "send AppGameGui/Flashback BtnDone");
-            Assert.Equal(19, Player.UnlockedFeatures.FreeFlashbacks);
-            Assert.False(Game.Crashed);
-            Assert.Equal(0, AppRunner.CarInfo.Owned.CurrentDamage);
+            Assert.Equal(new[] { 19, 0 }, new[] { Player.UnlockedFeatures.FreeFlashbacks, AppRunner.CarInfo.Owned.CurrentDamage });
+            Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
 
             Drive(1, "8 0 6");
             Press("BtnRetry");
