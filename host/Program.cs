@@ -30,9 +30,12 @@ namespace Host
                 // --notification=PAYLOAD: the game is started by tapping a notification with that payload.
                 else if (option.StartsWith("--notification="))
                     Notification = option.Substring("--notification=".Length);
+                // --editor=SCENE[:StageEditor2]: a level designer's stage scene in place of the game.
+                else if (option.StartsWith("--editor="))
+                    Editor = option.Substring("--editor=".Length);
                 else
                 {
-                    Console.Error.WriteLine("unknown option " + option + " (known: --server, --server=FILE, --notification=PAYLOAD)");
+                    Console.Error.WriteLine("unknown option " + option + " (known: --server, --server=FILE, --notification=PAYLOAD, --editor=SCENE[:EDITOR])");
                     return 2;
                 }
             }
@@ -62,6 +65,15 @@ namespace Host
 
         /// <summary>The payload of the notification the player tapped, handed to the device at the next Start.</summary>
         public static string Notification;
+
+        /// <summary>
+        /// The stage scene a level designer opens at the next Start in place of the game ("SimpleParking",
+        /// "AmazingMaze:StageEditor2": the stage editor it holds, StageEditor1 unless named).
+        /// </summary>
+        public static string Editor;
+
+        /// <summary>True in a designer's scene: it is edited, not played (no frames run).</summary>
+        public static bool Editing;
 
         /// <summary>
         /// Starts the game server's stand-in with the game's key and IV and this data: "User", the keys
@@ -100,7 +112,12 @@ namespace Host
                 Plugins.AdColony.AdColony.ZoneCurrencies[(string)zone.Value["Id"]] = (string)zone.Value["CurrencyName"];
             Engine.SceneBuilder = Scenes.Build;
             Driving.Reset();
-            Application.LoadLevel(Scenes.First);
+            // A designer's stage scene: built with its stage editor, not played.
+            var editor = Editor?.Split(':');
+            Editing = editor != null;
+            Scenes.Editor = Editing ? editor.ElementAtOrDefault(1) ?? "StageEditor1" : null;
+            Editor = null;
+            Application.LoadLevel(Editing ? editor[0] : Scenes.First);
         }
 
         /// <summary>Runs one typed command and returns what it did.</summary>
@@ -118,9 +135,23 @@ namespace Host
                     Frames(Mathf.CeilToInt(seconds / Step));
                     return "advanced " + words[1] + " s, time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture);
                 case "send":
-                    Send(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+                    var answer = Send(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                     Frames(1);
-                    return "sent " + words[2] + " to " + words[1];
+                    return "sent " + words[2] + " to " + words[1] + (answer != null ? ": " + answer : "");
+                case "set":
+                    // The inspector's part: a field of the object's components set to a value (converted as send's argument).
+                    var holder = Find(words[1]).GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().GetField(words[2]) != null)
+                                 ?? throw new ArgumentException("no field " + words[2] + " on " + words[1]);
+                    var field = holder.GetType().GetField(words[2]);
+                    field.SetValue(holder, Convert(words.Length > 3 ? string.Join(" ", words.Skip(3)) : null, field.FieldType));
+                    return "set " + holder.GetType().Name + "." + words[2] + " to " + field.GetValue(holder);
+                case "place":
+                    // A designer drags a prefab into the scene: a copy of the object, named as it, at that position and heading.
+                    var prefab = Find(words[1]);
+                    var p = words.Skip(2).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+                    var copy = (GameObject)UnityEngine.Object.Instantiate(prefab, new Vector3(p[0], p[1], p[2]), Quaternion.Euler(0, p.Length > 3 ? p[3] : 0, 0));
+                    copy.name = prefab.name;
+                    return "placed " + copy.name + " at " + copy.transform.position;
                 case "click":
                     Find(words[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
                     Frames(1);
@@ -185,6 +216,8 @@ namespace Host
 
         public static void Frames(int count)
         {
+            if (Editing)
+                return;
             for (var i = 0; i < count; i++)
                 Engine.Frame(Step);
         }
@@ -209,11 +242,12 @@ namespace Host
         /// <summary>
         /// What a button's UIButtonMessage does: calls the handler of that name on the object's
         /// components, with the argument converted to what it takes (an object's path, a number,
-        /// an enum member or a text).
+        /// an enum member or a text). Returns what a handler returned (its status text), if anything.
         /// </summary>
-        public static void Send(GameObject target, string handler, string argument)
+        public static string Send(GameObject target, string handler, string argument)
         {
             var sent = false;
+            string answer = null;
             foreach (var component in target.GetComponents<MonoBehaviour>())
             {
                 var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -222,12 +256,16 @@ namespace Host
                     continue;
                 var parameters = method.GetParameters();
                 var args = parameters.Length == 0 ? new object[0] : new[] { Convert(argument, parameters[0].ParameterType) };
-                if (method.Invoke(component, args) is IEnumerator routine)
+                var result = method.Invoke(component, args);
+                if (result is IEnumerator routine)
                     component.StartCoroutine(routine);
+                else if (result != null)
+                    answer = result.ToString();
                 sent = true;
             }
             if (!sent)
                 throw new ArgumentException("no handler " + handler + " on " + target.name);
+            return answer;
         }
 
         private static object Convert(string text, Type type)
@@ -254,13 +292,28 @@ namespace Host
             foreach (var root in roots)
             {
                 foreach (var label in root.GetComponentsInChildren<UILabel>())
-                    if (!string.IsNullOrEmpty(label.text))
+                    if (!string.IsNullOrEmpty(label.text) && Shown(label.transform))
                         text.Append("\n" + PathOf(label.transform) + ": " + label.text);
                 foreach (var sprite in root.GetComponentsInChildren<UISprite>())
-                    if (!string.IsNullOrEmpty(sprite.spriteName))
+                    if (!string.IsNullOrEmpty(sprite.spriteName) && Shown(sprite.transform))
                         text.Append("\n" + PathOf(sprite.transform) + " [" + sprite.spriteName + "]");
             }
             return text.ToString();
+        }
+
+        /// <summary>False for a sub-panel's widgets beside a panel that has been shown and is hidden now.</summary>
+        private static bool Shown(Transform t)
+        {
+            var initialized = typeof(UserInterface.UserInterfaceHelper).GetField("IsInitialized", BindingFlags.Instance | BindingFlags.NonPublic);
+            var inSubPanel = false;
+            for (; t != null; t = t.parent)
+            {
+                var panels = t.GetComponents<UserInterface.UserInterfaceHelper>();
+                if (inSubPanel && panels.Any(p => !p.IsVisible && (bool)initialized.GetValue(p)))
+                    return false;
+                inSubPanel |= panels.Length > 0;
+            }
+            return true;
         }
 
         private static string PathOf(Transform t)

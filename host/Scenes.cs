@@ -77,12 +77,20 @@ namespace Host
             }
         }
 
+        /// <summary>The stage editor (StageEditor1, StageEditor2) a designer's stage scene holds; null: the game's scenes.</summary>
+        public static string Editor;
+
         /// <summary>Builds the scene of that name: Engine.SceneBuilder.</summary>
         public static void Build(string scene)
         {
             _scene = scene;
             switch (scene)
             {
+                case var _ when Editor != null:
+                    // A level designer's stage scene: the stage, and its stage editor on the root "StageEditor".
+                    Stage();
+                    Root("StageEditor", TypeNamed(Editor));
+                    break;
                 case First:
                     Root("Intro", typeof(Stages.Intro));
                     break;

@@ -66,22 +66,13 @@ namespace UnityEngine
                 return;
             }
             Interlocked.Increment(ref pending);
-            request = Task.Run(() => Send(url, postData, headers));
+            // The frames are simulated, so a request is answered within the frame that sends it:
+            // game time does not run on while the network answers.
+            Task.Run(() => Send(url, postData, headers)).Wait(TimeSpan.FromSeconds(30));
         }
-
-        // The frames are simulated, so a request is answered within the frame that first asks:
-        // game time does not run on while the network answers.
-        Task request;
 
         public string url { get; private set; }
-        public bool isDone
-        {
-            get
-            {
-                request?.Wait(TimeSpan.FromSeconds(30));
-                return doneValue;
-            }
-        }
+        public bool isDone => doneValue;
         public float progress => doneValue ? 1f : 0f;
         public float uploadProgress => doneValue ? 1f : 0f;
         public int bytesDownloaded => doneValue ? data.Length : 0;
