@@ -5,6 +5,7 @@ using Management;
 using Management.Advertisement;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.Play;
 using Interstitial = GoogleMobileAds.Api.InterstitialAd;
 
 namespace Tests
@@ -12,20 +13,9 @@ namespace Tests
     /// <summary>Banners, fullscreen ads and the crash guard of the ad networks (job 20).</summary>
     public class AdvertisementTests : IDisposable
     {
-        public AdvertisementTests()
-        {
-        }
-
         public void Dispose()
         {
-            Host.Program.Server?.Stop();
-            Host.Program.Server = null;
-        }
-
-        private static void Go(string command)
-        {
-            Play.Run(command);
-            Play.Run("seconds 3");
+            Play.StopServer();
         }
 
         private static bool Banner

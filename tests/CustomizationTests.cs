@@ -17,7 +17,7 @@ namespace Tests
         /// <summary>The starter owned, these coins, no free repaints or rims left, the customization screen open.</summary>
         private static string OpenCustomization(int coins)
         {
-            var folder = MechanicTests.StartWithStarter();
+            var folder = Play.StartWithStarter();
             Player.OwnedCoins = coins;
             Player.UnlockedFeatures.FreeRepaints = Player.UnlockedFeatures.FreeRims = 0;
             Play.Run("click AppMenu/GarageMenu/BtnCustomization");

@@ -8,27 +8,13 @@ namespace Tests
     /// <summary>Job 6: the garage mechanic (refuel, repair, video, regeneration, unlimited pass).</summary>
     public class MechanicTests
     {
-        /// <summary>A new player who has unlocked the free starter in the garage (Listek: fuel 8, damage 10, group 1).</summary>
-        internal static string StartWithStarter()
-        {
-            var folder = Play.StartToMainMenu();
-            foreach (var step in new[] { "click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
-                         "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
-                         "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk" })
-            {
-                Play.Run(step);
-                Play.Run("seconds 3");
-            }
-            return folder;
-        }
-
         private static Profiles.ProfilePlayer Player => Play.Profiles.Player;
         private static Profiles.ProfilePlayerCar Car => Player.UnlockedCars.Single();
 
         /// <summary>The starter at half fuel and damage 3, with these stars, in the mechanic screen.</summary>
         private static void OpenMechanic(int stars, int freeOnes = 0)
         {
-            StartWithStarter();
+            Play.StartWithStarter();
             Car.CurrentFuel = 4;
             Car.CurrentDamage = 3;
             Player.OwnedStars = stars;
@@ -91,7 +77,7 @@ namespace Tests
         [Fact]
         public void InGameAnEmptyTankOpensTheMechanicWhichChargesStarsAndCoins()
         {
-            StartWithStarter();
+            Play.StartWithStarter();
             Car.CurrentFuel = 0;
             (Player.OwnedStars, Player.OwnedCoins, Player.UnlockedFeatures.FreeRefuels) = (20, 100, 0);
             StartLevel();
@@ -108,7 +94,7 @@ namespace Tests
         [InlineData(true, 8)]
         public void DuringTheUnlimitedTrialStartingALevelTakesNoFuel(bool trial, int fuel)
         {
-            StartWithStarter();
+            Play.StartWithStarter();
             if (trial)
             {
                 Play.Run("click AppMenu/GarageMenu/BtnMechanic");
@@ -148,7 +134,7 @@ namespace Tests
         [InlineData(100000, 8, 0)]
         public void TimeAwayRegeneratesByWholeOffIntervalsAtTheNextStart(int secondsAway, int fuel, int damage)
         {
-            var folder = StartWithStarter();
+            var folder = Play.StartWithStarter();
             Car.CurrentFuel = 4;
             Car.CurrentDamage = 3;
             Player.LastGame.QuitDate = DateTime.Now.AddSeconds(-secondsAway);

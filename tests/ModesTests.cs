@@ -6,6 +6,7 @@ using Management;
 using Stages;
 using UnityEngine;
 using Xunit;
+using static Tests.Play;
 using static UserInterface.UserInterfaceHelper;
 
 namespace Tests
@@ -25,22 +26,11 @@ namespace Tests
         private static Profiles.ProfilePlayerLevel Level(AppRunner.GameModeType mode, int number) => Player.Levels.First(l => l.GameMode == (byte)mode && l.LevelNumber == number);
         private const string Icon = "click AppMenu/ValetParking/Panel/IconMessage";
 
-        private static void Do(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                Run(command);
-                Run("seconds 3");
-            }
-        }
-
         /// <summary>A new start; the Listek unlocked in the garage; a player of that level.</summary>
         private static string ToGarage(int playerLevel)
         {
             var folder = Play.StartToMainMenu();
-            Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
-                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button", "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick",
-                "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+            Play.UnlockStarter();
             Player.PlayerLevel = playerLevel;
             return folder;
         }
@@ -48,7 +38,7 @@ namespace Tests
         private static void StartFreeRide()
         {
             ToGarage(2);
-            Do("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeFr", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_2",
+            Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeFr", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_2",
                 "send AppGameGui/GameGui/WindowStartFr BtnStart");
         }
 
@@ -61,7 +51,7 @@ namespace Tests
             return bay.Position;
         }
 
-        private static void Claim() => Do("send AppGameGui/Toolbar ToolClaimFreeRideStars", "seconds 5");
+        private static void Claim() => Go("send AppGameGui/Toolbar ToolClaimFreeRideStars", "seconds 5");
 
         [Fact]
         public void FreeRideDrawsAnotherBayAfterEachParkAndThreeInARowClaimStarsThatAreSaved()
@@ -76,7 +66,7 @@ namespace Tests
             Assert.Equal(GameRunInfo.ParkActionType.Parked, Finish.ParkAction);
             Assert.Equal(new[] { 3, 3 }, new[] { Player.OwnedStars, Level(AppRunner.GameModeType.FreeRide, 1).ProgressPoints });
 
-            Do("send AppGameGui/GameGui/WindowFinish BtnFinish", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeFr");
+            Go("send AppGameGui/GameGui/WindowFinish BtnFinish", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeFr");
             Assert.Contains("Item_2/CompletedValue: 20%", Run("print AppMenu/Scene"));
         }
 
@@ -89,7 +79,7 @@ namespace Tests
             Claim();
             Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
 
-            Do("back", "send AppGameGui/Pause BtnRestart", "send AppGameGui/GameGui/WindowStartFr BtnStart");
+            Go("back", "send AppGameGui/Pause BtnRestart", "send AppGameGui/GameGui/WindowStartFr BtnStart");
             Park();
             Claim();
             Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
@@ -105,7 +95,7 @@ namespace Tests
         private static void StartMaze()
         {
             ToGarage(3);
-            Do("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeLia", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_3",
+            Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeLia", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_3",
                 "send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1");
         }
 
@@ -118,7 +108,7 @@ namespace Tests
             var maze = Stage.MazeLevel;
             var waypoints = UnityEngine.Object.FindObjectsOfType<MazeWaypoint>().Length;
             Assert.Contains($"DescriptionValues: 3x3\n{waypoints}\n1\n1", Run("print AppGameGui/GameGui/WindowStartLia"));
-            Do(StartLevel);
+            Go(StartLevel);
 
             // The cells the player sees: from the entrance by each star to the exit, then the two past it.
             var solver = (Labirynth.Maze)typeof(StageManager).GetField("_lastMaze", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Stage);
@@ -148,7 +138,7 @@ namespace Tests
         public void AMazeWallStopsTheCarAndCrashesIt()
         {
             StartMaze();
-            Do(StartLevel);
+            Go(StartLevel);
             Assert.Contains("hit Wall", Run("move Stage/PlayerCar -6 0 3 270"));
             Run("seconds 3");
             Assert.Equal(GameRunInfo.ParkActionType.Crashed, Finish.ParkAction);
@@ -159,17 +149,17 @@ namespace Tests
         public void AValetMissionOpensWhenTheWorkTimeHasComeAndPaysWithATemporaryCarThenTheGameIsBack()
         {
             var folder = ToGarage(1);
-            Do("back", Icon);
+            Go("back", Icon);
             Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);
             Assert.Matches(@"Timer: 0\d:\d\d:\d\d", Run("print AppMenu/ValetParking"));
 
             Player.ValetParking.NextWork = DateTime.Now.AddSeconds(-1);
-            Do("seconds 1", Icon);
+            Go("seconds 1", Icon);
             Assert.Equal(SceneType.MainMenuValetParking, Play.Menu.ActiveScene);
             Assert.Contains("Value3: 5", Run("print AppMenu/ValetParking"));
 
             var before = (Runner.GameMode, Runner.Car, Runner.Stage, Runner.Level);
-            Do("send AppMenu/ValetParking BtnStartMission", "seconds 2", "send AppGameGui/GameGui/WindowStartVp BtnStart");
+            Go("send AppMenu/ValetParking BtnStartMission", "seconds 2", "send AppGameGui/GameGui/WindowStartVp BtnStart");
             Assert.DoesNotContain(AppRunner.CarInfo.Owned, Player.UnlockedCars);
             Assert.Single(Player.UnlockedCars);
             Run("move Stage/PlayerCar 0 0 1");
@@ -178,12 +168,12 @@ namespace Tests
             Assert.Equal(GameRunInfo.ParkActionType.Parked, Finish.ParkAction);
             Assert.Equal(5, Player.OwnedCoins);
 
-            Do("send AppGameGui/GameGui/WindowFinish BtnFinish");
+            Go("send AppGameGui/GameGui/WindowFinish BtnFinish");
             Assert.Equal(before, (Runner.GameMode, Runner.Car, Runner.Stage, Runner.Level));
             Assert.Same(Player.UnlockedCars[0], AppRunner.CarInfo.Owned);
             // The next work time is kept: after a restart the icon still waits for it.
             Play.Start(folder);
-            Do(Icon);
+            Go(Icon);
             Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);
         }
 
@@ -199,10 +189,10 @@ namespace Tests
             Player.ValetParking.LastWork = DateTime.Now.AddDays(-days);
             Player.ValetParking.CurrentStreak = (ushort)streak;
             Player.ValetParking.NextWork = DateTime.Now.AddSeconds(-1);
-            Do("seconds 1", Icon);
+            Go("seconds 1", Icon);
             Assert.Contains($"Value4: {bonus} / 30", Run("print AppMenu/ValetParking"));
 
-            Do("send AppMenu/ValetParking BtnStartMission");
+            Go("send AppMenu/ValetParking BtnStartMission");
             Assert.Equal(streakAfter, Player.ValetParking.CurrentStreak);
             Assert.InRange(Player.ValetParking.NextWork.Value, DateTime.Now.AddSeconds(3590), DateTime.Now.AddSeconds(14400));
         }

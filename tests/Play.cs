@@ -54,6 +54,40 @@ namespace Tests
             return Host.Program.Run(command);
         }
 
+        /// <summary>Runs each command, then 3 seconds.</summary>
+        public static void Go(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                Run(command);
+                Run("seconds 3");
+            }
+        }
+
+        /// <summary>From the main menu: the free starter (Listek) picked and unlocked in the garage.</summary>
+        public static void UnlockStarter()
+        {
+            Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
+                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
+                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+        }
+
+        /// <summary>A new player who has unlocked the free starter in the garage (Listek: fuel 8, damage 10, group 1).</summary>
+        public static string StartWithStarter()
+        {
+            var folder = StartToMainMenu();
+            UnlockStarter();
+            return folder;
+        }
+
+        /// <summary>Stops the game server's stand-in a test started.</summary>
+        public static void StopServer()
+        {
+            Host.Program.Server?.Stop();
+            Host.Program.Server = null;
+            Host.Program.Notification = null;
+        }
+
         public static AppMenu Menu
         {
             get { return UnityEngine.Object.FindObjectOfType<AppMenu>(); }

@@ -4,6 +4,7 @@ using Management;
 using Newtonsoft.Json.Linq;
 using Plugins.Google.Android;
 using Xunit;
+using static Tests.Play;
 using static UserInterface.UserInterfaceHelper;
 
 namespace Tests
@@ -18,9 +19,7 @@ namespace Tests
 
         public void Dispose()
         {
-            Host.Program.Server?.Stop();
-            Host.Program.Server = null;
-            Host.Program.Notification = null;
+            Play.StopServer();
         }
 
         /// <summary>Starts; the gifts are announced 3 s each before the tutorial window, which is skipped.</summary>
@@ -65,23 +64,13 @@ namespace Tests
             Assert.InRange((DateTime.Now - AppRunner.ServerTime.Value).TotalSeconds, -5, 60);
         }
 
-        /// <summary>Runs each command, then 3 seconds.</summary>
-        private static void Go(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                Play.Run(command);
-                Play.Run("seconds 3");
-            }
-        }
-
         /// <summary>Unlocks the free Listek in the garage; Drive, Time Attack, Simple Parking, level 1: its start window.</summary>
         private static void ToLevelOne(bool unlock)
         {
-            Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage");
             if (unlock)
-                Go("click AppMenu/GarageMenu/BtnCars", "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
-                    "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+                Play.UnlockStarter();
+            else
+                Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage");
             Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1",
                 "send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1");
         }

@@ -7,26 +7,16 @@ using Plugins.Google.Analytics;
 using Plugins.Google.Android;
 using SponsorPay;
 using Xunit;
+using static Tests.Play;
 
 namespace Tests
 {
     /// <summary>The store from the toolbar and the main menu, its pages, purchases and free offers (job 8).</summary>
     public class StoreTests : IDisposable
     {
-        public StoreTests()
-        {
-        }
-
         public void Dispose()
         {
-            Host.Program.Server?.Stop();
-            Host.Program.Server = null;
-        }
-
-        private static void Go(string command)
-        {
-            Play.Run(command);
-            Play.Run("seconds 3");
+            Play.StopServer();
         }
 
         /// <summary>From the main menu: the store from the toolbar, the stars page, the free tutorial tile taken.</summary>
@@ -105,7 +95,7 @@ namespace Tests
         [Fact]
         public void APaidUnlimitedPassFillsTheTankRepairsAndAddsItsMinutes()
         {
-            MechanicTests.StartWithStarter();
+            Play.StartWithStarter();
             var player = Play.Profiles.Player;
             var car = player.UnlockedCars.Single();
             car.CurrentFuel = 4;

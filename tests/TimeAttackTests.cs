@@ -2,6 +2,7 @@ using System.Linq;
 using Management;
 using Stages;
 using Xunit;
+using static Tests.Play;
 using static UserInterface.UserInterfaceHelper;
 
 namespace Tests
@@ -24,31 +25,21 @@ namespace Tests
         private static string ToLevels(string folder = null)
         {
             folder = Play.StartToMainMenu(folder);
-            Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
-                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button", "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick",
-                "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
+            Play.UnlockStarter();
+            Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
             return folder;
         }
 
         private const string Stage = "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1";
 
-        private static void Do(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                Run(command);
-                Run("seconds 3");
-            }
-        }
-
         private static void Pick(int level, string start = "BtnStart")
         {
-            Do("send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_" + level, "seconds 2");
+            Go("send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_" + level, "seconds 2");
             if (start != null)
                 Press(start, "WindowStartTa");
         }
 
-        private static void Press(string button, string window = "WindowFinish") => Do("send AppGameGui/GameGui/" + window + " " + button);
+        private static void Press(string button, string window = "WindowFinish") => Go("send AppGameGui/GameGui/" + window + " " + button);
 
         /// <summary>Drives off, waits, stops at the pose; 8 s for the finish window to count up.</summary>
         private static string Drive(float wait, string pose)
@@ -67,10 +58,10 @@ namespace Tests
             Assert.Equal(new[] { false, false, false, true }, Locks);
             Pick(4, null);
             Assert.Equal(SceneType.StageLevels, Play.Menu.ActiveScene);
-            Do("back", "back", "send AppMenu/GameMode GameModeFr");
+            Go("back", "back", "send AppMenu/GameMode GameModeFr");
             Assert.Equal(SceneType.GameModePicker, Play.Menu.ActiveScene);
 
-            Do("send AppMenu/GameMode GameModeTa", "send AppMenu/Scene/InterfaceObject/DiffHard set_value True", Stage);
+            Go("send AppMenu/GameMode GameModeTa", "send AppMenu/Scene/InterfaceObject/DiffHard set_value True", Stage);
             Pick(1, null);
             Assert.Equal(SceneType.GameWindowStartTimeAttack, Gui.ActiveScene);
             var shown = Run("print AppGameGui/GameGui/WindowStartTa");
@@ -101,7 +92,7 @@ namespace Tests
             // Kept over a restart; level 1 with stars leaves the picker's budget to levels 2-4.
             Play.StartToMainMenu(folder);
             Assert.Equal(3, Level(1).ProgressPoints);
-            Do("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
+            Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
             Assert.DoesNotContain(true, Locks);
         }
 
@@ -154,16 +145,16 @@ namespace Tests
             Assert.Equal(1, AppRunner.CarInfo.Owned.CurrentDamage);
 
             Press("BtnFlashback");
-            Do("send AppGameGui/Flashback/InterfaceObject/Slider set_value 0.5", "send AppGameGui/Flashback BtnDone");
+            Go("send AppGameGui/Flashback/InterfaceObject/Slider set_value 0.5", "send AppGameGui/Flashback BtnDone");
             Assert.Equal(new[] { 19, 0 }, new[] { Player.UnlockedFeatures.FreeFlashbacks, AppRunner.CarInfo.Owned.CurrentDamage });
             Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
 
             Drive(1, "8 0 6");
             Press("BtnRetry");
             Press("BtnStart", "WindowStartTa");
-            Do("back");
+            Go("back");
             Assert.Equal(SceneType.GamePause, Gui.ActiveScene);
-            Do("send AppGameGui/Pause BtnMainMenu", "click AppMenu/GarageMenu/BtnMechanic");
+            Go("send AppGameGui/Pause BtnMainMenu", "click AppMenu/GarageMenu/BtnMechanic");
             var mechanic = Run("print AppMenu/Mechanic");
             Assert.Contains("Refuel/CurrentLevel: 6/8", mechanic);
             Assert.Contains("Repair/CurrentLevel: 9/10", mechanic);
@@ -175,10 +166,10 @@ namespace Tests
             ToLevels();
             Pick(1);
             Run("move Stage/PlayerCar 0 0 1");
-            Do("back", "seconds 2");
+            Go("back", "seconds 2");
             Assert.True(Game.Paused);
             Assert.Contains("Time: 00:00.0", Run("print AppGameGui/Toolbar"));
-            Do("send AppGameGui/Pause BtnResume");
+            Go("send AppGameGui/Pause BtnResume");
             Assert.False(Game.Paused);
             Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
         }
@@ -240,7 +231,7 @@ namespace Tests
             for (var i = 0; i < 8; i++)
             {
                 Press("BtnStart", "WindowStartTa");
-                Do("back", "send AppGameGui/Pause BtnRestart");
+                Go("back", "send AppGameGui/Pause BtnRestart");
             }
             Press("BtnStart", "WindowStartTa");
             Assert.Equal(SceneType.CarMechanic, Gui.ActiveScene);
