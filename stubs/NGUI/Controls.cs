@@ -48,8 +48,6 @@ public partial class UISlider : UIProgressBar
 
 public partial class UIScrollBar : UISlider
 {
-	public float barSize = 1f;
-
 	public UIScrollBar() { mValue = 0f; }
 }
 
@@ -71,15 +69,6 @@ public partial class UIToggle : MonoBehaviour
 	bool mIsActive;
 
 	public bool value { get { return mIsActive; } set { Set(value); } }
-
-	public bool isChecked { get { return value; } set { this.value = value; } }
-
-	public static UIToggle GetActiveToggle(int group)
-	{
-		foreach (var t in list)
-			if (t != null && t.group == group && t.mIsActive) return t;
-		return null;
-	}
 
 	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
 	void OnDisable() { list.Remove(this); }
@@ -115,7 +104,6 @@ public partial class UIPopupList : MonoBehaviour
 	/// <summary>The list whose onChange callbacks are running (null otherwise).</summary>
 	public static UIPopupList current;
 
-	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	/// <summary>When given, shows the selected item (localized if isLocalized).</summary>
 	public UILabel textLabel;
@@ -143,7 +131,7 @@ public partial class UIPopupList : MonoBehaviour
 /// <summary>Sends functionName to target (or its own object) with this button's object as argument.</summary>
 public partial class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+	public enum Trigger { OnClick }
 
 	public GameObject target;
 	public string functionName;
@@ -151,9 +139,6 @@ public partial class UIButtonMessage : MonoBehaviour
 	public bool includeChildren;
 
 	void OnClick() { if (trigger == Trigger.OnClick) Send(); }
-	void OnDoubleClick() { if (trigger == Trigger.OnDoubleClick) Send(); }
-	void OnHover(bool isOver) { if ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut)) Send(); }
-	void OnPress(bool isPressed) { if ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease)) Send(); }
 
 	/// <summary>Nothing is sent while this component is disabled or its UIImageButton is disabled.</summary>
 	public void Send()
@@ -180,8 +165,6 @@ public partial class UIImageButton : MonoBehaviour
 {
 	public UISprite target;
 	public string normalSprite;
-	public string hoverSprite;
-	public string pressedSprite;
 	public string disabledSprite;
 
 	bool mEnabled = true;
@@ -204,7 +187,7 @@ public partial class UIImageButton : MonoBehaviour
 /// <summary>Plays audioClip through NGUITools.PlaySound on a click (or on Play()).</summary>
 public partial class UIPlaySound : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, Custom }
+	public enum Trigger { OnClick }
 
 	public AudioClip audioClip;
 	public Trigger trigger = Trigger.OnClick;
@@ -225,19 +208,10 @@ public partial class UIPlaySound : MonoBehaviour
 	}
 }
 
-/// <summary>A scrollable area. Nothing scrolls here; ResetPosition only counts its calls.</summary>
+/// <summary>A scrollable area. Nothing scrolls here; ResetPosition does nothing.</summary>
 public partial class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
-
-	public Movement movement = Movement.Horizontal;
-	public UIScrollBar horizontalScrollBar;
-	public UIScrollBar verticalScrollBar;
-
-	public int resetCount;
-
-	public void ResetPosition() { resetCount++; }
-	public void UpdateScrollbars(bool recalculateBounds) { }
+	public void ResetPosition() { }
 }
 
 /// <summary>NGUI 2's name of the scroll view.</summary>
@@ -248,7 +222,7 @@ public partial class UIDraggablePanel : UIScrollView
 /// <summary>Places its active children on a grid of cellWidth x cellHeight (in name order if sorted).</summary>
 public partial class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	/// <summary>Cells per line; 0 = one line.</summary>
@@ -295,7 +269,7 @@ public partial class UIGrid : MonoBehaviour
 /// </summary>
 public partial class UITable : MonoBehaviour
 {
-	public enum Direction { Down, Up }
+	public enum Direction { Down }
 
 	public int columns;
 	public Direction direction = Direction.Down;

@@ -19,11 +19,6 @@ public partial class Localization
 		get { if (mInstance == null) mInstance = new Localization(); return mInstance; }
 	}
 
-	public static bool isActive { get { return mInstance != null; } }
-
-	/// <summary>Drops the loaded language (tests start afresh).</summary>
-	public static void ResetForTests() { mInstance = null; }
-
 	/// <summary>Name of the loaded language (the Resources asset name, e.g. "lang_en").</summary>
 	public string currentLanguage
 	{
@@ -41,9 +36,6 @@ public partial class Localization
 			Broadcast();
 		}
 	}
-
-	/// <summary>Keys of the loaded language.</summary>
-	public ICollection<string> keys { get { return mDictionary.Keys; } }
 
 	/// <summary>Adds the entries of a "KEY = value" text (CSV lines "KEY,value" are accepted too).</summary>
 	public void Load(string text)
@@ -74,8 +66,6 @@ public partial class Localization
 	}
 
 	public static string Localize(string key) { return instance.Get(key); }
-
-	public static bool Exists(string key) { return instance.mDictionary.ContainsKey(key); }
 
 	void Broadcast()
 	{

@@ -20,19 +20,12 @@ public abstract partial class UITweener : MonoBehaviour
 	public Style style = Style.Once;
 	public float delay;
 	public float duration = 1f;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted;
 	float mWait;
 	float mFactor;
 	int mDirection = 1;
-
-	/// <summary>Where the tween is, 0 (from) .. 1 (to), before the easing method.</summary>
-	public float tweenFactor { get { return mFactor; } set { mFactor = Clamp01(value); } }
-
-	/// <summary>True while playing towards `to`.</summary>
-	public bool playsForward { get { return mDirection > 0; } }
 
 	float AmountPerDelta { get { return (duration > 0f ? 1f / duration : 1000f) * mDirection; } }
 
@@ -106,7 +99,6 @@ public abstract partial class UITweener : MonoBehaviour
 	}
 
 	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
 
 	/// <summary>Plays towards `to` (forward) or back towards `from`, from where the tween is now.</summary>
 	public void Play(bool forward)
@@ -114,8 +106,6 @@ public abstract partial class UITweener : MonoBehaviour
 		mDirection = forward ? 1 : -1;
 		enabled = true;
 	}
-
-	public void Toggle() { Play(mDirection < 0); }
 
 	/// <summary>Back to the start of the current direction (from when forward), delay counted again.</summary>
 	public void Reset() { ResetToBeginning(); }
@@ -126,10 +116,6 @@ public abstract partial class UITweener : MonoBehaviour
 		mFactor = mDirection < 0 ? 1f : 0f;
 		Sample(mFactor, false);
 	}
-
-	/// <summary>Sets the current value as `from` (SetStartToCurrentValue) or `to`.</summary>
-	public virtual void SetStartToCurrentValue() { }
-	public virtual void SetEndToCurrentValue() { }
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
@@ -175,8 +161,6 @@ public partial class TweenPosition : UITweener
 	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Lerp(from, to, factor); }
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
@@ -196,8 +180,6 @@ public partial class TweenScale : UITweener
 	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Lerp(from, to, factor); }
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
@@ -238,8 +220,6 @@ public partial class TweenAlpha : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Lerp(from, to, factor); }
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
@@ -283,8 +263,6 @@ public partial class TweenColor : UITweener
 	{
 		value = new Color(Lerp(from.r, to.r, factor), Lerp(from.g, to.g, factor), Lerp(from.b, to.b, factor), Lerp(from.a, to.a, factor));
 	}
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{
@@ -303,28 +281,15 @@ public partial class TweenWidth : UITweener
 	public int to = 100;
 
 	UIWidget mWidget;
-	int mOwnWidth = 100;
 
 	UIWidget widget { get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget; } }
 
 	public int value
 	{
-		get { var w = widget; return w != null ? w.width : mOwnWidth; }
-		set { var w = widget; if (w != null) w.width = value; else mOwnWidth = value; }
+		set { var w = widget; if (w != null) w.width = value; }
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = (int)System.Math.Round(Lerp(from, to, factor)); }
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
-
-	public static TweenWidth Begin(UIWidget widget, float duration, int width)
-	{
-		var comp = Begin<TweenWidth>(widget.gameObject, duration);
-		comp.from = widget.width;
-		comp.to = width;
-		comp.FinishIfInstant();
-		return comp;
-	}
 }
 
 /// <summary>Drives the height of the widget on its object.</summary>
@@ -334,26 +299,13 @@ public partial class TweenHeight : UITweener
 	public int to = 100;
 
 	UIWidget mWidget;
-	int mOwnHeight = 100;
 
 	UIWidget widget { get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget; } }
 
 	public int value
 	{
-		get { var w = widget; return w != null ? w.height : mOwnHeight; }
-		set { var w = widget; if (w != null) w.height = value; else mOwnHeight = value; }
+		set { var w = widget; if (w != null) w.height = value; }
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = (int)System.Math.Round(Lerp(from, to, factor)); }
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
-
-	public static TweenHeight Begin(UIWidget widget, float duration, int height)
-	{
-		var comp = Begin<TweenHeight>(widget.gameObject, duration);
-		comp.from = widget.height;
-		comp.to = height;
-		comp.FinishIfInstant();
-		return comp;
-	}
 }

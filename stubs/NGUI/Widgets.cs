@@ -12,7 +12,7 @@ public abstract partial class UIRect : MonoBehaviour
 
 public partial class UIWidget : UIRect
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { Left, Center }
 
 	Color mColor = new Color(1f, 1f, 1f, 1f);
 	int mWidth = 100;
@@ -37,18 +37,11 @@ public partial class UIWidget : UIRect
 
 	/// <summary>No atlas or font data here, so the size stays as it is.</summary>
 	public virtual void MakePixelPerfect() { }
-
-	public virtual void MarkAsChanged() { }
 }
 
 public partial class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-
 	float mFillAmount = 1f;
-
-	public Type type = Type.Simple;
-	public bool invert;
 
 	/// <summary>0..1, clamped.</summary>
 	public float fillAmount
@@ -72,14 +65,12 @@ public partial class UITexture : UIBasicSprite
 public partial class UIFont : MonoBehaviour
 {
 	public UIFont replacement;
-	public int defaultSize = 20;
 }
 
 public partial class UILabel : UIWidget
 {
 	string mText = "";
 
-	public UIFont font;
 	public int fontSize = 20;
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
@@ -112,10 +103,6 @@ public partial class UIPanel : UIRect
 	/// <summary>Clip centre (x, y) and size (z = width, w = height).</summary>
 	public Vector4 clipRange;
 	public bool widgetsAreStatic;
-	public int depth;
-
-	/// <summary>How many times Refresh was called.</summary>
-	public int refreshCount;
 
 	public override float alpha
 	{
@@ -123,12 +110,12 @@ public partial class UIPanel : UIRect
 		set { mAlpha = value < 0f ? 0f : (value > 1f ? 1f : value); }
 	}
 
-	public void Refresh() { refreshCount++; }
+	public void Refresh() { }
 }
 
 public partial class UIRoot : MonoBehaviour
 {
-	public enum Scaling { PixelPerfect, FixedSize, FixedSizeOnMobiles }
+	public enum Scaling { PixelPerfect, FixedSize }
 
 	/// <summary>FixedSize by default: the game sizes the UI through manualHeight.</summary>
 	public Scaling scalingStyle = Scaling.FixedSize;

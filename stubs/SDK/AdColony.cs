@@ -19,30 +19,19 @@ namespace Plugins.AdColony
 		public static readonly Dictionary<string, string> ZoneCurrencies = new Dictionary<string, string>();
 		/// <summary>Stand-in: amount reported for a watched video.</summary>
 		public static int RewardAmount;
-		/// <summary>Record: zone ids of the videos shown, in order.</summary>
-		public static readonly List<string> ShownZones = new List<string>();
 
-		public static string AppVersion { get; private set; }
-		public static string AppId { get; private set; }
-		public static string[] ZoneIds { get; private set; }
 		public static bool Configured { get; private set; }
 
 		public static void Configure(string appVersion, string appId, params string[] zoneIds)
 		{
-			AppVersion = appVersion;
-			AppId = appId;
-			ZoneIds = zoneIds;
 			Configured = true;
 		}
 
 		public static bool IsV4VCAvailable(string zoneId) { return Configured && Available; }
 
-		public static bool IsVideoAvailable(string zoneId) { return IsV4VCAvailable(zoneId); }
-
-		/// <summary>Shows (records) the video and reports it watched; false when none is available.</summary>
+		/// <summary>Shows the video and reports it watched; false when none is available.</summary>
 		public static bool ShowV4VC(bool popupResult, string zoneId)
 		{
-			ShownZones.Add(zoneId);
 			if (!IsV4VCAvailable(zoneId)) return false;
 			string name;
 			if (zoneId == null || !ZoneCurrencies.TryGetValue(zoneId, out name)) name = zoneId;

@@ -13,10 +13,6 @@ public partial class ApplifierImpactMobile : MonoBehaviour
 
 	/// <summary>Stand-in: whether videos are available (default true).</summary>
 	public static bool Available = true;
-	/// <summary>Record: reward item keys of the videos shown, in order.</summary>
-	public static readonly List<string> ShownRewardKeys = new List<string>();
-	/// <summary>Record: the options of the last showImpact.</summary>
-	public static Dictionary<string, string> LastOptions;
 
 	public static bool Initialized { get; private set; }
 
@@ -28,8 +24,6 @@ public partial class ApplifierImpactMobile : MonoBehaviour
 
 	public static bool showImpact(string zoneId, string rewardItemKey, Dictionary<string, string> options)
 	{
-		ShownRewardKeys.Add(rewardItemKey);
-		LastOptions = options;
 		if (!canShowImpact()) return false;
 		if (_videoCompletedDelegate != null) _videoCompletedDelegate(rewardItemKey, false);
 		return true;

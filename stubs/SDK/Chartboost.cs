@@ -10,20 +10,13 @@ namespace Chartboost
 	{
 		/// <summary>Stand-in: whether ads load (default true).</summary>
 		public static bool Available = true;
-		/// <summary>Record: locations of the interstitials shown, in order.</summary>
-		public static readonly List<string> ShownLocations = new List<string>();
-		/// <summary>Record: every call, e.g. "init", "cache:Default", "show:Default", "pause:True".</summary>
-		public static readonly List<string> Calls = new List<string>();
 
 		static readonly HashSet<string> Cached = new HashSet<string>();
 
-		public static bool Initialized { get; private set; }
-
-		public static void init(string appId, string appSignature) { Calls.Add("init"); Initialized = true; }
+		public static void init(string appId, string appSignature) { }
 
 		public static void cacheInterstitial(string location)
 		{
-			Calls.Add("cache:" + location);
 			if (Available)
 			{
 				Cached.Add(location ?? "");
@@ -36,8 +29,6 @@ namespace Chartboost
 
 		public static void showInterstitial(string location)
 		{
-			Calls.Add("show:" + location);
-			ShownLocations.Add(location);
 			if (!Available)
 			{
 				CBManager.OnDidFailToLoadInterstitial(location, CBManager.CBImpressionError.NoAdFound);
@@ -49,17 +40,16 @@ namespace Chartboost
 			CBManager.OnDidCloseInterstitial(location);
 		}
 
-		public static void pause(bool paused) { Calls.Add("pause:" + paused); }
+		public static void pause(bool paused) { }
 
-		public static void destroy() { Calls.Add("destroy"); Initialized = false; Cached.Clear(); }
+		public static void destroy() { Cached.Clear(); }
 	}
 
 	public static class CBManager
 	{
 		public enum CBImpressionError
 		{
-			Internal, InternetUnavailable, TooManyConnections, WrongOrientation, FirstSessionInterstitialsDisabled,
-			NetworkFailure, NoAdFound, SessionNotStarted, ImpressionAlreadyVisible, UserCancellation, InvalidLocation
+			NoAdFound
 		}
 
 		public static event Action<string> didCacheInterstitialEvent;

@@ -19,19 +19,8 @@ namespace Plugins.Google.Analytics
 
 		/// <summary>Record: events and views, in order.</summary>
 		public static readonly List<Hit> Hits = new List<Hit>();
-		/// <summary>Record: how many times Dispatch was called.</summary>
-		public static int DispatchCount;
 
-		public static bool Running { get; private set; }
-		public static string TrackerId { get; private set; }
-		public static bool Enabled { get; private set; }
-
-		public static void Run(string trackerId, int dispatchPeriod, int sampleRate, bool debugMode, bool enabled)
-		{
-			TrackerId = trackerId;
-			Enabled = enabled;
-			Running = true;
-		}
+		public static void Run(string trackerId, int dispatchPeriod, int sampleRate, bool debugMode, bool enabled) { }
 
 		public static void SendEvent(string category, string action, string label, long value)
 		{
@@ -43,6 +32,6 @@ namespace Plugins.Google.Analytics
 			Hits.Add(new Hit { Type = "view", Label = name });
 		}
 
-		public static void Dispatch() { DispatchCount++; }
+		public static void Dispatch() { }
 	}
 }

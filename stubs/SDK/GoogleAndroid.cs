@@ -1,7 +1,6 @@
 // Stand-in for the game's Android device bridge Plugins.Google.Android.GoogleAndroid: local
 // notifications, market check, account e-mails, opening URLs and the rating page. Nothing reaches a
 // device: notifications are kept in a list, the rest is recorded or answered from static settings.
-using System;
 using System.Collections.Generic;
 
 namespace Plugins.Google.Android
@@ -11,11 +10,6 @@ namespace Plugins.Google.Android
 		public class Notification
 		{
 			public int Code;
-			public long SecondsFromNow;
-			public DateTime ScheduledAt;
-			public string Title;
-			public string Subtitle;
-			public string Ticker;
 			public string Data;
 		}
 
@@ -29,8 +23,6 @@ namespace Plugins.Google.Android
 		public static bool GoogleMarket = true;
 		/// <summary>Set by the start program: the device's account e-mails (default none).</summary>
 		public static string[] Emails = new string[0];
-		/// <summary>Record: URLs opened, in order.</summary>
-		public static readonly List<string> OpenedUrls = new List<string>();
 		/// <summary>Record: how many times the rating page was opened.</summary>
 		public static int RateCount;
 
@@ -42,11 +34,6 @@ namespace Plugins.Google.Android
 			var n = new Notification
 			{
 				Code = ++_lastCode,
-				SecondsFromNow = secondsFromNow,
-				ScheduledAt = DateTime.Now,
-				Title = title,
-				Subtitle = subtitle,
-				Ticker = ticker,
 				Data = data
 			};
 			Notifications.Add(n);
@@ -71,14 +58,14 @@ namespace Plugins.Google.Android
 
 		public static string[] GetEmails() { return Emails ?? new string[0]; }
 
-		public static void OpenUrl(string url) { OpenedUrls.Add(url); }
+		public static void OpenUrl(string url) { }
 
 		public static void Rate() { RateCount++; }
 
 		/// <summary>Back to the first state: nothing scheduled, tapped or recorded; Google market; no e-mails.</summary>
 		public static void ResetForTests()
 		{
-			Notifications.Clear(); CancelledCodes.Clear(); OpenedUrls.Clear();
+			Notifications.Clear(); CancelledCodes.Clear();
 			TappedNotification = null; GoogleMarket = true; Emails = new string[0]; RateCount = 0; _lastCode = 0;
 		}
 	}

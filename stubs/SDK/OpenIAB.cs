@@ -9,15 +9,12 @@ using System.Text;
 
 namespace OnePF
 {
-	public enum OptionsVerifyMode { VERIFY_EVERYTHING, VERIFY_SKIP, VERIFY_ONLY_KNOWN }
+	public enum OptionsVerifyMode { VERIFY_EVERYTHING, VERIFY_ONLY_KNOWN }
 
 	public class Options
 	{
 		public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
 		public OptionsVerifyMode verifyMode = OptionsVerifyMode.VERIFY_EVERYTHING;
-		public string[] prefferedStoreNames = new string[0];
-		public bool checkInventory;
-		public int discoveryTimeoutMs = 5000;
 	}
 
 	public static class OpenIAB_Android
@@ -28,13 +25,8 @@ namespace OnePF
 
 	public class SkuDetails
 	{
-		public string ItemType = "inapp";
 		public string Sku;
-		public string Type = "inapp";
 		public string Price;
-		public string Title;
-		public string Description;
-		public string Json;
 
 		public override string ToString() { return "SkuDetails(" + Sku + ", " + Price + ")"; }
 	}
@@ -94,8 +86,6 @@ namespace OnePF
 		public bool HasDetails(string sku) { return _details.ContainsKey(sku); }
 		public Purchase GetPurchase(string sku) { Purchase p; return _purchases.TryGetValue(sku, out p) ? p : null; }
 		public bool HasPurchase(string sku) { return _purchases.ContainsKey(sku); }
-		public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(_details.Values); }
-		public List<Purchase> GetAllPurchases() { return new List<Purchase>(_purchases.Values); }
 
 		public override string ToString() { return "Inventory(" + _details.Count + " details, " + _purchases.Count + " purchases)"; }
 	}
@@ -123,16 +113,11 @@ namespace OnePF
 		/// <summary>Game SKU -> store -> store SKU, as mapSku recorded it.</summary>
 		public static readonly Dictionary<string, Dictionary<string, string>> SkuMap = new Dictionary<string, Dictionary<string, string>>();
 
-		public static Options LastOptions { get; private set; }
-		public static bool IsInitialized { get; private set; }
-
 		static bool _paid;
 		static int _orderCounter;
 
 		/// <summary>Only a test's own call may make the stand-in store take payment; it is unpaid by default.</summary>
 		public static void SetPaidForTests(bool paid) { _paid = paid; }
-
-		public static bool IsPaid { get { return _paid; } }
 
 		public static void mapSku(string sku, string storeName, string storeSku)
 		{
@@ -144,12 +129,8 @@ namespace OnePF
 		public static void init(Options options)
 		{
 			Calls.Add("init");
-			LastOptions = options;
-			IsInitialized = true;
 			OpenIABEventManager.OnBillingSupported();
 		}
-
-		public static void queryInventory() { queryInventory(new string[0]); }
 
 		public static void queryInventory(string[] skus)
 		{
@@ -159,13 +140,11 @@ namespace OnePF
 			{
 				string price;
 				if (sku != null && Prices.TryGetValue(sku, out price))
-					inventory.Add(new SkuDetails { Sku = sku, Price = price, Title = sku, Description = sku });
+					inventory.Add(new SkuDetails { Sku = sku, Price = price });
 			}
 			foreach (var p in Owned) inventory.Add(p);
 			OpenIABEventManager.OnQueryInventorySucceeded(inventory);
 		}
-
-		public static void purchaseProduct(string sku) { purchaseProduct(sku, ""); }
 
 		public static void purchaseProduct(string sku, string developerPayload)
 		{
@@ -222,8 +201,6 @@ namespace OnePF
 			Prices.Clear(); Calls.Clear(); Purchases.Clear(); Owned.Clear(); SkuMap.Clear();
 			StoreName = OpenIAB_Android.STORE_GOOGLE;
 			OrderIdPrefix = "GPA.";
-			LastOptions = null;
-			IsInitialized = false;
 		}
 	}
 }

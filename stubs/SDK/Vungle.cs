@@ -21,24 +21,17 @@ namespace Plugins.Vungle
 		public static bool Available = true;
 		/// <summary>Stand-in: seconds of the video, reported as watched in full.</summary>
 		public static float VideoSeconds = 15f;
-		/// <summary>Record: how many videos were displayed.</summary>
-		public static int DisplayCount;
 
 		/// <summary>Who is told; when null, every IVungleListener on this object, else in the scene.</summary>
 		public IVungleListener Listener;
 
-		public bool Running { get; private set; }
-		public bool AutoRotate { get; private set; }
-		public bool SoundEnabled { get; private set; } = true;
-
-		public void Run() { Running = true; }
-		public void ShouldAutoRotate(bool autoRotate) { AutoRotate = autoRotate; }
-		public void SetSoundEnabled(bool enabled) { SoundEnabled = enabled; }
+		public void Run() { }
+		public void ShouldAutoRotate(bool autoRotate) { }
+		public void SetSoundEnabled(bool enabled) { }
 		public bool IsVideoAvailable() { return Available; }
 
 		public void DisplayAdvert()
 		{
-			DisplayCount++;
 			if (!Available) return;
 			var secs = VideoSeconds.ToString("0.0", CultureInfo.InvariantCulture);
 			foreach (var l in Listeners())

@@ -5,18 +5,6 @@ using UnityEngine;
 
 public partial class iTween : MonoBehaviour
 {
-	public static Hashtable Hash(params object[] args)
-	{
-		var h = new Hashtable();
-		for (int i = 0; i + 1 < args.Length; i += 2) h[args[i]] = args[i + 1];
-		return h;
-	}
-
-	public static void RotateUpdate(GameObject target, Vector3 rotation, float time)
-	{
-		RotateUpdate(target, Hash("rotation", rotation, "time", time));
-	}
-
 	/// <summary>Args: "rotation" (Vector3 euler angles or a Transform), "time" (seconds, default 1), "islocal" (default false).</summary>
 	public static void RotateUpdate(GameObject target, Hashtable args)
 	{

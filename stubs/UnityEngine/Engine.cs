@@ -35,27 +35,11 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string methodName;
-            public float due, rate;
+            public float due;
         }
 
-        public static bool IsBuildingScene => buildDepth > 0;
         public static IReadOnlyList<GameObject> AllGameObjects => objects.Where(o => !o.destroyed).ToList();
         public static IReadOnlyList<GameObject> RootGameObjects => objects.Where(o => !o.destroyed && o.transform.parentTransform is null).ToList();
-        public static int PendingSceneLoads => pendingLoads.Count;
-
-        // A live GameObject by name or "a/b" path, active or not (GameObject.Find sees active ones only).
-        public static GameObject FindGameObject(string path)
-        {
-            string[] parts = path.TrimStart('/').Split(new[] { '/' }, 2);
-            foreach (var go in objects.ToArray())
-            {
-                if (go.destroyed || go.name != parts[0]) continue;
-                if (parts.Length == 1) return go;
-                var t = go.transform.Find(parts[1]);
-                if (t != null) return t.gameObject;
-            }
-            return null;
-        }
 
         // ---- scene building ----
 
@@ -80,8 +64,6 @@ namespace UnityEngine
                 foreach (var root in RootGameObjects)
                     if (!root.destroyed && !KeptOnLoad(root)) DestroyNow(root);
                 Application.loadedLevelName = name;
-                Application.loadedLevel = Application.LevelIndex(name);
-                Time.levelLoadTime = Time.time;
             }
             BeginScene();
             try { SceneBuilder?.Invoke(name); }
@@ -134,22 +116,6 @@ namespace UnityEngine
                 RunDestroys();
             }
             finally { inFrame = false; }
-        }
-
-        public static void Frames(int count, float deltaTime = 1f / 60f)
-        {
-            for (int i = 0; i < count; i++) Frame(deltaTime);
-        }
-
-        // Runs frames until the condition holds (checked before each frame); false on timeout.
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 10000, float deltaTime = 1f / 60f)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                Frame(deltaTime);
-            }
-            return condition();
         }
 
         static bool Runs(MonoBehaviour b) { return !b.destroyed && b.enabledValue && b.awakened && b.gameObject.activeInHierarchy; }
@@ -271,8 +237,7 @@ namespace UnityEngine
                 if (!invokes.Contains(i)) continue;
                 if (i.owner.destroyed) { invokes.Remove(i); continue; }
                 if (Time.time < i.due) continue;
-                if (i.rate > 0f) i.due += i.rate;
-                else invokes.Remove(i);
+                invokes.Remove(i);
                 var m = Messages.Find0(i.owner.GetType(), i.methodName);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.methodName + " couldn't be called.");
                 else Messages.Call(i.owner, m, null, false, true);
@@ -465,7 +430,6 @@ namespace UnityEngine
         }
 
         public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused, true); }
-        public static void SendApplicationFocus(bool focused) { SendToAll("OnApplicationFocus", focused, true); }
 
         // ---- reset (tests) ----
 
@@ -494,68 +458,38 @@ namespace UnityEngine
             Application.Reset();
             Screen.Reset();
             TouchScreenKeyboard.Reset();
-            Handheld.VibrateCount = 0;
-            PlayerPrefs.DeleteAll();
-            Resources.Reset();
             RenderTexture.active = null;
-            AudioListener.volume = 1f;
-            AudioListener.pause = false;
-            Physics.gravity = new Vector3(0f, -9.81f, 0f);
             Random.seed = 0;
-        }
-
-        internal static Type FindType(string name)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch { continue; }
-                foreach (var t in types)
-                    if (t.Name == name || t.FullName == name) return t;
-            }
-            return null;
         }
     }
 
     public static partial class Time
     {
-        internal static float timeValue, deltaTimeValue, levelLoadTime;
+        internal static float timeValue, deltaTimeValue;
         internal static bool inFixedStep;
 
         public static float time => inFixedStep ? fixedTime : timeValue;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : deltaTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static int captureFramerate { get; set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
-            realtimeSinceStartup += dt;
             deltaTimeValue = dt * timeScale;
             timeValue += deltaTimeValue;
         }
 
         internal static void Reset()
         {
-            timeValue = deltaTimeValue = levelLoadTime = 0f;
+            timeValue = deltaTimeValue = 0f;
             inFixedStep = false;
             fixedDeltaTime = 0.02f;
             fixedTime = 0f;
             timeScale = 1f;
             frameCount = 0;
-            realtimeSinceStartup = unscaledTime = unscaledDeltaTime = 0f;
-            captureFramerate = 0;
         }
     }
 
@@ -563,7 +497,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
+        public bool allowSceneActivation { get; } = true;
     }
 }

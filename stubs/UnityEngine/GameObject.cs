@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
-
     public sealed partial class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -49,17 +47,7 @@ namespace UnityEngine
             }
         }
 
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
         public void SetActive(bool value) { Engine.SetActive(this, value); }
-
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (var t in transformValue.children.ToArray()) t.gameObject.SetActiveRecursively(state);
-            SetActive(state);
-        }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         // ---- components ----
 
@@ -96,8 +84,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
-
         public Component GetComponent(Type type)
         {
             foreach (var c in components)
@@ -106,13 +92,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components)
-                if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
 
         public Component[] GetComponents(Type type)
         {
@@ -130,13 +109,6 @@ namespace UnityEngine
                     yield return go;
         }
 
-        internal IEnumerable<GameObject> SelfAndAncestors()
-        {
-            for (var t = transformValue; t is object; t = t.parentTransform) yield return t.gameObject;
-        }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (var go in SelfAndDescendants(includeInactive))
@@ -148,12 +120,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return SelfAndDescendants(includeInactive).SelectMany(go => go.GetComponents(type)).ToArray();
-        }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
@@ -162,51 +128,13 @@ namespace UnityEngine
             return SelfAndDescendants(includeInactive).SelectMany(go => go.GetComponents<T>()).ToArray();
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            foreach (var go in SelfAndAncestors())
-            {
-                if (!go.activeInHierarchy) continue;
-                var c = go.GetComponent(type);
-                if (c is object) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return SelfAndAncestors().Where(go => includeInactive || go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
-        }
-
         public Renderer renderer => GetComponent<Renderer>();
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public Camera camera => GetComponent<Camera>();
-        public Collider collider => GetComponent<Collider>();
-        public AudioSource audio => GetComponent<AudioSource>();
-        public Animation animation => GetComponent<Animation>();
-        public Light light => GetComponent<Light>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-        public GUIText guiText => GetComponent<GUIText>();
-        public GUITexture guiTexture => GetComponent<GUITexture>();
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) { SendTo(new[] { this }, methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendTo(new[] { this }, methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendTo(new[] { this }, methodName, null, false, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { SendTo(new[] { this }, methodName, value, true, options); }
-
-        public void BroadcastMessage(string methodName) { SendTo(SelfAndDescendants(false), methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { SendTo(SelfAndDescendants(false), methodName, parameter, true, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { SendTo(SelfAndDescendants(false), methodName, null, false, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { SendTo(SelfAndDescendants(false), methodName, parameter, true, options); }
-
-        public void SendMessageUpwards(string methodName) { SendTo(SelfAndAncestors(), methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendTo(SelfAndAncestors(), methodName, value, true, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendTo(SelfAndAncestors(), methodName, null, false, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { SendTo(SelfAndAncestors(), methodName, value, true, options); }
 
         static void SendTo(IEnumerable<GameObject> targets, string methodName, object value, bool hasArg, SendMessageOptions options)
         {
@@ -224,26 +152,6 @@ namespace UnityEngine
 
         // ---- finding ----
 
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            bool fromRoot = name.StartsWith("/");
-            string path = fromRoot ? name.Substring(1) : name;
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
-            foreach (var go in Engine.objects.ToArray())
-            {
-                if (go.destroyed || go.name != first || !go.activeInHierarchy) continue;
-                if (fromRoot && go.transformValue.parentTransform is object) continue;
-                if (slash < 0) return go;
-                var t = go.transformValue.Find(path.Substring(slash + 1));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.objects.FirstOrDefault(go => !go.destroyed && go.tag == tag && go.activeInHierarchy);
@@ -252,17 +160,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.objects.Where(go => !go.destroyed && go.tag == tag && go.activeInHierarchy).ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
-            go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-            else if (type == PrimitiveType.Plane || type == PrimitiveType.Quad) go.AddComponent<MeshCollider>();
-            else go.AddComponent<BoxCollider>();
-            return go;
         }
     }
 }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -23,7 +22,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
@@ -37,14 +35,9 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool started;
 
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) { Debug.Log(message); }
-
         // ---- coroutines ----
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null, false); }
         public Coroutine StartCoroutine(string methodName, object value) { return StartCoroutine(methodName, value, true); }
 
@@ -69,7 +62,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this, root = routine, methodName = methodName };
+            var c = new Coroutine { owner = this, methodName = methodName };
             c.stack.Push(routine);
             Engine.coroutines.Add(c);
             Engine.Step(c);
@@ -82,17 +75,6 @@ namespace UnityEngine
                 if (c.owner == (object)this && c.methodName == methodName) Engine.Finish(c);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines.ToArray())
-                if (c.owner == (object)this && c.root == routine) Engine.Finish(c);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == (object)this) Engine.Finish(routine);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in Engine.coroutines.ToArray())
@@ -101,17 +83,10 @@ namespace UnityEngine
 
         // ---- Invoke (by name, in game time) ----
 
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        public void Invoke(string methodName, float time)
         {
-            Engine.invokes.Add(new Engine.InvokeEntry { owner = this, methodName = methodName, due = Time.time + time, rate = repeatRate });
+            Engine.invokes.Add(new Engine.InvokeEntry { owner = this, methodName = methodName, due = Time.time + time });
         }
-
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == (object)this); }
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.methodName == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Any(i => i.owner == (object)this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == (object)this && i.methodName == methodName); }
     }
 
     // Finds and calls the scripts' message methods (any access level, declared anywhere between
@@ -193,7 +168,5 @@ namespace UnityEngine
             var m = Find0(target.GetType(), name);
             if (m != null) Call(target, m, null, false, true);
         }
-
-        internal static bool Has(MonoBehaviour target, string name) { return Find0(target.GetType(), name) != null; }
     }
 }

@@ -10,14 +10,6 @@ namespace UnityEngine
 {
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 
@@ -36,8 +28,6 @@ namespace UnityEngine
         }
 
         public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return instanceId; }
 
         // Copy used by Instantiate for assets (materials, textures, meshes); deep where needed.
         internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
@@ -62,9 +52,7 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        public static void Destroy(Object obj, float t = 0f) { Engine.DestroyDeferred(obj, t); }
         public static void Destroy(Object obj) { Engine.DestroyDeferred(obj, 0f); }
-        public static void DestroyObject(Object obj, float t = 0f) { Engine.DestroyDeferred(obj, t); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
@@ -101,11 +89,8 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 
         // ---- instantiation ----
-
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Assets are files under Resources.Root
-// (text and images), or objects the start program registers under a path.
+// (text and images).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -12,10 +11,7 @@ namespace UnityEngine
         byte[] data = new byte[0];
 
         public TextAsset() { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; }
-
-        public byte[] bytes => data;
 
         public string text
         {
@@ -25,8 +21,6 @@ namespace UnityEngine
                     return reader.ReadToEnd();
             }
         }
-
-        public override string ToString() { return text; }
     }
 
     public static partial class Resources
@@ -34,18 +28,12 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".xml", ".txt", ".bytes", ".json", ".csv", ".html", ".htm", ".yaml" };
         static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg" };
         static readonly string[] audioExtensions = { ".wav", ".ogg", ".mp3" };
-        static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
-        static string root;
 
-        // Folder that holds the assets (default: <app folder>/Resources).
+        // Folder that holds the assets: <app folder>/Resources.
         public static string Root
         {
-            get { return root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set { root = value; }
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
         }
-
-        // Makes Resources.Load(path) return this object (stand-in for assets that have no file).
-        public static void Register(string path, Object asset) { registered[path] = asset; }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -55,7 +43,6 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(path)) return null;
             var type = systemTypeInstance ?? typeof(Object);
-            if (registered.TryGetValue(path, out var asset) && asset && type.IsInstanceOfType(asset)) return asset;
 
             bool anyType = type == typeof(Object);
             if (anyType || type == typeof(TextAsset))
@@ -93,11 +80,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] LoadAll(string path) { return new Object[0]; }
-        public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        internal static void Reset() { registered.Clear(); }
     }
 }

@@ -8,22 +8,15 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12,
-        RGBA4444 = 13, BGRA32 = 14, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34
+        RGB24 = 3, RGBA32 = 4
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum RenderTextureFormat { Default = 7 }
 
     public partial class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
     }
 
     public partial class Texture2D : Texture
@@ -31,69 +24,14 @@ namespace UnityEngine
         Color32[] pixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = Math.Max(1, width);
             this.height = Math.Max(1, height);
-            this.format = format;
-            mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(this.width, this.height), 2)) : 1;
             pixels = new Color32[this.width * this.height];
         }
 
-        public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
-
-        public static Texture2D whiteTexture => Filled(new Color32(255, 255, 255, 255));
-        public static Texture2D blackTexture => Filled(new Color32(0, 0, 0, 255));
-
-        static Texture2D Filled(Color32 c)
-        {
-            var t = new Texture2D(4, 4);
-            for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c;
-            return t;
-        }
-
-        int Index(int x, int y)
-        {
-            x = Math.Max(0, Math.Min(width - 1, x));
-            y = Math.Max(0, Math.Min(height - 1, y));
-            return y * width + x;
-        }
-
-        public Color GetPixel(int x, int y) { return pixels[Index(x, y)]; }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
-
-        public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return result;
-        }
-
-        public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-        }
-
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-            pixels = (Color32[])colors.Clone();
-        }
-
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
-        public void Compress(bool highQuality) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 
         public bool Resize(int width, int height)
@@ -102,12 +40,6 @@ namespace UnityEngine
             this.height = Math.Max(1, height);
             pixels = new Color32[this.width * this.height];
             return true;
-        }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
         }
 
         internal override Object CloneAsset()
@@ -150,8 +82,6 @@ namespace UnityEngine
             WriteChunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
-
-        public byte[] EncodeToJPG(int quality = 75) { return EncodeToPNG(); }
 
         // Reads a PNG (size and pixels). Returns false when the data is not a PNG.
         public bool LoadImage(byte[] data)
@@ -281,26 +211,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public bool isCubemap { get; set; }
-        bool created;
-
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
-        public bool IsCreated() { return created; }
-        public void DiscardContents() { }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-        {
-            return new RenderTexture(width, height, depthBuffer, format);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public partial class Cubemap : Texture
@@ -309,10 +220,6 @@ namespace UnityEngine
         {
             width = size;
             height = size;
-            this.format = format;
         }
-
-        public TextureFormat format { get; private set; }
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
     }
 }

@@ -30,8 +30,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, parentTransform)) return;
@@ -56,31 +54,7 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return Mathf.Abs(b) < 1e-12f ? a : a / b; }
 
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t.parentTransform is object) t = t.parentTransform;
-                return t;
-            }
-        }
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentTransform is object ? parentTransform.children.IndexOf(this) : 0; }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform is null) return;
-            var list = parentTransform.children;
-            list.Remove(this);
-            list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         // Direct or "a/b" path lookup among the children, active or not (as Unity's).
         public Transform Find(string name)
@@ -106,11 +80,6 @@ namespace UnityEngine
             for (var t = this; t is object; t = t.parentTransform)
                 if (t == parent) return true;
             return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in children.ToArray()) c.parent = null;
         }
 
         // ---- world space ----
@@ -144,42 +113,21 @@ namespace UnityEngine
             get { return parentTransform is object ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale; }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
-        }
-
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                var local = Matrix4x4.TRS(localPosition, localRot, localScale);
-                return parentTransform is object ? parentTransform.localToWorldMatrix * local : local;
-            }
-        }
-
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Vector3 TransformPoint(Vector3 p)
         {
             var local = localPosition + localRot * Vector3.Scale(localScale, p);
             return parentTransform is object ? parentTransform.TransformPoint(local) : local;
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -189,13 +137,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
         // ---- movement ----
 
@@ -204,27 +146,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position += relativeTo is object ? relativeTo.TransformDirection(translation) : translation;
-        }
-
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            var q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) localRotation = localRot * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
@@ -243,22 +164,10 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void RotateAround(Vector3 axis, float angle) { Rotate(axis, angle, Space.World); }
-
         // Unity 4's RotateAroundLocal: angle in radians, axis in local space.
         public void RotateAroundLocal(Vector3 axis, float angle)
         {
             localRotation = localRot * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis);
-        }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            var dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
     }
 }

@@ -13,14 +13,13 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum ThreadPriority { Normal = 2, High = 4 }
 
     public sealed partial class WWWForm
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
@@ -33,15 +32,11 @@ namespace UnityEngine
                 return Encoding.UTF8.GetBytes(body);
             }
         }
-
-        // The fields as added (stand-in: lets tests read what was sent).
-        public IReadOnlyList<KeyValuePair<string, string>> Fields => fields;
     }
 
     public sealed partial class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        static int pending;
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool doneValue;
@@ -49,35 +44,23 @@ namespace UnityEngine
         string errorValue;
         Texture2D textureValue;
 
-        // Requests still running (stand-in: the start program may run frames until this is 0).
-        public static int PendingRequests => Volatile.Read(ref pending);
-
         public WWW(string url) : this(url, (byte[])null, null) { }
         public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0], form?.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
-            responseHeaders = new Dictionary<string, string>();
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 ReadFile(url);
                 return;
             }
-            Interlocked.Increment(ref pending);
             // The frames are simulated, so a request is answered within the frame that sends it:
             // game time does not run on while the network answers.
             Task.Run(() => Send(url, postData, headers)).Wait(TimeSpan.FromSeconds(30));
         }
 
-        public string url { get; private set; }
         public bool isDone => doneValue;
-        public float progress => doneValue ? 1f : 0f;
-        public float uploadProgress => doneValue ? 1f : 0f;
-        public int bytesDownloaded => doneValue ? data.Length : 0;
         public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
-        public Dictionary<string, string> responseHeaders { get; private set; }
         public string error => doneValue ? errorValue : null;
         public byte[] bytes => doneValue ? data : new byte[0];
 
@@ -105,14 +88,7 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D textureNonReadable => texture;
-
-        public void LoadImageIntoTexture(Texture2D tex) { if (doneValue) tex.LoadImage(data); }
-
         public void Dispose() { cancel.Cancel(); }
-
-        public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
         void ReadFile(string fileUrl)
         {
@@ -156,10 +132,6 @@ namespace UnityEngine
                 using (var response = await client.SendAsync(request, cancel.Token).ConfigureAwait(false))
                 {
                     data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                    var heads = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    foreach (var h in response.Headers.Concat(response.Content.Headers)) heads[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    heads["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    responseHeaders = heads;
                     if (!response.IsSuccessStatusCode) errorValue = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -171,7 +143,6 @@ namespace UnityEngine
             finally
             {
                 doneValue = true;
-                Interlocked.Decrement(ref pending);
             }
         }
     }
