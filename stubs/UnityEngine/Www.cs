@@ -1,15 +1,11 @@
 // Stand-in for the Unity engine: WWW and WWWForm. Requests are real HTTP (GET, or POST of the
-// form's fields as application/x-www-form-urlencoded) run on a background task; "file://" URLs
-// read the local file.
+// form's fields as application/x-www-form-urlencoded), answered before the constructor returns;
+// "file://" URLs read the local file.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -22,53 +18,41 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-
-        public byte[] data
-        {
-            get
-            {
-                var body = string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
-                return Encoding.UTF8.GetBytes(body);
-            }
-        }
+        internal HttpContent Content => new FormUrlEncodedContent(fields);
     }
 
     public sealed partial class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        volatile bool doneValue;
         byte[] data = new byte[0];
         string errorValue;
         Texture2D textureValue;
 
-        public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0], form?.headers) { }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        public WWW(string url)
         {
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-            {
                 ReadFile(url);
-                return;
-            }
-            // The frames are simulated, so a request is answered within the frame that sends it:
-            // game time does not run on while the network answers.
-            Task.Run(() => Send(url, postData, headers)).Wait(TimeSpan.FromSeconds(30));
+            else
+                Send(new HttpRequestMessage(HttpMethod.Get, url));
         }
 
-        public bool isDone => doneValue;
+        public WWW(string url, WWWForm form)
+        {
+            Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = form.Content });
+        }
+
+        // The frames are simulated, so a request is answered within the frame that sends it: game
+        // time does not run on while the network answers, and every WWW is done once made.
+        public bool isDone => true;
         public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
-        public string error => doneValue ? errorValue : null;
-        public byte[] bytes => doneValue ? data : new byte[0];
+        public string error => errorValue;
+        public byte[] bytes => data;
 
         public string text
         {
             get
             {
-                if (!doneValue) return "";
                 using (var reader = new StreamReader(new MemoryStream(data), Encoding.UTF8, true))
                     return reader.ReadToEnd();
             }
@@ -78,7 +62,6 @@ namespace UnityEngine
         {
             get
             {
-                if (!doneValue) return null;
                 if (textureValue == null)
                 {
                     textureValue = new Texture2D(2, 2);
@@ -88,7 +71,7 @@ namespace UnityEngine
             }
         }
 
-        public void Dispose() { cancel.Cancel(); }
+        public void Dispose() { }
 
         void ReadFile(string fileUrl)
         {
@@ -103,35 +86,15 @@ namespace UnityEngine
             {
                 errorValue = "Couldn't open file " + path + ": " + e.Message;
             }
-            doneValue = true;
         }
 
-        async Task Send(string requestUrl, byte[] postData, Dictionary<string, string> headers)
+        void Send(HttpRequestMessage request)
         {
             try
             {
-                var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, requestUrl);
-                if (postData != null)
+                using (var response = client.Send(request))
                 {
-                    request.Content = new ByteArrayContent(postData);
-                    request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-                }
-                if (headers != null)
-                    foreach (var h in headers)
-                    {
-                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                        {
-                            if (request.Content != null)
-                            {
-                                request.Content.Headers.Remove("Content-Type");
-                                request.Content.Headers.TryAddWithoutValidation("Content-Type", h.Value);
-                            }
-                        }
-                        else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
-                using (var response = await client.SendAsync(request, cancel.Token).ConfigureAwait(false))
-                {
-                    data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                     if (!response.IsSuccessStatusCode) errorValue = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
@@ -139,10 +102,6 @@ namespace UnityEngine
             {
                 errorValue = (e.InnerException ?? e).Message;
                 if (string.IsNullOrEmpty(errorValue)) errorValue = e.GetType().Name;
-            }
-            finally
-            {
-                doneValue = true;
             }
         }
     }
