@@ -91,7 +91,7 @@ namespace UnityEngine
         static void Write(object message, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
-            if (type == LogType.Error || type == LogType.Assert || Engine.Verbose)
+            if (type == LogType.Error || type == LogType.Assert)
                 Console.Error.WriteLine("[" + type + "] " + text);
             Application.Log(text, type == LogType.Error ? Environment.StackTrace : "", type);
         }

@@ -12,10 +12,6 @@ namespace UnityEngine
     {
         // Given a scene name, creates that scene's GameObjects and components.
         public static Action<string> SceneBuilder;
-        // Debug.Log and LogWarning write to Console.Error only when true.
-        public static bool Verbose;
-        // Exceptions thrown by scripts' messages propagate instead of being logged.
-        public static bool RethrowExceptions;
         // Set by Application.Quit and Engine.Quit.
         public static bool QuitRequested;
 
@@ -174,7 +170,6 @@ namespace UnityEngine
                 catch (Exception ex)
                 {
                     Finish(c);
-                    if (RethrowExceptions) throw;
                     Debug.LogException(ex, c.owner);
                     return;
                 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -133,8 +132,8 @@ namespace UnityEngine
             return m;
         }
 
-        // Calls m on target; exceptions are logged as Unity does (or rethrown when
-        // Engine.RethrowExceptions). An IEnumerator result is started as a coroutine when asked.
+        // Calls m on target; exceptions are logged as Unity does. An IEnumerator result is started
+        // as a coroutine when asked.
         internal static object Call(MonoBehaviour target, MethodInfo m, object arg, bool hasArg, bool startCoroutine)
         {
             object result;
@@ -145,7 +144,6 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 var inner = e.InnerException ?? e;
-                if (Engine.RethrowExceptions) ExceptionDispatchInfo.Capture(inner).Throw();
                 Debug.LogException(inner, target);
                 return null;
             }
