@@ -261,7 +261,7 @@ namespace Host
             WireFields(owner, owner, owner.gameObject);
         }
 
-        private static void WireFields(object holder, Component owner, GameObject parent)
+        private static void WireFields(object holder, Component owner, GameObject parent, string path = null)
         {
             foreach (var field in SerializedFields(holder.GetType()))
             {
@@ -278,7 +278,7 @@ namespace Host
                         foreach (var item in given)
                             list.Add(item);
                     if (list.Count == 0)
-                        for (var i = 0; i < (concrete?.Count ?? Count(key)); i++)
+                        for (var i = 0; i < (concrete?.Count ?? (int?)Section("Counts", path + "." + field.Name) ?? Count(key)); i++)
                             list.Add(Make(concrete?[i] ?? element, field.Name + i, owner, parent, null, null, key + "[" + i + "]"));
                     if (type.IsArray)
                     {
@@ -293,10 +293,14 @@ namespace Host
                 {
                     // The game's own components (sub-panels) stay beside the panel, not inside it.
                     var under = IsGameType(type) && typeof(Component).IsAssignableFrom(type) ? owner.gameObject : parent;
-                    // "Parents": an object the code shows without its panel hangs beside it ("."), or under another of the owner's.
+                    // "Parents": an object the code shows without its panel hangs beside it ("."), beside its owner (".."), or under another of the owner's.
                     if (Section("Parents", key) is JValue beside)
-                        under = (string)beside == "." ? owner.gameObject : owner.transform.FindChild((string)beside).gameObject;
-                    field.SetValue(holder, Make(type, field.Name, owner, under, holder, field, key));
+                        under = (string)beside == "." ? owner.gameObject : (string)beside == ".." ? owner.transform.parent.gameObject : owner.transform.FindChild((string)beside).gameObject;
+                    // "SameObject": a component on the object of another of the holder's fields, as a button's message is on the button.
+                    if (Section("SameObject", key) is JValue same)
+                        field.SetValue(holder, Add(((Component)holder.GetType().GetField((string)same).GetValue(holder)).gameObject, type));
+                    else
+                        field.SetValue(holder, Make(type, field.Name, owner, under, holder, field, key));
                 }
                 if (IsPanel(field) && field.GetValue(holder) is GameObject panel)
                     parent = panel;
@@ -377,7 +381,7 @@ namespace Host
             Dress(made, key);
             if (!(made is GameObject) && !(made is Component))
             {
-                WireFields(made, owner, parent);
+                WireFields(made, owner, parent, key);
                 // Several fields of one class side by side (Refuel, Repair): each one's Parent object takes its field's name.
                 if (holder != null && Repeated(holder, field) && type.GetField("Parent")?.GetValue(made) is GameObject own && own.name == "Parent")
                     own.name = name;
@@ -389,10 +393,15 @@ namespace Host
         private static void Dress(object made, string key)
         {
             var go = made as GameObject ?? (made as Component)?.gameObject;
-            if (go != null && Section("Components", key) is JArray components)
-                foreach (var name in components)
-                    if (go.GetComponent(TypeNamed((string)name)) == null)
-                        Add(go, TypeNamed((string)name));
+            // "Components": type names, or type names with their values.
+            if (go != null && Section("Components", key) is JContainer components)
+                foreach (var name in components is JObject named ? named.Properties().Select(p => p.Name) : components.Values<string>())
+                    if (go.GetComponent(TypeNamed(name)) == null)
+                    {
+                        var added = Add(go, TypeNamed(name));
+                        if ((components as JObject)?[name] is JObject given)
+                            Populate(added, given);
+                    }
             if (Section("Instances", key) is JObject values)
                 Populate(made, values);
             if (go != null && Section("Children", key) is JArray children)

@@ -28,9 +28,9 @@ namespace Tests
         {
             Play.StartToMainMenu();
             Go("send AppMenu/MainMenu BottomButtonClick CarPicker");
-            Go("send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/CarImage");
+            Go("click AppMenu/CarPicker/InterfaceObject/Tiles0/Button");
             Go("send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick");
-            Go("send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+            Go("send AppMenu/GarageMenu/UnlockWindow BtnUnlockOk");
             Go("send AppMenu/MainMenu BottomButtonClick GameModePicker");
             Go("send AppMenu/GameMode GameModeTa");
             Go("send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1");

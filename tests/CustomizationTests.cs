@@ -9,7 +9,7 @@ namespace Tests
     /// <summary>Job 7: customization (repaint, rims and their material, licence plate).</summary>
     public class CustomizationTests
     {
-        private const string Accept = "click AppMenu/CustomizationRepaint/AcceptPanel/InterfaceObject/ButtonMessage";
+        private const string Accept = "click AppMenu/AcceptPanel/InterfaceObject/Button";
 
         private static Profiles.ProfilePlayer Player => Play.Profiles.Player;
         private static Profiles.ProfilePlayerCar Car => Player.UnlockedCars.Single();
@@ -50,7 +50,7 @@ namespace Tests
         }
 
         [Theory]
-        // Rims by material: gold 50 coins, black 30; chrome needs level 3, so its button is off at level 1.
+        // Rims by material: gold 50 coins, black 30; chrome needs level 3, so its button is off at level 1 and a press buys nothing.
         [InlineData("BtnMaterialGold", 3, "[@] 50", true, 50)]
         [InlineData("BtnMaterialBlack", 1, "[@] 30", true, 70)]
         [InlineData("BtnMaterialChrome", 2, "[@] 40", false, 100)]
@@ -62,8 +62,7 @@ namespace Tests
             Play.Run("send AppMenu/CustomizationRims " + material);
             var panel = Play.Menu.CustomizationRims.AcceptPanel;
             Assert.Equal((price, enabled), (panel.CustomizationCost.text, panel.Button.isEnabled));
-            if (enabled)
-                Play.Run(Accept);
+            Play.Run(Accept);
             Assert.Equal(coinsAfter, Player.OwnedCoins);
             Assert.Equal(enabled ? rim : 0, Car.RimsSetNr);
             Assert.Equal(enabled ? "0," + rim : "0", Car.OwnedRims);

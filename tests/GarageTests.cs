@@ -18,7 +18,7 @@ namespace Tests
         {
             Play.Run("click AppMenu/GarageMenu/BtnCars");
             Play.Run("seconds 3");
-            Play.Run("send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles" + tile + "/Button");
+            Play.Run("click AppMenu/CarPicker/InterfaceObject/Tiles" + tile + "/Button");
             Play.Run("seconds 3");
         }
 
@@ -26,7 +26,7 @@ namespace Tests
         {
             Play.Run("send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick");
             Play.Run("seconds 2");
-            Play.Run("send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+            Play.Run("send AppMenu/GarageMenu/UnlockWindow BtnUnlockOk");
             Play.Run("seconds 3");
         }
 
@@ -34,8 +34,8 @@ namespace Tests
         private static void Upgrade(int button)
         {
             Play.Run("send AppMenu/Upgrades BtnBottom" + button + "Click AppMenu/Upgrades/InterfaceObject/BtnBottom" + button);
-            Play.Run("send AppMenu/Upgrades/UpgradePanel BtnUnlockClick");
-            Play.Run("send AppMenu/Upgrades/UpgradePanel BtnUnlockOk");
+            Play.Run("click AppMenu/Upgrades/UpgradePanel/InterfaceObject/Button");
+            Play.Run("click AppMenu/Upgrades/UpgradePanel/UpgradeWindow/InterfaceObject/BtnOk");
             Play.Run("seconds 1");
         }
 
@@ -60,7 +60,7 @@ namespace Tests
             Assert.Equal(new[] { (true, false, false, true), (false, true, false, true), (false, false, true, false) }, new[] { tiles[0], tiles[1], tiles[3] });
             Assert.Equal("100", Play.Menu.CarPicker.Tiles[1].UnlockableStarValue.text);
 
-            Play.Run("send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles1/Button");
+            Play.Run("click AppMenu/CarPicker/InterfaceObject/Tiles1/Button");
             Play.Run("seconds 3");
             Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
             Assert.Equal((byte)AppRunner.CarType.Martini, AppRunner.CarInfo.Prefab.CarType);
@@ -137,9 +137,10 @@ namespace Tests
             // The car's experience, then each upgrade's (stage 1, 2, 1 of group 1).
             Assert.Equal(10 + 20 + 10 + 20, Player.Experience);
             Assert.Equal("2/3", Play.Menu.Upgrades.BtnBottom1.transform.FindChild("Level").GetComponent<UILabel>().text);
-            // Speed's stage 3 waits for level 2.
-            Play.Run("send AppMenu/Upgrades BtnBottom1Click AppMenu/Upgrades/InterfaceObject/BtnBottom1");
+            // Speed's stage 3 waits for level 2: its button is off and a press buys nothing.
+            Upgrade(1);
             Assert.False(Play.Menu.Upgrades.UpgradePanel.Button.isEnabled);
+            Assert.Equal((2, 2), (car.UpgradeSpeed, Player.UnlockedFeatures.FreeUpgrades));
 
             Play.Run("quit");
             Play.Start(folder);

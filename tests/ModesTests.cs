@@ -84,12 +84,25 @@ namespace Tests
             Claim();
             Assert.Equal(SceneType.GameControls, Gui.ActiveScene);
 
-            for (var i = 1; i < 15; i++)
-                Park();
-            Run("seconds 15");
+            var exceptions = new List<string>();
+            Application.LogCallback log = (condition, trace, type) => { if (type == LogType.Exception) exceptions.Add(condition); };
+            Application.logMessageReceived += log;
+            try
+            {
+                for (var i = 1; i < 15; i++)
+                    Park();
+                Run("seconds 15");
+            }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Empty(exceptions);
             Assert.Equal(GameRunInfo.ParkActionType.StageCompleted, Finish.ParkAction);
-            // Five groups of three: 15 stars and 0+1+2+3+4 extra.
+            // Five groups of three: 15 stars and 0+1+2+3+4 extra, the row's five stars lit.
             Assert.Equal(new[] { 25, 15 }, new[] { Player.OwnedStars, Level(AppRunner.GameModeType.FreeRide, 1).ProgressPoints });
+            Assert.Equal(5, Gui.GameGui.WindowFinish.LevelProgressFr.Stars.Count(s => s.color.a == 1f));
+
+            Go("send AppGameGui/GameGui/WindowFinish BtnFinish", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeFr",
+                "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_2");
+            Assert.Equal(5, Gui.GameGui.WindowStartFr.LevelProgress.Stars.Count(s => s.color.a == 1f));
         }
 
         private static void StartMaze()

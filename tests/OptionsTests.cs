@@ -39,8 +39,8 @@ namespace Tests
 
             // Drive: ControlsHelper takes the mirrored layout and hides the wheel for tilt steering.
             Run("back", "send AppMenu/MainMenu BottomButtonClick CarPicker",
-                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/CarImage",
-                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk",
+                "click AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
+                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockWindow BtnUnlockOk",
                 "send AppMenu/MainMenu BottomButtonClick GameModePicker", "send AppMenu/GameMode GameModeTa",
                 "send AppMenu/Scene BtnStage AppMenu/Scene/InterfaceObject/Grid/Item_1",
                 "send AppMenu/LevelPicker TileSelect AppMenu/LevelPicker/InterfaceObject/Table/Level_1", "seconds 3",

@@ -68,8 +68,8 @@ namespace Tests
         public static void UnlockStarter()
         {
             Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars",
-                "send AppMenu/CarPicker TileOnClick AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
-                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockPanel/UnlockWindow BtnUnlockOk");
+                "click AppMenu/CarPicker/InterfaceObject/Tiles0/Button",
+                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockWindow BtnUnlockOk");
         }
 
         /// <summary>A new player who has unlocked the free starter in the garage (Listek: fuel 8, damage 10, group 1).</summary>

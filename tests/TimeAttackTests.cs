@@ -86,6 +86,11 @@ namespace Tests
             Press("BtnStart", "WindowStartTa");
             Drive(3, "0 0 15");
             Assert.Equal(new[] { 3, 3, 60 }, new[] { Level(1).ProgressPoints, Player.OwnedStars, Player.Experience });
+            // A crash after the paid park shows no reward amounts.
+            Press("BtnRetry");
+            Press("BtnStart", "WindowStartTa");
+            Drive(1, "8 0 6");
+            Assert.DoesNotContain("Amount", Run("print AppGameGui/GameGui/WindowFinish"));
             Press("BtnFinish");
             Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
 

@@ -454,7 +454,6 @@ namespace UnityEngine
             Screen.Reset();
             TouchScreenKeyboard.Reset();
             RenderTexture.active = null;
-            Random.seed = 0;
         }
     }
 

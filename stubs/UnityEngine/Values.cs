@@ -208,7 +208,7 @@ namespace UnityEngine
 
     public static partial class Random
     {
-        static System.Random generator = new System.Random(0);
+        static System.Random generator = new System.Random();
 
         public static int seed
         {
