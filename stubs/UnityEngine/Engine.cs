@@ -21,7 +21,6 @@ namespace UnityEngine
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<Component> deferredAwake = new List<Component>();
         static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<(Object obj, float due)> delayedDestroy = new List<(Object, float)>();
         static readonly List<(string name, bool additive, AsyncOperation op)> pendingLoads = new List<(string, bool, AsyncOperation)>();
         static int buildDepth;
         static bool inFrame, quitSent;
@@ -84,7 +83,6 @@ namespace UnityEngine
         {
             foreach (var load in pendingLoads.ToArray())
             {
-                if (!load.op.allowSceneActivation) { load.op.progress = 0.9f; continue; }
                 pendingLoads.Remove(load);
                 LoadScene(load.name, load.additive);
                 load.op.progress = 1f;
@@ -311,11 +309,10 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        internal static void DestroyDeferred(Object obj, float delay)
+        internal static void DestroyDeferred(Object obj)
         {
             if (!obj) return;
             if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
-            if (delay > 0f) { delayedDestroy.Add((obj, Time.time + delay)); return; }
             MarkDestroyed(obj);
             pendingDestroy.Add(obj);
         }
@@ -347,7 +344,7 @@ namespace UnityEngine
                 if (!objects.Contains(go)) return;
                 var all = SelfAndDescendantsRaw(go).ToList();
                 foreach (var g in all)
-                    if (ActiveIgnoringDestroy(g))
+                    if (g.activeInHierarchy)
                         foreach (var c in g.components.ToArray()) Deactivate(c);
                 foreach (var g in all)
                     foreach (var c in g.components.ToArray())
@@ -364,7 +361,7 @@ namespace UnityEngine
             {
                 var owner = comp.gameObjectValue;
                 if (owner is null || !owner.components.Contains(comp)) return;
-                if (ActiveIgnoringDestroy(owner)) Deactivate(comp);
+                if (owner.activeInHierarchy) Deactivate(comp);
                 if (comp is MonoBehaviour mb && mb.awakened) Messages.Lifecycle(mb, "OnDestroy");
                 Forget(comp);
                 owner.components.Remove(comp);
@@ -377,8 +374,6 @@ namespace UnityEngine
             foreach (var child in go.transform.children.ToArray())
                 foreach (var g in SelfAndDescendantsRaw(child.gameObject)) yield return g;
         }
-
-        static bool ActiveIgnoringDestroy(GameObject go) { return go.activeInHierarchy; }
 
         static void Forget(Component c)
         {
@@ -394,12 +389,6 @@ namespace UnityEngine
 
         static void RunDestroys()
         {
-            foreach (var d in delayedDestroy.ToArray())
-                if (Time.time >= d.due)
-                {
-                    delayedDestroy.Remove(d);
-                    DestroyDeferred(d.obj, 0f);
-                }
             for (int guard = 0; pendingDestroy.Count > 0 && guard < 100; guard++)
             {
                 var list = pendingDestroy.ToArray();
@@ -441,7 +430,6 @@ namespace UnityEngine
             invokes.Clear();
             deferredAwake.Clear();
             pendingDestroy.Clear();
-            delayedDestroy.Clear();
             pendingLoads.Clear();
             buildDepth = 0;
             fixedStep = 0;
@@ -492,6 +480,5 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; } = true;
     }
 }

@@ -52,7 +52,7 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        public static void Destroy(Object obj) { Engine.DestroyDeferred(obj, 0f); }
+        public static void Destroy(Object obj) { Engine.DestroyDeferred(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)

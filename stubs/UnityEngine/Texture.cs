@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: textures. Texture2D keeps its pixels; EncodeToPNG writes a real PNG
-// and LoadImage reads one back (8-bit, non-interlaced; other images keep only their size).
+// and LoadImage reads a PNG's size back.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -83,83 +83,15 @@ namespace UnityEngine
             return png.ToArray();
         }
 
-        // Reads a PNG (size and pixels). Returns false when the data is not a PNG.
+        // Reads a PNG's size. Returns false when the data is not a PNG.
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 33) return false;
             for (int i = 0; i < 8; i++) if (data[i] != Signature[i]) return false;
             int w = ReadInt(data, 16), h = ReadInt(data, 20);
             if (w <= 0 || h <= 0) return false;
-            int depth = data[24], colorType = data[25], interlace = data[28];
             Resize(w, h);
-            if (depth != 8 || interlace != 0) return true;
-            try { DecodePixels(data, colorType); }
-            catch (Exception) { }
             return true;
-        }
-
-        void DecodePixels(byte[] data, int colorType)
-        {
-            var idat = new MemoryStream();
-            byte[] palette = null;
-            int pos = 8;
-            while (pos + 8 <= data.Length)
-            {
-                int len = ReadInt(data, pos);
-                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
-                if (type == "IDAT") idat.Write(data, pos + 8, len);
-                else if (type == "PLTE") { palette = new byte[len]; Array.Copy(data, pos + 8, palette, 0, len); }
-                else if (type == "IEND") break;
-                pos += 12 + len;
-            }
-            int channels = colorType == 0 ? 1 : colorType == 2 ? 3 : colorType == 3 ? 1 : colorType == 4 ? 2 : 4;
-            int stride = width * channels;
-            var raw = new MemoryStream();
-            idat.Position = 0;
-            using (var z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(raw);
-            var bytes = raw.ToArray();
-            var prev = new byte[stride];
-            var line = new byte[stride];
-            for (int row = 0; row < height; row++)
-            {
-                int start = row * (stride + 1);
-                int filter = bytes[start];
-                for (int i = 0; i < stride; i++)
-                {
-                    int a = i >= channels ? line[i - channels] : 0, b = prev[i], c = i >= channels ? prev[i - channels] : 0;
-                    int x = bytes[start + 1 + i];
-                    switch (filter)
-                    {
-                        case 1: x += a; break;
-                        case 2: x += b; break;
-                        case 3: x += (a + b) / 2; break;
-                        case 4:
-                            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
-                            x += pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-                            break;
-                    }
-                    line[i] = (byte)x;
-                }
-                int y = height - 1 - row;
-                for (int px = 0; px < width; px++)
-                {
-                    int o = px * channels;
-                    Color32 col;
-                    switch (colorType)
-                    {
-                        case 0: col = new Color32(line[o], line[o], line[o], 255); break;
-                        case 2: col = new Color32(line[o], line[o + 1], line[o + 2], 255); break;
-                        case 3:
-                            int k = line[o] * 3;
-                            col = palette != null && k + 2 < palette.Length ? new Color32(palette[k], palette[k + 1], palette[k + 2], 255) : new Color32(0, 0, 0, 255);
-                            break;
-                        case 4: col = new Color32(line[o], line[o], line[o], line[o + 1]); break;
-                        default: col = new Color32(line[o], line[o + 1], line[o + 2], line[o + 3]); break;
-                    }
-                    pixels[y * width + px] = col;
-                }
-                var t = prev; prev = line; line = t;
-            }
         }
 
         static int ReadInt(byte[] b, int o) { return (b[o] << 24) | (b[o + 1] << 16) | (b[o + 2] << 8) | b[o + 3]; }
