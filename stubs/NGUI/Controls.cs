@@ -56,12 +56,6 @@ public partial class UIToggle : MonoBehaviour
 	/// <summary>The toggle whose onChange callbacks are running (null otherwise).</summary>
 	public static UIToggle current;
 
-	/// <summary>Enabled toggles, for radio groups.</summary>
-	public static List<UIToggle> list = new List<UIToggle>();
-
-	/// <summary>Non-zero: turning this on turns the others of the same group off.</summary>
-	public int group;
-	public bool optionCanBeNone;
 	/// <summary>Shown (alpha 1) while on, hidden (alpha 0) while off.</summary>
 	public UIWidget activeSprite;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -70,26 +64,16 @@ public partial class UIToggle : MonoBehaviour
 
 	public bool value { get { return mIsActive; } set { Set(value); } }
 
-	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
-	void OnDisable() { list.Remove(this); }
-
-	/// <summary>A click flips the toggle; an active radio option stays on unless optionCanBeNone.</summary>
+	/// <summary>A click flips the toggle.</summary>
 	void OnClick()
 	{
 		if (!enabled) return;
-		if (mIsActive && group != 0 && !optionCanBeNone) return;
 		value = !value;
 	}
 
 	void Set(bool state)
 	{
 		if (mIsActive == state) return;
-		if (state && group != 0)
-		{
-			if (!list.Contains(this)) list.Add(this);
-			foreach (var t in list.ToArray())
-				if (t != null && t != this && t.group == group && t.mIsActive) t.Set(false);
-		}
 		mIsActive = state;
 		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
 		var before = current;
@@ -105,9 +89,6 @@ public partial class UIPopupList : MonoBehaviour
 	public static UIPopupList current;
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	/// <summary>When given, shows the selected item (localized if isLocalized).</summary>
-	public UILabel textLabel;
-	public bool isLocalized;
 
 	string mSelected;
 
@@ -119,7 +100,6 @@ public partial class UIPopupList : MonoBehaviour
 		{
 			if (mSelected == value) return;
 			mSelected = value;
-			if (textLabel != null) textLabel.text = isLocalized && value != null ? Localization.Localize(value) : value;
 			var before = current;
 			current = this;
 			try { EventDelegate.Execute(onChange); }
@@ -136,7 +116,6 @@ public partial class UIButtonMessage : MonoBehaviour
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren;
 
 	void OnClick() { if (trigger == Trigger.OnClick) Send(); }
 
@@ -148,15 +127,7 @@ public partial class UIButtonMessage : MonoBehaviour
 		if (button != null && !button.isEnabled) return;
 
 		GameObject to = target != null ? target : gameObject;
-		if (includeChildren)
-		{
-			foreach (var t in to.GetComponentsInChildren<Transform>())
-				t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
-		else
-		{
-			to.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-		}
+		to.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -222,23 +193,14 @@ public partial class UIDraggablePanel : UIScrollView
 /// <summary>Places its active children on a grid of cellWidth x cellHeight (in name order if sorted).</summary>
 public partial class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	/// <summary>Cells per line; 0 = one line.</summary>
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool sorted;
 	public bool hideInactive = true;
-	public bool repositionNow;
 
 	void Start() { Reposition(); }
-
-	void Update()
-	{
-		if (repositionNow) { repositionNow = false; Reposition(); }
-	}
 
 	internal static List<Transform> Children(Transform parent, bool hideInactive, bool sorted)
 	{
@@ -255,9 +217,7 @@ public partial class UIGrid : MonoBehaviour
 		foreach (var t in Children(transform, hideInactive, sorted))
 		{
 			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}
@@ -269,21 +229,12 @@ public partial class UIGrid : MonoBehaviour
 /// </summary>
 public partial class UITable : MonoBehaviour
 {
-	public enum Direction { Down }
-
 	public int columns;
-	public Direction direction = Direction.Down;
 	public Vector2 padding;
 	public bool sorted;
 	public bool hideInactive = true;
-	public bool repositionNow;
 
 	void Start() { Reposition(); }
-
-	void Update()
-	{
-		if (repositionNow) { repositionNow = false; Reposition(); }
-	}
 
 	static Vector2 SizeOf(Transform t)
 	{
@@ -317,7 +268,7 @@ public partial class UITable : MonoBehaviour
 			for (int k = 0; k < c; k++) x += colWidth[k] + padding.x * 2f;
 			for (int k = 0; k < r; k++) y += rowHeight[k] + padding.y * 2f;
 			var t = children[i];
-			t.localPosition = new Vector3(x, direction == Direction.Down ? -y : y, t.localPosition.z);
+			t.localPosition = new Vector3(x, -y, t.localPosition.z);
 		}
 	}
 }

@@ -8,9 +8,6 @@ public partial class EventDelegate
 
 	Callback mCallback;
 
-	/// <summary>Removed from its list after the first Execute.</summary>
-	public bool oneShot;
-
 	public EventDelegate(Callback call) { mCallback = call; }
 
 	public bool isValid
@@ -36,7 +33,7 @@ public partial class EventDelegate
 		return false;
 	}
 
-	/// <summary>Runs every delegate of the list; one-shot ones are removed. The list may change meanwhile.</summary>
+	/// <summary>Runs every delegate of the list. The list may change meanwhile.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
@@ -44,19 +41,16 @@ public partial class EventDelegate
 		{
 			if (del == null || !list.Contains(del)) continue;
 			del.Execute();
-			if (del.oneShot) list.Remove(del);
 		}
 	}
 
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
 	/// <summary>Adds the callback unless the list already holds it (then that entry is returned).</summary>
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return null;
 		foreach (var d in list)
 			if (d != null && d.Equals(callback)) return d;
-		var del = new EventDelegate(callback) { oneShot = oneShot };
+		var del = new EventDelegate(callback);
 		list.Add(del);
 		return del;
 	}

@@ -37,7 +37,7 @@ public partial class Localization
 		}
 	}
 
-	/// <summary>Adds the entries of a "KEY = value" text (CSV lines "KEY,value" are accepted too).</summary>
+	/// <summary>Adds the entries of a "KEY = value" text.</summary>
 	public void Load(string text)
 	{
 		if (text == null) return;
@@ -46,13 +46,9 @@ public partial class Localization
 			var line = raw.Trim();
 			if (line.Length == 0 || line.StartsWith("//")) continue;
 			int eq = line.IndexOf('=');
-			int comma = line.IndexOf(',');
-			int at = eq >= 0 ? eq : comma;
-			if (at <= 0) continue;
-			var key = line.Substring(0, at).Trim();
-			var val = line.Substring(at + 1).Trim();
-			if (eq < 0 && val.Length >= 2 && val[0] == '"' && val[val.Length - 1] == '"')
-				val = val.Substring(1, val.Length - 2).Replace("\"\"", "\"");
+			if (eq <= 0) continue;
+			var key = line.Substring(0, eq).Trim();
+			var val = line.Substring(eq + 1).Trim();
 			mDictionary[key] = val.Replace("\\n", "\n");
 		}
 	}

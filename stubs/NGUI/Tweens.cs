@@ -1,8 +1,8 @@
 // Stand-in for NGUI's tweens: UITweener (Method, Style, duration, delay, onFinished, Play/Reset/
 // Sample, static Begin) and TweenPosition / TweenScale / TweenAlpha / TweenColor / TweenWidth /
 // TweenHeight. Each moves its value from `from` to `to` in Update over `duration` seconds of
-// Time.deltaTime (after `delay`); Once tweens then disable themselves and run onFinished, Loop and
-// PingPong tweens keep running.
+// Time.deltaTime (after `delay`); Once tweens then disable themselves and run onFinished, PingPong
+// tweens keep running.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,7 +11,7 @@ public abstract partial class UITweener : MonoBehaviour
 	/// <summary>Member names are stored in level files (SerialLevel): do not rename.</summary>
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
 
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 
 	/// <summary>The tweener whose onFinished callbacks are running.</summary>
 	public static UITweener current;
@@ -45,12 +45,7 @@ public abstract partial class UITweener : MonoBehaviour
 
 		mFactor += AmountPerDelta * delta;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= (float)System.Math.Floor(mFactor);
-			else if (mFactor < 0f) mFactor += (float)System.Math.Ceiling(-mFactor);
-		}
-		else if (style == Style.PingPong)
+		if (style == Style.PingPong)
 		{
 			if (mFactor > 1f) { mFactor = 1f - (mFactor - (float)System.Math.Floor(mFactor)); mDirection = -1; }
 			else if (mFactor < 0f) { mFactor = -mFactor; mFactor -= (float)System.Math.Floor(mFactor); mDirection = 1; }
@@ -145,6 +140,17 @@ public abstract partial class UITweener : MonoBehaviour
 		}
 	}
 
+	/// <summary>The T on this object, else below it; found once and kept in `found`.</summary>
+	protected T Target<T>(ref T found) where T : Component
+	{
+		if (found == null)
+		{
+			found = GetComponent<T>();
+			if (found == null) found = GetComponentInChildren<T>();
+		}
+		return found;
+	}
+
 	protected static float Clamp01(float v) { return v < 0f ? 0f : (v > 1f ? 1f : v); }
 	protected static float Lerp(float a, float b, float f) { return a + (b - a) * f; }
 	protected static Vector3 Lerp(Vector3 a, Vector3 b, float f)
@@ -200,18 +206,7 @@ public partial class TweenAlpha : UITweener
 	UIRect mRect;
 	float mOwnAlpha = 1f;
 
-	UIRect rect
-	{
-		get
-		{
-			if (mRect == null)
-			{
-				mRect = GetComponent<UIRect>();
-				if (mRect == null) mRect = GetComponentInChildren<UIRect>();
-			}
-			return mRect;
-		}
-	}
+	UIRect rect { get { return Target(ref mRect); } }
 
 	public float value
 	{
@@ -240,18 +235,7 @@ public partial class TweenColor : UITweener
 	UIWidget mWidget;
 	Color mOwnColor = new Color(1f, 1f, 1f, 1f);
 
-	UIWidget widget
-	{
-		get
-		{
-			if (mWidget == null)
-			{
-				mWidget = GetComponent<UIWidget>();
-				if (mWidget == null) mWidget = GetComponentInChildren<UIWidget>();
-			}
-			return mWidget;
-		}
-	}
+	UIWidget widget { get { return Target(ref mWidget); } }
 
 	public Color value
 	{
@@ -280,16 +264,11 @@ public partial class TweenWidth : UITweener
 	public int from = 100;
 	public int to = 100;
 
-	UIWidget mWidget;
-
-	UIWidget widget { get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget; } }
-
-	public int value
+	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		set { var w = widget; if (w != null) w.width = value; }
+		var w = GetComponent<UIWidget>();
+		if (w != null) w.width = (int)System.Math.Round(Lerp(from, to, factor));
 	}
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = (int)System.Math.Round(Lerp(from, to, factor)); }
 }
 
 /// <summary>Drives the height of the widget on its object.</summary>
@@ -298,14 +277,9 @@ public partial class TweenHeight : UITweener
 	public int from = 100;
 	public int to = 100;
 
-	UIWidget mWidget;
-
-	UIWidget widget { get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget; } }
-
-	public int value
+	protected override void OnUpdate(float factor, bool isFinished)
 	{
-		set { var w = widget; if (w != null) w.height = value; }
+		var w = GetComponent<UIWidget>();
+		if (w != null) w.height = (int)System.Math.Round(Lerp(from, to, factor));
 	}
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = (int)System.Math.Round(Lerp(from, to, factor)); }
 }

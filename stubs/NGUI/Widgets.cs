@@ -115,24 +115,8 @@ public partial class UIPanel : UIRect
 
 public partial class UIRoot : MonoBehaviour
 {
-	public enum Scaling { PixelPerfect, FixedSize }
-
-	/// <summary>FixedSize by default: the game sizes the UI through manualHeight.</summary>
-	public Scaling scalingStyle = Scaling.FixedSize;
+	/// <summary>Height of the virtual screen in UI units: the game sizes the UI through it.</summary>
 	public int manualHeight = 720;
-	public int minimumHeight = 320;
-	public int maximumHeight = 1536;
-
-	/// <summary>Height of the virtual screen in UI units.</summary>
-	public int activeHeight
-	{
-		get
-		{
-			if (scalingStyle == Scaling.PixelPerfect)
-				return Math.Min(maximumHeight, Math.Max(minimumHeight, Screen.height));
-			return manualHeight;
-		}
-	}
 
 	/// <summary>UI units per screen pixel.</summary>
 	public float pixelSizeAdjustment { get { return GetPixelSizeAdjustment(Screen.height); } }
@@ -140,6 +124,6 @@ public partial class UIRoot : MonoBehaviour
 	public float GetPixelSizeAdjustment(int height)
 	{
 		height = Math.Max(2, height);
-		return (float)activeHeight / height;
+		return (float)manualHeight / height;
 	}
 }
