@@ -11,7 +11,7 @@ namespace Host
     /// overlap gets OnTriggerEnter, one they leave OnTriggerExit, and the object gets the same with
     /// the trigger. A solid collider they run into gets OnCollisionEnter, and so does the object; the
     /// object then stops at its last free step. Solid colliders it already overlaps when the move
-    /// starts are passed through. Inactive objects and disabled colliders take no part.
+    /// starts are passed through. Inactive objects take no part.
     /// </summary>
     public static class Driving
     {
@@ -59,7 +59,7 @@ namespace Host
 
         private static IEnumerable<Collider> Own(GameObject mover)
         {
-            return mover.GetComponentsInChildren<Collider>().Where(c => c.enabled && !c.isTrigger);
+            return mover.GetComponentsInChildren<Collider>().Where(c => !c.isTrigger);
         }
 
         private static Bounds BoundsOf(GameObject mover)
@@ -79,7 +79,7 @@ namespace Host
             return Engine.AllGameObjects
                 .Where(g => g.activeInHierarchy && !g.transform.IsChildOf(mover.transform))
                 .SelectMany(g => g.GetComponents<Collider>())
-                .Where(c => c.enabled && c.bounds.Intersects(bounds))
+                .Where(c => c.bounds.Intersects(bounds))
                 .ToList();
         }
 
@@ -89,7 +89,7 @@ namespace Host
                 Inside[mover] = before = new HashSet<Collider>();
             var own = Own(mover).FirstOrDefault();
             var current = new HashSet<Collider>(now);
-            foreach (var left in before.Where(c => !current.Contains(c) && c && c.enabled && c.gameObject.activeInHierarchy).ToList())
+            foreach (var left in before.Where(c => !current.Contains(c) && c && c.gameObject.activeInHierarchy).ToList())
             {
                 left.gameObject.SendMessage("OnTriggerExit", own, SendMessageOptions.DontRequireReceiver);
                 mover.SendMessage("OnTriggerExit", left, SendMessageOptions.DontRequireReceiver);

@@ -20,7 +20,7 @@ using Utils;
 
 namespace GameServer
 {
-    public sealed class Server : IDisposable
+    public sealed class Server
     {
         public class User
         {
@@ -82,11 +82,6 @@ namespace GameServer
                 }
             }
             Task.Run(Listen);
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         public void Stop()

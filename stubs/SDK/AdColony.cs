@@ -1,7 +1,7 @@
 // Stand-in for the AdColony video-for-virtual-currency plugin (namespace Plugins.AdColony).
 // Nothing is shown: a configured zone has a video while AdColony.Available is true, and ShowV4VC
-// reports the video watched through OnV4VCResult(true, currency name, amount) at once. The
-// currency name of a zone comes from ZoneCurrencies (set by the start program; the zone id if unset).
+// reports the video watched through OnV4VCResult(true, currency name, 0) at once. The currency name
+// of a zone comes from ZoneCurrencies (set by the start program; the zone id if unset).
 using System.Collections.Generic;
 
 namespace Plugins.AdColony
@@ -17,8 +17,6 @@ namespace Plugins.AdColony
 		public static bool Available = true;
 		/// <summary>Stand-in: zone id -> currency name reported for it.</summary>
 		public static readonly Dictionary<string, string> ZoneCurrencies = new Dictionary<string, string>();
-		/// <summary>Stand-in: amount reported for a watched video.</summary>
-		public static int RewardAmount;
 
 		public static bool Configured { get; private set; }
 
@@ -35,7 +33,7 @@ namespace Plugins.AdColony
 			if (!IsV4VCAvailable(zoneId)) return false;
 			string name;
 			if (zoneId == null || !ZoneCurrencies.TryGetValue(zoneId, out name)) name = zoneId;
-			if (OnV4VCResult != null) OnV4VCResult(true, name, RewardAmount);
+			if (OnV4VCResult != null) OnV4VCResult(true, name, 0);
 			return true;
 		}
 	}

@@ -19,8 +19,6 @@ namespace Plugins.Google.Android
 		public static readonly List<int> CancelledCodes = new List<int>();
 		/// <summary>Set by the start program: payload of the notification the player tapped; given once.</summary>
 		public static string TappedNotification;
-		/// <summary>Set by the start program: Google Play (true, default) or Amazon.</summary>
-		public static bool GoogleMarket = true;
 		/// <summary>Set by the start program: the device's account e-mails (default none).</summary>
 		public static string[] Emails = new string[0];
 		/// <summary>Record: how many times the rating page was opened.</summary>
@@ -54,7 +52,7 @@ namespace Plugins.Google.Android
 			return data;
 		}
 
-		public static bool IsGoogleMarket() { return GoogleMarket; }
+		public static bool IsGoogleMarket() { return true; }
 
 		public static string[] GetEmails() { return Emails ?? new string[0]; }
 
@@ -62,11 +60,11 @@ namespace Plugins.Google.Android
 
 		public static void Rate() { RateCount++; }
 
-		/// <summary>Back to the first state: nothing scheduled, tapped or recorded; Google market; no e-mails.</summary>
+		/// <summary>Back to the first state: nothing scheduled, tapped or recorded; no e-mails.</summary>
 		public static void ResetForTests()
 		{
 			Notifications.Clear(); CancelledCodes.Clear();
-			TappedNotification = null; GoogleMarket = true; Emails = new string[0]; RateCount = 0; _lastCode = 0;
+			TappedNotification = null; Emails = new string[0]; RateCount = 0; _lastCode = 0;
 		}
 	}
 }

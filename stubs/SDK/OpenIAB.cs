@@ -95,9 +95,6 @@ namespace OnePF
 		/// <summary>Set by the start program: sku -> price text. SKUs without a price get no details.</summary>
 		public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
 
-		/// <summary>Store that answers (AppstoreName of purchases).</summary>
-		public static string StoreName = OpenIAB_Android.STORE_GOOGLE;
-
 		/// <summary>Start of generated order ids (Google's form).</summary>
 		public static string OrderIdPrefix = "GPA.";
 
@@ -110,21 +107,13 @@ namespace OnePF
 		/// <summary>Purchases not consumed yet (reported again by queryInventory).</summary>
 		public static readonly List<Purchase> Owned = new List<Purchase>();
 
-		/// <summary>Game SKU -> store -> store SKU, as mapSku recorded it.</summary>
-		public static readonly Dictionary<string, Dictionary<string, string>> SkuMap = new Dictionary<string, Dictionary<string, string>>();
-
 		static bool _paid;
 		static int _orderCounter;
 
 		/// <summary>Only a test's own call may make the stand-in store take payment; it is unpaid by default.</summary>
 		public static void SetPaidForTests(bool paid) { _paid = paid; }
 
-		public static void mapSku(string sku, string storeName, string storeSku)
-		{
-			Dictionary<string, string> m;
-			if (!SkuMap.TryGetValue(sku, out m)) SkuMap[sku] = m = new Dictionary<string, string>();
-			m[storeName] = storeSku;
-		}
+		public static void mapSku(string sku, string storeName, string storeSku) { }
 
 		public static void init(Options options)
 		{
@@ -175,7 +164,7 @@ namespace OnePF
 				Token = token,
 				OriginalJson = json,
 				Signature = "",
-				AppstoreName = StoreName
+				AppstoreName = OpenIAB_Android.STORE_GOOGLE
 			};
 			Purchases.Add(purchase);
 			Owned.Add(purchase);
@@ -198,8 +187,7 @@ namespace OnePF
 		{
 			_paid = false;
 			OpenIABEventManager.Clear();
-			Prices.Clear(); Calls.Clear(); Purchases.Clear(); Owned.Clear(); SkuMap.Clear();
-			StoreName = OpenIAB_Android.STORE_GOOGLE;
+			Prices.Clear(); Calls.Clear(); Purchases.Clear(); Owned.Clear();
 			OrderIdPrefix = "GPA.";
 		}
 	}

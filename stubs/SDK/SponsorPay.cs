@@ -1,6 +1,6 @@
 // Stand-in for the SponsorPay (Fyber) offer-wall plugin (namespace SponsorPay). Nothing is shown:
 // LaunchOfferWall reports the wall closed ("CLOSE_FINISHED") at once, and RequestNewCoins reports
-// the coins the start program put in SponsorPayPlugin.PendingCoins (if any, then cleared).
+// the coins put in SponsorPayPlugin.PendingCoins (if any, then cleared): none unless a test sets them.
 using System.Globalization;
 using System.Text.RegularExpressions;
 

@@ -1,8 +1,7 @@
 // Stand-in for the Vungle video plugin (namespace Plugins.Vungle). Nothing is shown: a video is
-// available while VunglePlugin.Available is true, and DisplayAdvert tells the listener the video
+// available while VunglePlugin.Available is true, and DisplayAdvert tells the listeners the video
 // started, was watched to its end ("15.0#15.0") and ended, at once.
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace Plugins.Vungle
@@ -19,11 +18,6 @@ namespace Plugins.Vungle
 	{
 		/// <summary>Stand-in: whether a video is available (default true).</summary>
 		public static bool Available = true;
-		/// <summary>Stand-in: seconds of the video, reported as watched in full.</summary>
-		public static float VideoSeconds = 15f;
-
-		/// <summary>Who is told; when null, every IVungleListener on this object, else in the scene.</summary>
-		public IVungleListener Listener;
 
 		public void Run() { }
 		public void ShouldAutoRotate(bool autoRotate) { }
@@ -33,19 +27,18 @@ namespace Plugins.Vungle
 		public void DisplayAdvert()
 		{
 			if (!Available) return;
-			var secs = VideoSeconds.ToString("0.0", CultureInfo.InvariantCulture);
 			foreach (var l in Listeners())
 			{
 				l.OnVungleAdStart();
-				l.OnVungleView(secs + "#" + secs);
+				l.OnVungleView("15.0#15.0");
 				l.OnVungleAdEnd();
 			}
 		}
 
+		/// <summary>Every IVungleListener on this object, else in the scene.</summary>
 		List<IVungleListener> Listeners()
 		{
 			var result = new List<IVungleListener>();
-			if (Listener != null) { result.Add(Listener); return result; }
 			foreach (var c in GetComponents<MonoBehaviour>())
 				if (c is IVungleListener l) result.Add(l);
 			if (result.Count > 0) return result;
