@@ -1,12 +1,9 @@
-using System;
-using System.IO;
-
 namespace Base
 {
     /// <summary>
     /// Values shared by the whole game. AppRunner.Awake fills Market, PlayerAccounts, SecretKey,
-    /// SecretIv and ServerUrl (the last three from its inspector fields); ProfileFolder keeps its
-    /// default unless the start program sets another folder.
+    /// SecretIv and ServerUrl (the last three from its inspector fields); the start program sets
+    /// ProfileFolder.
     /// </summary>
     public static class GameVariables
     {
@@ -20,8 +17,6 @@ namespace Base
             AppStore
         }
 
-        private static string[] _playerAccounts = new string[0];
-
         public static MarketType Market = MarketType.GooglePlay;
 
         /// <summary>
@@ -29,8 +24,7 @@ namespace Base
         /// with "/profile/": ProfileManager moves a profile of another account aside by replacing
         /// that part with "/profile1/", "/profile2/" and so on. Files are named by appending to it.
         /// </summary>
-        public static string ProfileFolder =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".parking", "profile").Replace('\\', '/') + "/";
+        public static string ProfileFolder;
 
         /// <summary>
         /// Key and IV strings of the game server protocol (see Utils.Encryption).
@@ -43,12 +37,8 @@ namespace Base
 
         /// <summary>
         /// The device's accounts (e-mails); the profile belongs to the one whose MD5 is its
-        /// AccountKey. Never null: null is stored as an empty list.
+        /// AccountKey.
         /// </summary>
-        public static string[] PlayerAccounts
-        {
-            get { return _playerAccounts; }
-            set { _playerAccounts = value ?? new string[0]; }
-        }
+        public static string[] PlayerAccounts = new string[0];
     }
 }

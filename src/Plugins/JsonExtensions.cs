@@ -37,11 +37,6 @@ namespace Plugins
             using (var reader = new JsonTextReader(new System.IO.StringReader(json ?? string.Empty)) { DateParseHandling = DateParseHandling.None })
             {
                 token = JToken.ReadFrom(reader, LoadSettings);
-                // Anything but whitespace after the value makes the text invalid.
-                if (reader.Read())
-                {
-                    throw new JsonReaderException("Unexpected content after the JSON value.");
-                }
             }
 
             if (token.Type != type)

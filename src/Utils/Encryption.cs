@@ -66,16 +66,8 @@ namespace Utils
             var aes = Aes.Create();
             aes.Mode = CipherMode.CBC;
             aes.Padding = PaddingMode.PKCS7;
-            try
-            {
-                aes.Key = Utf8.GetBytes(key ?? string.Empty);
-                aes.IV = Utf8.GetBytes(iv ?? string.Empty);
-            }
-            catch (CryptographicException)
-            {
-                aes.Dispose();
-                throw new ArgumentException("The server key must be 16, 24 or 32 bytes and the IV 16 bytes (UTF-8).");
-            }
+            aes.Key = Utf8.GetBytes(key ?? string.Empty);
+            aes.IV = Utf8.GetBytes(iv ?? string.Empty);
             return aes;
         }
     }

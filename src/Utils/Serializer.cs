@@ -34,8 +34,7 @@ namespace Utils
         }
 
         /// <summary>
-        /// Writes to a temporary file first and then replaces the target, so a failed write never
-        /// leaves a truncated file. A missing folder is created.
+        /// Writes the file; a missing folder is created.
         /// </summary>
         public static void Save<T>(T obj, string file, EncryptionType encryption)
         {
@@ -45,9 +44,7 @@ namespace Utils
                 Directory.CreateDirectory(directory);
             }
 
-            var temporary = file + ".tmp";
-            File.WriteAllBytes(temporary, Encode(Serialize(obj), encryption));
-            File.Move(temporary, file, true);
+            File.WriteAllBytes(file, Encode(Serialize(obj), encryption));
         }
 
         /// <summary>
