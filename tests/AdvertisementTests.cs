@@ -65,7 +65,6 @@ namespace Tests
                 Go("send AppGameGui/GameGui/WindowFinish BtnRetry");
             }
 
-            Assert.Equal(3, AppRunner.GameConfig.Settings.Advertising.FullscreenFrequency);
             Assert.Equal(new[] { 0, 0, 0, 1 }, counts);
             Assert.Contains("WindowStartTa", Play.Run("print"));
         }

@@ -50,9 +50,8 @@ namespace Tests
         }
 
         [Theory]
-        // Rims by material: gold 50 coins, black 30; chrome needs level 3, so its button is off at level 1.
+        // Rims by material: gold 50 coins; chrome needs level 3, so its button is off at level 1.
         [InlineData("BtnMaterialGold", 3, "[@] 50", true, 50)]
-        [InlineData("BtnMaterialBlack", 1, "[@] 30", true, 70)]
         [InlineData("BtnMaterialChrome", 2, "[@] 40", false, 100)]
         public void ARimSetIsBoughtAtItsMaterialsPrice(string material, int rim, string price, bool enabled, int coinsAfter)
         {

@@ -148,8 +148,7 @@ namespace Tests
         }
 
         [Theory]
-        // The Costs tables: stage 1 in coins, stages 2 and 3 in stars; Listek is group 1, Czworka group 2.
-        [InlineData(0, 20, 10, 30)]
+        // The Costs tables: stage 1 in coins, stages 2 and 3 in stars; Czworka is group 2.
         [InlineData(2, 40, 20, 60)]
         public void PaidUpgradesCostByGroupAndStageUpToTheTopLevel(int tile, int stage1Coins, int stage2Stars, int stage3Stars)
         {

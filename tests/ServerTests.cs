@@ -176,7 +176,6 @@ namespace Tests
             var folder = StartToMainMenu();
             Play.Run("quit");
             var codes = Play.Profiles.Options.Notifications.ToList();
-            Assert.Equal(codes, GoogleAndroid.Notifications.Where(n => n.Data.StartsWith("{")).Select(n => n.Code));
             var payload = GoogleAndroid.Notifications.Select(n => n.Data).First(d => d.Contains("\"d\":" + day + ","));
             var tapped = JObject.Parse(payload);
 

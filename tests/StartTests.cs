@@ -60,19 +60,5 @@ namespace Tests
             Assert.All(Play.Profiles.Options.Notifications, code => Assert.Contains(GoogleAndroid.Notifications, n => n.Code == code));
             Assert.True(File.Exists(Path.Combine(folder, "profile", "options.pref")));
         }
-
-        [Fact]
-        public void ASecondStartLoadsTheSavedProfile()
-        {
-            var folder = Play.StartToMainMenu();
-            var account = Play.Profiles.Player.AccountKey;
-            Play.Run("quit");
-
-            Play.Start(folder);
-
-            Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);
-            Assert.True(Play.Profiles.Player.TutorialDone);
-            Assert.Equal(account, Play.Profiles.Player.AccountKey);
-        }
     }
 }

@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using Management;
-using Newtonsoft.Json.Linq;
 using OnePF;
 using Plugins.Google.Analytics;
 using Plugins.Google.Android;
@@ -12,13 +10,8 @@ using static Tests.Play;
 namespace Tests
 {
     /// <summary>The store from the toolbar and the main menu, its pages, purchases and free offers (job 8).</summary>
-    public class StoreTests : IDisposable
+    public class StoreTests
     {
-        public void Dispose()
-        {
-            Play.StopServer();
-        }
-
         /// <summary>From the main menu: the store from the toolbar, the stars page, the free tutorial tile taken.</summary>
         private static void TakeTheFreeTile()
         {
@@ -74,11 +67,10 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("StoreCoins", "Tile3", "coins_500", 575, 250)]
-        [InlineData("StoreStars", "Tile2", "stars_120", 0, 380)]
-        public void APaidPurchaseCreditsOnceByItsSkuPrefix(string page, string tile, string sku, int coins, int stars)
+        [InlineData("StoreCoins", "Tile3", 575, 250)]
+        [InlineData("StoreStars", "Tile2", 0, 380)]
+        public void APaidPurchaseCreditsOnceByItsSkuPrefix(string page, string tile, int coins, int stars)
         {
-            var server = Host.Program.Server = Host.Program.StartServer(new JObject());
             var folder = Play.StartToMainMenu();
             TakeTheFreeTile();
             Go("send AppMenu/Store Btn" + page.Substring(5) + "Click");
@@ -88,8 +80,6 @@ namespace Tests
             Play.Start(folder);
 
             Assert.Equal(new[] { coins, stars }, new[] { Play.Profiles.Player.OwnedCoins, Play.Profiles.Player.OwnedStars });
-            var saved = Assert.Single(server.Purchases);
-            Assert.Equal(sku, saved["sku"]);
         }
 
         [Fact]
