@@ -395,13 +395,15 @@ namespace Host
             var go = made as GameObject ?? (made as Component)?.gameObject;
             // "Components": type names, or type names with their values.
             if (go != null && Section("Components", key) is JContainer components)
-                foreach (var name in components is JObject named ? named.Properties().Select(p => p.Name) : components.Values<string>())
-                    if (go.GetComponent(TypeNamed(name)) == null)
-                    {
-                        var added = Add(go, TypeNamed(name));
-                        if ((components as JObject)?[name] is JObject given)
-                            Populate(added, given);
-                    }
+                foreach (var entry in components)
+                {
+                    var type = TypeNamed(entry is JProperty named ? named.Name : (string)entry);
+                    if (go.GetComponent(type) != null)
+                        continue;
+                    var added = Add(go, type);
+                    if (entry is JProperty { Value: JObject given })
+                        Populate(added, given);
+                }
             if (Section("Instances", key) is JObject values)
                 Populate(made, values);
             if (go != null && Section("Children", key) is JArray children)
