@@ -29,25 +29,29 @@ namespace Tests
             Assert.ThrowsAny<System.Exception>(() => Serializer.Load<ProfilePlayer>(file + ".missing", Serializer.EncryptionType.Byte));
         }
 
-        [Fact]
-        public void AProfileOfAnotherAccountIsMovedAsideAndANewOneBegins()
+        [Theory]
+        // A device with no accounts keys its profile by the device id, and keeps it.
+        [InlineData(new string[0], new string[0], SceneType.MainMenu)]
+        [InlineData(new[] { "player@localhost" }, new[] { "someone@else" }, SceneType.TutorialWindow)]
+        public void AProfileOfAnotherAccountIsMovedAsideAndANewOneBegins(string[] before, string[] after, SceneType shown)
         {
-            var folder = Play.StartToMainMenu();
-            Play.Run("quit");
             var device = Host.Scenes.Inspector["Device"];
             var accounts = device["Emails"];
-            device["Emails"] = new JArray("someone@else");
             try
             {
+                device["Emails"] = new JArray(before);
+                var folder = Play.StartToMainMenu();
+                Play.Run("quit");
+                device["Emails"] = new JArray(after);
                 Play.Start(folder);
+
+                Assert.Equal(shown, Play.Menu.ActiveScene);
+                Assert.Equal(shown == SceneType.TutorialWindow, File.Exists(Path.Combine(folder, "profile1", "player.pref")));
             }
             finally
             {
                 device["Emails"] = accounts;
             }
-
-            Assert.Equal(SceneType.TutorialWindow, Play.Menu.ActiveScene);
-            Assert.True(File.Exists(Path.Combine(folder, "profile1", "player.pref")));
         }
 
         [Fact]

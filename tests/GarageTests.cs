@@ -72,6 +72,21 @@ namespace Tests
             Assert.Equal(96, garage.Statistics.Speed.Bar.width);
         }
 
+        [Fact]
+        public void BackFromTheModePickerShowsTheGarageModelOnlyOnceThePickerHasHidden()
+        {
+            Play.StartWithStarter();
+            Play.Go("click AppMenu/GarageMenu/BtnDrive");
+            var model = Play.Menu.GarageMenu.GarageModel;
+            Assert.False(model.activeSelf);
+            Play.Run("back");
+            Assert.True(Play.Menu.GameMode.IsVisible);
+            Assert.False(model.activeSelf);
+            Play.Run("seconds 3");
+            Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
+            Assert.True(model.activeSelf);
+        }
+
         [Theory]
         // Martini at its level: its price; Czworka (level 4) at level 1: its price and 3 levels' skip price.
         [InlineData(1, 100, 0, 13, 12, 2, 1)]

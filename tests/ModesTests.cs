@@ -156,6 +156,13 @@ namespace Tests
             Run("seconds 3");
             Assert.Equal(GameRunInfo.ParkActionType.Crashed, Finish.ParkAction);
             Assert.Equal(0, Level(AppRunner.GameModeType.LostInAction, 1).ProgressPoints);
+
+            // A maze with no bonus stars, loaded after one with a star, draws none.
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Obstacle>());
+            Stage.MazeLevel.AddStars = 0;
+            Go("send AppGameGui/GameGui/WindowFinish BtnRetry", StartLevel);
+            Assert.Equal(0, Stage.MazeBonusStars);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
         }
 
         [Fact]

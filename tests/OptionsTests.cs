@@ -50,5 +50,18 @@ namespace Tests
             Assert.True(controls.InterfaceObject.activeSelf && !controls.SteeringWheel.gameObject.activeSelf);
             Assert.Same(controls.SteeringWheel.transform.parent, controls.Brakes.transform.parent);
         }
+
+        [Fact]
+        public void TheDevelopersUnlockCompletesEachStageOnceForThePickedCar()
+        {
+            Play.StartToMainMenu();
+            Play.Profiles.ActionEarn(1000, 1000);
+            Run("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnCars", "click AppMenu/CarPicker/InterfaceObject/Tiles1/Button",
+                "send AppMenu/GarageMenu/UnlockPanel BtnUnlockClick", "send AppMenu/GarageMenu/UnlockWindow BtnUnlockOk",
+                "send AppMenu/Options BtnDevUnlockAll", "send AppMenu/Options BtnDevUnlockAll");
+            var stages = Play.Profiles.Player.CompletedStages;
+            Assert.Equal(5, stages.Count);
+            Assert.All(stages, s => Assert.Equal((byte)Management.AppRunner.CarType.Martini, s.Car));
+        }
     }
 }

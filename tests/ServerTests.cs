@@ -96,6 +96,8 @@ namespace Tests
             var score = server.Scores.Single();
             Assert.Equal(new[] { 1, 1, 0 }, new[] { score.Level, score.Pid, Play.Profiles.Player.Statistics.Totals.WorldRecord });
             Assert.InRange(score.Time, 1000, 1200);
+            Go("send AppGameGui/GameGui/WindowFinish BtnRetry");
+            Assert.False(Park(12).WorldsBestTime);
 
             Play.Run("quit");
             StartToMainMenu(folder: folder);

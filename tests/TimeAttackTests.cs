@@ -105,6 +105,8 @@ namespace Tests
         [InlineData(24, 2, GameRunInfo.ParkActionType.Parked)]
         [InlineData(40, 1, GameRunInfo.ParkActionType.Parked)]
         [InlineData(50, 0, GameRunInfo.ParkActionType.TooSlow)]
+        // Past 655.35 s the time no longer fits the leaderboard's hundredths; the best time keeps it.
+        [InlineData(700, 0, GameRunInfo.ParkActionType.TooSlow)]
         public void StarsGoByTheLevelsThreeTimes(int seconds, int stars, GameRunInfo.ParkActionType action)
         {
             ToLevels();
@@ -112,6 +114,7 @@ namespace Tests
             Drive(seconds, "0 0 15");
             Assert.Equal(action, Finish.ParkAction);
             Assert.Equal(new[] { stars, stars }, new[] { Level(1).ProgressPoints, Player.OwnedStars });
+            Assert.InRange(Level(1).BestTime, seconds, seconds + 2);
         }
 
         [Theory]

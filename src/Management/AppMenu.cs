@@ -234,11 +234,11 @@ namespace Management
             ActiveScene = to;
 
             // The garage model is turned on before the old panel hides, unless the player comes
-            // from Store, Mechanic or StagePicker. Those three hide the model, so the model is
+            // from Store, Mechanic or GameModePicker. Those three hide the model, so the model is
             // restored after the hide step below.
             if (IsGarageScene(to) && from != UserInterface.UserInterfaceHelper.SceneType.Store &&
                 from != UserInterface.UserInterfaceHelper.SceneType.CarMechanic &&
-                from != UserInterface.UserInterfaceHelper.SceneType.StagePicker)
+                from != UserInterface.UserInterfaceHelper.SceneType.GameModePicker)
             {
                 GarageMenu.GarageModel.SetActive(true);
                 CameraDepthFix.SetActive(false);
@@ -1071,8 +1071,7 @@ namespace Management
                     foreach (Dictionary<string, object> value in (List<object>)response["ads"])
                     {
                         short an = -1;
-                        short.TryParse(value["n"].ToString(), out an);
-                        if (an == -1) continue;
+                        if (!short.TryParse(value["n"].ToString(), out an) || an == -1) continue;
                         var adNetwork = new SettingsAdNetwork
                         {
                             AdNetwork = (AppAdvertisement.AdNetworkType) an

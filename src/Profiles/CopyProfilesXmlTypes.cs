@@ -343,6 +343,7 @@ namespace Profiles
     {
       StageType = stageType;
       GameMode = gameMode;
+      Car = car;
     }
   }
 

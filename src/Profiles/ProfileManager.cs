@@ -41,7 +41,8 @@ namespace Profiles
 
             InitializePlayer( gameVersion );
 
-            var emptyAccount = false;
+            // A key made from the device id (no accounts when it was made) belongs to this device.
+            var emptyAccount = Player.AccountKey == Encryption.Md5Sum( SystemInfo.deviceUniqueIdentifier );
             foreach (var account in GameVariables.PlayerAccounts)
             {
                 if (Player.AccountKey != Encryption.Md5Sum( account ))

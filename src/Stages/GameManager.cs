@@ -752,10 +752,10 @@ namespace Stages
                     _stageManager.Level.Number == _stageManager.LevelsCount, _carController.LevelDistance, _profilePlayerLevel.Attempt, _parkingStreak);
 
                 // Time is kept in hundredths of a second. 12.345 s rounds to 1235, and rideTime
-                // becomes 12.35. The ushort cast keeps only the low 16 bits, so values above 65535
-                // (655.35 s) wrap around.
-                ushort time = (ushort)Mathf.RoundToInt(_rideTime*100);
-                float rideTime = time*0.01f;
+                // becomes 12.35. The leaderboard's ushort holds at most 65535 (655.35 s), past
+                // the 60000 UpdateScore accepts; rideTime keeps the whole time.
+                ushort time = (ushort)Mathf.Min(Mathf.RoundToInt(_rideTime*100), ushort.MaxValue);
+                float rideTime = Mathf.RoundToInt(_rideTime*100)*0.01f;
 
                 int progressOld = _profilePlayerLevel.ProgressPoints;
                 int progressNew = 0;
@@ -1033,8 +1033,8 @@ namespace Stages
             if (Application.internetReachability == NetworkReachability.NotReachable)
                 return false;
 
-            // A level with no stored score is still submitted and reported as a world best,
-            // without adding a local entry. A stored time equal to or better than the new one
+            // A level with no stored score is submitted and reported as a world best, and its
+            // time becomes the local entry. A stored time equal to or better than the new one
             // stops the submission. For example, stored 1500 and new 1499 is submitted.
             if (_scores.ContainsKey(level))
             {
@@ -1046,6 +1046,10 @@ namespace Stages
                 _scores[level] = new ScoreData(true, time);
                 ++_profileManager.Player.Statistics.Totals.WorldRecord;
                 AppRunner.Achieve(AppRunner.AchievementsTypes.WorldRecordBreaker);
+            }
+            else
+            {
+                _scores[level] = new ScoreData(true, time);
             }
 
             Dictionary <string, object> data = new Dictionary<string, object>()

@@ -548,12 +548,10 @@ namespace Stages
     private void PrepareAddRewards()
     {
       MazeBonusStars = 0;
+      _addRewardsPositions = new List<Vector2>();
 
       if (MazeLevel.AddStars > 0)
       {
-        // The list is only reset when stars are allowed; with AddStars at 0, stars from an earlier
-        // maze are still drawn by CreateAddRewards.
-        _addRewardsPositions = new List<Vector2>();
 
         for (int i = 0; i < MazeLevel.AddStars; i++)
         {
