@@ -77,13 +77,14 @@ namespace Tests
 
             var f = Player.UnlockedFeatures;
             Func<int> gifts = () => Player.OwnedStars + Player.OwnedCoins + f.FreeFlashbacks + f.FreeRefuels + f.FreeRepairs + f.FreeSkipLevel;
+            Func<int> draw = () => { UnityEngine.Random.seed = (int)UnityEngine.Time.time; return UnityEngine.Random.Range(0, 100); };
             for (var gift = 1; gift <= 2; gift++)
             {
                 var before = gifts();
-                UnityEngine.Random.seed = (int)UnityEngine.Time.time; // the gift's own draw: 50-59 gives nothing
-                var empty = UnityEngine.Random.Range(0, 100) is >= 50 and < 60;
+                while (gift == 1 && draw() is < 50 or >= 60)
+                    Run("seconds 1"); // the first gift's own draw (seeded with the second) lands in 50-59
                 Run("send AppMenu/LevelUp BtnGift" + gift);
-                Assert.Equal(!empty, gifts() > before);
+                Assert.True(gifts() > before);
                 Run("seconds 3");
             }
             Assert.Equal(SceneType.MainMenu, Play.Menu.ActiveScene);

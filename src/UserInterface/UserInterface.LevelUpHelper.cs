@@ -201,18 +201,16 @@ namespace UserInterface
 			UnityEngine.Random.seed = (int)(Time.time);
 			int r = UnityEngine.Random.Range(0, 100);
 			
-			// Range(0, 100) gives 0..99. Stars take 0-49, coins 60-74, rewinds 75-89, refuels
-			// 90-94, repairs 95-98 and level skip 99. Rolls 50-59 match no branch, so only the
-			// opened sprite shows and the earlier icon is reused.
-			if (r >= 0 && r < 50)
+			// Range(0, 100) gives 0..99. Stars take 0-59, coins 60-74, rewinds 75-89, refuels
+			// 90-94, repairs 95-98 and level skip 99.
+			if (r >= 0 && r < 60)
 			{
 				GiftChoosen.spriteName = GiftStars;
 				int amount = 0;
-				// Rolls 0-4 give 10 per level and 6-14 give 7; roll 5 falls to the else branch and
-				// gives 3.
+				// Rolls 0-4 give 10 per level, 5-14 give 7 and the rest give 3.
 				if (r >= 0 && r < 5)
 					amount = 10;
-				else if (r >= 6 && r < 15)
+				else if (r >= 5 && r < 15)
 					amount = 7;
 				else
 					amount = 3;
