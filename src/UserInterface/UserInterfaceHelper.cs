@@ -529,7 +529,7 @@ namespace UserInterface
 			// shows or hides the panel.
 			if( !IsInitialized )
 			{
-				ShowTween = InterfaceObject.GetComponent<UITweener>();
+				ShowTween = InterfaceObject != null ? InterfaceObject.GetComponent<UITweener>() : null;
 
 				Initialize();
 
