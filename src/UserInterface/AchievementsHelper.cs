@@ -71,9 +71,8 @@ namespace UserInterface {
                 var currentDone = false;
                 var counter = 0;
                 var config = Managers.Runner.Config.Achievements.FirstOrDefault(ct => ct.Id == tile.Id);
-                // Stops at the first tile with no config entry, so later tiles are left as they
-                // were.
-                if (config == null) break;
+                // A tile with no config entry is skipped; the later tiles are still refreshed.
+                if (config == null) continue;
                 tile.Tile.NewAchi.SetActive(achievements.Exists(p => p.Id == config.Id && !p.HaveSeen));
                 for (int i = 0; i < config.Progress.Length; i++)
                 {

@@ -170,6 +170,7 @@ namespace UserInterface
                 Destroy(renderTexture);
 
                 byte[] bytes = screenShot.EncodeToPNG();
+                Destroy(screenShot);
                 string filename = GameVariables.ProfileFolder + "plates.png";
                 File.WriteAllBytes(filename, bytes);
             }

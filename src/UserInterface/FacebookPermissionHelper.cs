@@ -52,14 +52,18 @@ namespace UserInterface
 			// main menu scene
 			if( Managers.AppMenu != null )
 			{
-				// The menu manager takes precedence; if neither manager exists, the callback is
-				// stored but no window is shown.
+				// The menu manager takes precedence; if neither manager exists, no window is
+				// shown and the flag is cleared again.
 				StartCoroutine( HideAppMenu() );
 			}
 			// new game main scene
 			else if( Managers.AppGameGui != null )
 			{
 				StartCoroutine( HideAppGameMenu() );
+			}
+			else
+			{
+				WindowIsVisible = false;
 			}
 		}
 
@@ -106,9 +110,10 @@ namespace UserInterface
 			// hide active scene
 			switch ( a.ActiveScene )
 			{
-			// When LevelUp is active, nothing is hidden and this window never opens. _prevStage is
-			// still LevelUp, so the restore does nothing either.
+			// When LevelUp is active, nothing is hidden and this window does not open, so the
+			// flag is cleared again. _prevStage is still LevelUp, so the restore does nothing either.
 			case SceneType.LevelUp:
+				WindowIsVisible = false;
 				yield break;
 
 			// The valet panel and the Facebook panel are hidden before the main menu. ShowAppMenu
@@ -275,6 +280,7 @@ namespace UserInterface
 			switch ( a.ActiveScene )
 			{
 			case SceneType.LevelUp:
+				WindowIsVisible = false;
 				yield break;
 
 			case SceneType.Store:

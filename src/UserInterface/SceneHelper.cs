@@ -22,6 +22,7 @@ namespace UserInterface
         #endregion
         #region Private fields
         private List<StageTile> _tiles = new List<StageTile>();
+        private string _hardFormat;
         #endregion
         #region Public methods
         #endregion
@@ -49,9 +50,9 @@ namespace UserInterface
             if (visible)
             {
                 NormalDescr.text = string.Format(GameLocalization.StagePicker.NormalDescription, AppRunner.GameConfig.DifficultyNormalSeconds);
-                // The format string is the label's current text, so its placeholders are filled on
-                // the first show and later shows reuse the already formatted text.
-                HardDescr.text = string.Format(HardDescr.text, AppRunner.GameConfig.DifficultyHardStars, AppRunner.GameConfig.DifficultyHardExperience * AppRunner.GameConfig.Settings.Economy.ExperienceMultiplier);
+                // The format string is the label's text as the scene gives it, kept on the first
+                // show, so every show fills its placeholders with the current values.
+                HardDescr.text = string.Format(_hardFormat ?? (_hardFormat = HardDescr.text), AppRunner.GameConfig.DifficultyHardStars, AppRunner.GameConfig.DifficultyHardExperience * AppRunner.GameConfig.Settings.Economy.ExperienceMultiplier);
                 DifficultyPanel.SetActive(Managers.Runner.GameMode == AppRunner.GameModeType.TimeAttack);
                 Reset();
                 DiffNormal.value = Managers.Profiles.Options.Difficulty == 0;

@@ -28,15 +28,17 @@ namespace UserInterface
         {
             if (visible)
             {
-                // Only the icon that does not apply is hidden, never re-shown, so reusing this
-                // window with the other reward type leaves both icons hidden.
+                // The icon that applies is shown and the other hidden, so reusing this window
+                // with the other reward type shows that type's icon.
                 if(CoinsReward)
                 {
                     StarIcon.gameObject.SetActive(false);
+                    CoinIcon.gameObject.SetActive(true);
                 }
                 else
                 {
                     CoinIcon.gameObject.SetActive(false);
+                    StarIcon.gameObject.SetActive(true);
                 }
 
                 CoinsLabel.text = RewardValue.ToString();
