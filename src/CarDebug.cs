@@ -53,7 +53,7 @@ public class CarDebug : MonoBehaviour
         _angle = _steer * _calibration.OuterWheelMaxAngle * Mathf.Deg2Rad * _speed * _direction * _calibration.MaxAngleTurningCalibration * (_direction < 0 ? _calibration.ReversedTurnCalibration : 1);
 
         _selectedPrefab.transform.Translate(_frontVector * (speed * _direction));
-        _selectedPrefab.transform.RotateAround(_pivotPosition, _upVector, _angle);
+        _selectedPrefab.transform.RotateAround(_selectedParts.PivotPoint.parent.TransformPoint(_pivotPosition), _upVector, _angle);
 
         _selectedParts.Wheels.FL.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FL.Wheel.localEulerAngles.x, angle1_grad, _selectedParts.Wheels.FL.Wheel.localEulerAngles.z);
         _selectedParts.Wheels.FR.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FR.Wheel.localEulerAngles.x, angle2_grad, _selectedParts.Wheels.FR.Wheel.localEulerAngles.z);

@@ -371,7 +371,7 @@ namespace Cameras
 
                 case CameraViewType.Front:
                     StartAngle.y = _startAngleBackup.y;
-                    StartAngle.x = directionChange && CarDirection > 0 ? 0 : 180;
+                    StartAngle.x = directionChange && CarDirection < 0 ? 0 : 180;
                     break;
 
                 case CameraViewType.Left:

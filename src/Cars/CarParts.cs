@@ -151,7 +151,7 @@ namespace Cars
 
         void OnDestroy()
         {
-            Current = null;
+            if (Current == this) Current = null;
             Materials.ShadowMaterial.mainTexture = null;
 
             if (IsNewCar)
