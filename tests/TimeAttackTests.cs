@@ -130,6 +130,33 @@ namespace Tests
         }
 
         [Fact]
+        public void TheNewSteeringCountsTheDrivenDistance()
+        {
+            ToLevels();
+            Pick(1);
+            Run("set Stage/PlayerCar NewSteering True");
+            Drive(1, "0 0 15");
+            Assert.Equal(GameRunInfo.ParkActionType.Parked, Finish.ParkAction);
+            Assert.True(Finish.LevelDistance > 0);
+        }
+
+        [Fact]
+        public void RealReflectionsTakeTheirHiddenCameraAwayWithTheLevel()
+        {
+            Play.StartToMainMenu();
+            Go("click AppMenu/MainMenu/InterfaceObject/BtnSettings", "send AppMenu/Options OptionReflections1", "back");
+            Play.UnlockStarter();
+            Go("click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
+            Pick(1);
+            Assert.Equal(1, CubemapCameras);
+            Go("back", "send AppGameGui/Pause BtnMainMenu");
+            Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);
+            Assert.Equal(0, CubemapCameras);
+        }
+
+        private static int CubemapCameras => UnityEngine.Engine.AllGameObjects.Count(g => g.name == "CubemapCamera");
+
+        [Fact]
         public void PracticeUsesNoFuelGivesNoRewardAndRestartsTheLevel()
         {
             ToLevels();

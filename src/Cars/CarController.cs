@@ -523,6 +523,7 @@ namespace Cars
             _srodekObrotu = rearOuter.position + rearOuter.right * _bokB;
 
              _odcinekDrogi = Speed * kmh2ms * Time.deltaTime;
+            LevelDistance += _odcinekDrogi;
 
             // Arc length over radius gives the turn in radians, e.g. 0.5 m on a 5 m radius turns
             // about 5.7 degrees.

@@ -77,7 +77,7 @@ namespace Cars
 
         void OnDisable()
         {
-            DestroyImmediate(_cam);
+            DestroyImmediate(_cam.gameObject);
             DestroyImmediate(_cTex);
         }
     }

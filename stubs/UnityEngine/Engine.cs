@@ -67,9 +67,10 @@ namespace UnityEngine
                 if (!b.destroyed && b.gameObject.activeInHierarchy) Messages.Send(b, "OnLevelWasLoaded", Application.LevelIndex(name), true);
         }
 
+        // DontDestroyOnLoad objects, and hidden objects that are never saved with a scene (HideAndDontSave).
         static bool KeptOnLoad(GameObject root)
         {
-            return root.SelfAndDescendants(true).Any(g => g.keepOnLoad);
+            return root.hideFlags == HideFlags.HideAndDontSave || root.SelfAndDescendants(true).Any(g => g.keepOnLoad);
         }
 
         internal static AsyncOperation QueueLoad(string name, bool additive)
