@@ -192,9 +192,9 @@ namespace Cars
 
         public void Initialize(GameManager gameManager, CarPrefab carPrefab, CarParts carParts, ProfileManager profileManager, ControlsHelper controls, Camera guiCamera, ProfilePlayerCar playerCar)
         {
-            // Android input is required here, and later code also uses ControllerAndroid in every
-            // mode.
-            if (ControllerType == CarControllerType.Android && ControllerAndroid == null) throw new MissingComponentException("Missing component: CarInputAndroid");
+            // Android input is required in every mode, since later code uses ControllerAndroid in
+            // each of them.
+            if (ControllerAndroid == null) throw new MissingComponentException("Missing component: CarInputAndroid");
 
             _transform = transform;
             _gameManager = gameManager;

@@ -4,14 +4,15 @@ namespace Cars
     using Base;
 
     /// <summary>
-    /// Exists only while editing; any instance destroys itself as soon as it wakes.
+    /// Exists only while editing; any instance destroys itself as soon as it wakes in play.
     /// </summary>
     [ExecuteInEditMode]
     public class CarPositioner : BaseBehaviour
     {
         void Awake()
         {
-            Destroy(this);
+            if (Application.isPlaying)
+                Destroy(this);
         }
     }
 }
