@@ -116,9 +116,10 @@ namespace UserInterface
             {
                 var diff = Managers.Profiles.Player.ValetParking.NextWork.Value - DateTime.Now;
 
-                // Once the time has passed the loop yields nothing: it stops and rebuilds the
-                // panel if that is visible, otherwise it keeps looping within the same frame.
-                if (diff.TotalSeconds < 0)
+                // Once work is available (the time has passed and the tutorial is done) the loop
+                // yields nothing: it stops and rebuilds the panel if that is visible, otherwise it
+                // keeps looping within the same frame.
+                if (IsAvailable)
                 {
                     if (_panelVisible)
                     {
@@ -214,9 +215,9 @@ namespace UserInterface
             Managers.Runner.Car = _car;
             Managers.Runner.Stage = AppRunner.GameConfig.Settings.ValetParking.Stages[UnityEngine.Random.Range(0, AppRunner.GameConfig.Settings.ValetParking.Stages.Count)];
             var stage = Managers.Runner.Config.Stages.FirstOrDefault(s => s.Type == Managers.Runner.Stage);
-            // Random.Range on ints leaves out the upper bound, so the highest level number,
-            // stage.Levels, is never picked.
-            Managers.Runner.Level = UnityEngine.Random.Range(1, stage.Levels);
+            // Random.Range on ints leaves out the upper bound, so it is one past the highest
+            // level number, stage.Levels.
+            Managers.Runner.Level = UnityEngine.Random.Range(1, stage.Levels + 1);
 
             AppRunner.CarInfo.Type = _car;
             // A temporary random car: colour, rims and each upgrade 0 to 2, because the int upper
