@@ -175,6 +175,8 @@ namespace Tests
             Go("send AppMenu/ValetParking BtnStartMission", "seconds 2", "send AppGameGui/GameGui/WindowStartVp BtnStart");
             Assert.DoesNotContain(AppRunner.CarInfo.Owned, Player.UnlockedCars);
             Assert.Single(Player.UnlockedCars);
+            // A valet start needs no fuel and takes none from the customer's car.
+            Assert.Equal(10, AppRunner.CarInfo.Owned.CurrentFuel);
             Run("move Stage/PlayerCar 0 0 1");
             Park();
             Run("seconds 6");

@@ -362,11 +362,12 @@ namespace UserInterface
         }
         /// <summary>
         /// Deducts fuel, saves the profile and animates the toolbar. Skipped in the newbies area,
-        /// while unlimited fuel/repair is active, and in practice mode.
+        /// in valet parking (its start needs no fuel), while unlimited fuel/repair is active, and
+        /// in practice mode.
         /// </summary>
         public void ConsumeFuel()
         {
-            if (Managers.Runner.Stage == AppRunner.StageType.NewbiesArea)
+            if (Managers.Runner.Stage == AppRunner.StageType.NewbiesArea || Managers.Runner.GameMode == AppRunner.GameModeType.ValetParking)
             {
                 return;
             }
@@ -379,8 +380,6 @@ namespace UserInterface
                 return;
             }
             // Must match the fuel requirement in StartGame for free ride (3) and the default (1).
-            // Valet parking deducts 1 here although its start check needs 0, so a car with 0 fuel
-            // can drop to -1.
             var amount = Managers.Runner.GameMode == AppRunner.GameModeType.FreeRide ? 3 : 1;
             AppRunner.CarInfo.Owned.CurrentFuel -= amount;
             Managers.Profiles.Save(true, false);
@@ -389,8 +388,9 @@ namespace UserInterface
             Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Fuel, -amount);
         }
         /// <summary>
-        /// Adds one point of damage and saves, with the same three exemptions as ConsumeFuel. There
-        /// is no upper clamp here; StartGame only blocks when damage equals MaxDamage exactly.
+        /// Adds one point of damage and saves, skipped in the newbies area, while unlimited
+        /// fuel/repair is active, and in practice mode. There is no upper clamp here; StartGame
+        /// only blocks when damage equals MaxDamage exactly.
         /// </summary>
         public void ConsumeDamage()
         {
