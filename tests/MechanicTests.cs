@@ -132,6 +132,8 @@ namespace Tests
         [InlineData(1000, 6, 2)]
         [InlineData(440, 4, 3)]
         [InlineData(100000, 8, 0)]
+        // The clock set back since the quit: nothing comes back, nothing is taken.
+        [InlineData(-1000, 4, 3)]
         public void TimeAwayRegeneratesByWholeOffIntervalsAtTheNextStart(int secondsAway, int fuel, int damage)
         {
             var folder = Play.StartWithStarter();

@@ -331,10 +331,10 @@ namespace UserInterface
                 return;
             }
 
-            // Uses local wall-clock time since the last quit. If the clock was moved back, seconds
-            // is negative and the points come out negative or zero.
+            // Uses local wall-clock time since the last quit. If the clock was moved back, no time
+            // counts as passed.
             var diff = DateTime.Now - Managers.Profiles.Player.LastGame.QuitDate;
-            var seconds = diff.TotalSeconds;
+            var seconds = Math.Max(0, diff.TotalSeconds);
 
             // Integer division counts only whole intervals. With 1000 seconds away and an interval
             // of 300, 3 fuel points come back. The result is clamped to MaxFuel and to zero
@@ -347,8 +347,8 @@ namespace UserInterface
 
         public void RefuelAfterAd()
         {
-            // An ad always refuels completely. The float text still shows _refuelPoints, which is
-            // the affordable amount from the last Recalculate.
+            // An ad always refuels completely, and the float text shows the points it added.
+            var points = _calib.GasPoints - Car.Owned.CurrentFuel;
             Car.Owned.CurrentFuel = _calib.GasPoints;
             Managers.Profiles.Player.Statistics.Totals.RefuelsAds++;
             Managers.Profiles.Save();
@@ -356,12 +356,12 @@ namespace UserInterface
             if (InGameMechanic)
             {
                 Managers.AppGameGui.Toolbar.UpdateToolbar();
-                Managers.AppGameGui.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Fuel, _refuelPoints);
+                Managers.AppGameGui.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Fuel, points);
             }
             else
             {
                 Managers.AppMenu.Toolbar.UpdateToolbar();
-                Managers.AppMenu.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Fuel, _refuelPoints);
+                Managers.AppMenu.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Fuel, points);
             }
 
             AppRunner.Achieve(AppRunner.AchievementsTypes.MechanicAdverts);
@@ -370,6 +370,7 @@ namespace UserInterface
 
         public void RepairAfterAd()
         {
+            var points = Car.Owned.CurrentDamage;
             Car.Owned.CurrentDamage = 0;
             Managers.Profiles.Player.Statistics.Totals.RepairsAds++;
             Managers.Profiles.Save();
@@ -377,12 +378,12 @@ namespace UserInterface
             if (InGameMechanic)
             {
                 Managers.AppGameGui.Toolbar.UpdateToolbar();
-                Managers.AppGameGui.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Damage, _repairPoints);
+                Managers.AppGameGui.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Damage, points);
             }
             else
             {
                 Managers.AppMenu.Toolbar.UpdateToolbar();
-                Managers.AppMenu.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Damage, _repairPoints);
+                Managers.AppMenu.Toolbar.AnimateToolbarFloatText(ToolbarHelper.ToolbarFloatType.Damage, points);
             }
 
             AppRunner.Achieve(AppRunner.AchievementsTypes.MechanicAdverts);
