@@ -122,6 +122,8 @@ namespace Tests
             Go("send AppMenu/Store BtnFreeOffersClick");
             var offers = Play.Menu.StoreFreeOffers;
             Assert.Equal("NOT AVAILABLE", offers.FacebookLike.ButtonLabel.text);
+            // The like tile slides in beside the others from where Reset parked it.
+            Assert.Equal(offers.FacebookLike.VisiblePosition, offers.FacebookLike.Holder.transform.localPosition);
 
             Go("send AppMenu/StoreFreeOffers BtnAdColonyVideo");
             Assert.Equal(255, Play.Profiles.Player.OwnedStars);

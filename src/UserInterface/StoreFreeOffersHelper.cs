@@ -133,17 +133,18 @@ namespace UserInterface
         }
 
         /// <summary>
-        /// Returns how long the caller should wait: 0.8 s when the third tile animates (0.3 s delay
+        /// Returns how long the caller should wait: 0.8 s when the last tile animates (0.3 s delay
         /// + 0.5 s tween), 0.1 s less otherwise.
         /// </summary>
         private float Animate(bool visible)
         {
             Animate(TapJoyWall, visible, 0.0f);
             Animate(AdColonyVideo, visible, 0.1f);
+            Animate(FacebookLike, visible, 0.2f);
 
             var time = 0.8f;
 
-            // The third tile slides in only on Google Play and only until the reward has been
+            // The last tile slides in only on Google Play and only until the reward has been
             // earned; on hide it slides out only if it is showing.
             if (visible && !UserInterfaceHelper.Managers.Profiles.Player.GooglePlusOneDone && GameVariables.Market == GameVariables.MarketType.GooglePlay)
             {
