@@ -99,6 +99,12 @@ namespace Tests
             Assert.Equal(3, Level(1).ProgressPoints);
             Go("click AppMenu/MainMenu/InterfaceObject/BtnGarage", "click AppMenu/GarageMenu/BtnDrive", "send AppMenu/GameMode GameModeTa", Stage);
             Assert.DoesNotContain(true, Locks);
+
+            // A skip after a crash on the last level leaves to the garage.
+            Pick(4);
+            Drive(1, "8 0 6");
+            Press("BtnSkipLevel");
+            Assert.Equal(SceneType.Garage, Play.Menu?.ActiveScene);
         }
 
         [Theory]

@@ -700,7 +700,7 @@ namespace UserInterface
             _failureOptionsReady = false;
             // Skipping the last level of a stage leaves to the garage instead of loading another
             // level.
-            if (RunInfo.ParkAction == GameRunInfo.ParkActionType.StageCompleted)
+            if (RunInfo.LastLevel)
                 BtnFinish(button);
             else
                 StartCoroutine(ShowScene(SceneType.None, "WinFinish_BtnSkipLevel"));
