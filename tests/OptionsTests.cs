@@ -21,6 +21,7 @@ namespace Tests
             foreach (var option in new[] { "MuteSound", "MuteMusic", "Tilt", "InvertLayout", "Notifications" })
                 Play.Run("send AppMenu/Options Option" + option);
             Play.Menu.Options.LanguageMenu.value = "lang_pl";
+            Play.Menu.Options.LayoutAlpha.value = 0.5f;
             Assert.False(Serializer.Load<ProfileOptions>(file, Serializer.EncryptionType.Byte).Sound.MuteSound);
 
             Run("back");
@@ -49,6 +50,9 @@ namespace Tests
             Assert.Same(controls.ControlsInverted.MainHolder, controls.InterfaceObject);
             Assert.True(controls.InterfaceObject.activeSelf && !controls.SteeringWheel.gameObject.activeSelf);
             Assert.Same(controls.SteeringWheel.transform.parent, controls.Brakes.transform.parent);
+            // The layout alpha holds when the controls show again after a pause.
+            Run("back", "send AppGameGui/Pause BtnResume");
+            Assert.Equal((0.5f, 0.5f), (controls.Accelerator.Sprite.color.a, controls.Brakes.Sprite.color.a));
         }
     }
 }

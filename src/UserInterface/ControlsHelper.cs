@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using UnityEngine;
 using Management;
@@ -32,6 +33,10 @@ namespace UserInterface
 
         private LastIndicator _lastIndicator;
         private float _lastIndicatorValue;
+        /// <summary>
+        /// Each sprite's own alpha, before the layout alpha was applied to it.
+        /// </summary>
+        private readonly Dictionary<UIWidget, float> _ownAlpha = new Dictionary<UIWidget, float>();
 
         public event Action OnRefreshedInvertedLayout;
 
@@ -93,8 +98,8 @@ namespace UserInterface
             }
             else
             {
-                // Multiplies the current alpha, so each show dims the sprites further unless their
-                // colour is reset elsewhere, for example in Reset for the brakes and gears.
+                // Scales each sprite's own alpha, as the scene or Reset set it, so showing again
+                // does not dim the sprites further.
                 RefreshLayoutAlpha(
                     SteeringWheel.Sprite,
                     Accelerator.Sprite,
@@ -129,11 +134,14 @@ namespace UserInterface
         /// </summary>
         public void Reset(SerialWinningConditions conditions)
         {
-            // Disabled controls are tinted translucent red. Note that this also overwrites any
-            // layout alpha applied earlier.
+            // Disabled controls are tinted translucent red. This overwrites any layout alpha
+            // applied earlier, so the next show scales these alphas as their own.
             Brakes.Sprite.color = conditions.CanBrake ? Color.white : new Color(1, 0, 0, 0.3f);
             Gears.Sprite.color = conditions.CanShiftGears ? Color.white : new Color(1, 0, 0, 0.3f);
             Gears.Sprite2.color = conditions.CanShiftGears ? Color.white : new Color(1, 0, 0, 0.3f);
+            _ownAlpha.Remove(Brakes.Sprite);
+            _ownAlpha.Remove(Gears.Sprite);
+            _ownAlpha.Remove(Gears.Sprite2);
         }
         public void RefreshGears(int direction)
         {
@@ -286,7 +294,8 @@ namespace UserInterface
             foreach(var control in controls)
             {
                 var c = control.color;
-                c.a *= Managers.Profiles.Options.Graphics.LayoutAlpha;
+                if (!_ownAlpha.ContainsKey(control)) _ownAlpha[control] = c.a;
+                c.a = _ownAlpha[control] * Managers.Profiles.Options.Graphics.LayoutAlpha;
                 control.color = c;
             }
         }
