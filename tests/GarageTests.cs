@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Reflection;
 using Management;
+using UserInterface.Dragging;
 using Xunit;
 using static UserInterface.UserInterfaceHelper;
 
@@ -60,6 +62,11 @@ namespace Tests
             Assert.Equal(new[] { (true, false, false, true), (false, true, false, true), (false, false, true, false) }, new[] { tiles[0], tiles[1], tiles[3] });
             Assert.Equal("100", Play.Menu.CarPicker.Tiles[1].UnlockableStarValue.text);
 
+            // A swipe past 40 px brought back before the release leaves the tiles pickable. The
+            // start program feeds no touches, so the picker's drag detector raises its events here.
+            var drag = Play.Menu.CarPicker.GetComponent<DragDetector>();
+            foreach (var (name, x) in new[] { ("OnDragBegan", 0f), ("OnDrag", 60f), ("OnDragEnded", 5f) })
+                ((DragDetector.DragDetected)typeof(DragDetector).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(drag))(default, new UnityEngine.Vector2(x, 0));
             Play.Run("click AppMenu/CarPicker/InterfaceObject/Tiles1/Button");
             Play.Run("seconds 3");
             Assert.Equal(SceneType.Garage, Play.Menu.ActiveScene);

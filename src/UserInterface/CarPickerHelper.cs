@@ -162,9 +162,9 @@ namespace UserInterface
 					}
 					else MovePages( SwipeType.None, pos.x );
 
-					// Buttons come back only for drags over 20 px. Below that, tiles disabled
-					// during the drag are left disabled.
-					if ( _tilesDisabled && Mathf.Abs( pos.x ) > 20.0f )
+					// Tile buttons disabled during the drag come back when it ends, wherever the
+					// finger is released.
+					if ( _tilesDisabled )
 					{
 						foreach ( var tile in Tiles )
 						{
@@ -197,7 +197,7 @@ namespace UserInterface
 							var tween = TweenScale.Begin( Dots[i].gameObject, 0.5f,
 														  new Vector3( i == _curPage ? 1.6f : 1.0f, i == _curPage ? 1.6f : 1.0f, 1.0f ) );
 							tween.method = UITweener.Method.Linear;
-							tween.Play( i == _curPage );
+							tween.Play( true );
 						}
 					}
 					break;
