@@ -16,7 +16,7 @@ namespace UserInterface.Dragging
 		public event DragDetected OnDragBegan;
 
 		private TouchInfo[] _touchInfoArray;
-		private Vector2 _lastDelta;
+		private Vector2[] _lastDelta;
 
 		private Rect _scaledFrame;
 
@@ -26,6 +26,7 @@ namespace UserInterface.Dragging
 		{
 			// Indexed by fingerId, so a finger id of 12 or more would go out of range.
 			this._touchInfoArray = new TouchInfo[12];
+			this._lastDelta = new Vector2[12];
 			// Example: on a 1920x1080 screen both scales are 1.5, so a frame at (100,50) size
 			// 200x100 becomes (150,75) size 300x150.
 			var scaleWidth = (float)Screen.width/1280;
@@ -86,28 +87,31 @@ namespace UserInterface.Dragging
 			// startPoint was just set.
 			var offset_x = - (this._touchInfoArray[touch.fingerId].startPoint.x - touch.position.x);
 			var offset_y = this._touchInfoArray[touch.fingerId].startPoint.y - touch.position.y;
-			_lastDelta = new Vector2(offset_x, offset_y);
+			_lastDelta[touch.fingerId] = new Vector2(offset_x, offset_y);
 
-			if (OnDragBegan != null) OnDragBegan(touch, _lastDelta);
+			if (OnDragBegan != null) OnDragBegan(touch, _lastDelta[touch.fingerId]);
 		}
 
 		private void onTouchMoved(Touch touch, Vector2 touchPos)
 		{
-			// Ignores fingers that did not begin inside the frame.
+			// Ignores fingers that did not begin inside the frame, or whose drag has ended.
 			if(this._touchInfoArray[touch.fingerId] == null) return;
 
 			float offset_x = - (this._touchInfoArray[touch.fingerId].startPoint.x - touch.position.x);
 			float offset_y = this._touchInfoArray[touch.fingerId].startPoint.y - touch.position.y;
-			_lastDelta = new Vector2(offset_x, offset_y);
+			_lastDelta[touch.fingerId] = new Vector2(offset_x, offset_y);
 
-			if (OnDrag != null) OnDrag(touch, _lastDelta);
+			if (OnDrag != null) OnDrag(touch, _lastDelta[touch.fingerId]);
 		}
 
 		private void onTouchEnded(Touch touch, Vector2 touchPos, bool touchWasInsideTouchFrame)
 		{
-			// Passes the last stored delta, which may belong to another finger when several touch
-			// at once.
-			if (OnDragEnded != null) OnDragEnded(touch, _lastDelta);
+			// Ends a drag once, and only one that began inside the frame; passes that finger's
+			// last delta.
+			if(this._touchInfoArray[touch.fingerId] == null) return;
+			this._touchInfoArray[touch.fingerId] = null;
+
+			if (OnDragEnded != null) OnDragEnded(touch, _lastDelta[touch.fingerId]);
 		}
 
 		#endregion

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace UserInterface.Dragging
 {
 	/// <summary>
-	/// Start data for one finger, reused between touches by resetWithTouch.
+	/// Start data for one finger's drag, set by resetWithTouch.
 	/// </summary>
 	public class TouchInfo
 	{
