@@ -25,7 +25,7 @@ namespace UserInterface {
         private void Start()
         {
             InterfaceObject.SetActive(false);
-            InterfaceObject.transform.position = new Vector3(-250, -80, 0);
+            InterfaceObject.transform.localPosition = new Vector3(-250, -80, 0);
         }
 
         #endregion
