@@ -754,8 +754,9 @@ namespace Stages
                 // Time is kept in hundredths of a second. 12.345 s rounds to 1235, and rideTime
                 // becomes 12.35. The leaderboard's ushort holds at most 65535 (655.35 s), past
                 // the 60000 UpdateScore accepts; rideTime keeps the whole time.
-                ushort time = (ushort)Mathf.Min(Mathf.RoundToInt(_rideTime*100), ushort.MaxValue);
-                float rideTime = Mathf.RoundToInt(_rideTime*100)*0.01f;
+                int hundredths = Mathf.RoundToInt(_rideTime*100);
+                ushort time = (ushort)Mathf.Min(hundredths, ushort.MaxValue);
+                float rideTime = hundredths*0.01f;
 
                 int progressOld = _profilePlayerLevel.ProgressPoints;
                 int progressNew = 0;
@@ -1043,14 +1044,10 @@ namespace Stages
                 {
                     return false;
                 }
-                _scores[level] = new ScoreData(true, time);
                 ++_profileManager.Player.Statistics.Totals.WorldRecord;
                 AppRunner.Achieve(AppRunner.AchievementsTypes.WorldRecordBreaker);
             }
-            else
-            {
-                _scores[level] = new ScoreData(true, time);
-            }
+            _scores[level] = new ScoreData(true, time);
 
             Dictionary <string, object> data = new Dictionary<string, object>()
                                                     {
