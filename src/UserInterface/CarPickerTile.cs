@@ -40,7 +40,7 @@ namespace UserInterface
 			if ( car == null )
 			{
 				// 100 is the empty-slot marker that EnableButton checks for.
-				CarType = 100;
+				CarType = (byte)AppRunner.CarType.None;
 				Button.isEnabled = false;
 				OwnedGroup.SetActive( false );
 				UnlockableGroup.SetActive( false );
@@ -128,7 +128,7 @@ namespace UserInterface
 		public void EnableButton( bool enabled )
 		{
 			// Re-enabling after a swipe never enables empty or locked tiles.
-			Button.isEnabled = enabled && Unlockable && CarType != 100;
+			Button.isEnabled = enabled && Unlockable && CarType != (byte)AppRunner.CarType.None;
 		}
 	}
 }

@@ -34,8 +34,8 @@ namespace UserInterface
 
             // Car type 14 cannot use the colour or rims screens, so both buttons are disabled for
             // it.
-            BtnColor.IsEnabled = !(Management.AppRunner.CarInfo.Type == 14);
-            BtnRims.IsEnabled = !(Management.AppRunner.CarInfo.Type == 14);
+            BtnColor.IsEnabled = !(Management.AppRunner.CarInfo.Type == (int)Management.AppRunner.CarType.HotRod);
+            BtnRims.IsEnabled = !(Management.AppRunner.CarInfo.Type == (int)Management.AppRunner.CarType.HotRod);
 
             yield return StartCoroutine(base.Show(visible));
 

@@ -448,11 +448,11 @@ namespace UserInterface
                 {
                     // Finishing the tutorial moves the player to Time Attack, Simple Parking,
                     // level 1 with car 100, in both the saved profile and the current runner.
-                    UserInterfaceHelper.Managers.Profiles.Player.LastGame.Car = 100;
+                    UserInterfaceHelper.Managers.Profiles.Player.LastGame.Car = (byte)AppRunner.CarType.None;
                     UserInterfaceHelper.Managers.Profiles.Player.LastGame.GameMode = (byte)AppRunner.GameModeType.TimeAttack;
                     UserInterfaceHelper.Managers.Profiles.Player.LastGame.Stage = (byte)AppRunner.StageType.SimpleParking;
                     UserInterfaceHelper.Managers.Profiles.Player.LastGame.Level = 1;
-                    UserInterfaceHelper.Managers.Runner.Car = 100;
+                    UserInterfaceHelper.Managers.Runner.Car = (byte)AppRunner.CarType.None;
                     UserInterfaceHelper.Managers.Runner.GameMode = AppRunner.GameModeType.TimeAttack;
                     UserInterfaceHelper.Managers.Runner.Stage = AppRunner.StageType.SimpleParking;
                     UserInterfaceHelper.Managers.Runner.Level = UserInterfaceHelper.Managers.Profiles.Player.LastGame.Level;
