@@ -77,17 +77,17 @@ namespace UserInterface
                 /// Only a count of exactly 1 takes the singular key; 0, negatives and every other
                 /// count use the plural, e.g. 0 and 5 both give "COM_COINS".
                 /// </summary>
-                public static string GetCoin(int ile)
+                public static string GetCoin(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_COIN" : "COM_COINS");
+                    return Localization.Localize(count == 1 ? "COM_COIN" : "COM_COINS");
                 }
 
                 /// <summary>
                 /// Same rule as GetCoin: 1 gives "COM_STAR", anything else gives "COM_STARS".
                 /// </summary>
-                public static string GetStar(int ile)
+                public static string GetStar(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_STAR" : "COM_STARS");
+                    return Localization.Localize(count == 1 ? "COM_STAR" : "COM_STARS");
                 }
             }
 
@@ -126,9 +126,9 @@ namespace UserInterface
                 /// <summary>
                 /// Exactly 1 gives "COM_DAY"; 0, 2 or -1 give "COM_DAYS".
                 /// </summary>
-                public static string GetDay(int ile)
+                public static string GetDay(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_DAY" : "COM_DAYS");
+                    return Localization.Localize(count == 1 ? "COM_DAY" : "COM_DAYS");
                 }
             }
 
@@ -425,25 +425,25 @@ namespace UserInterface
                 /// Exactly 1 gives the singular "hour ago" key; 0 and larger counts use
                 /// "COM_HOURS_AGO".
                 /// </summary>
-                public static string GetHourAgo(int ile)
+                public static string GetHourAgo(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_HOUR_AGO" : "COM_HOURS_AGO");
+                    return Localization.Localize(count == 1 ? "COM_HOUR_AGO" : "COM_HOURS_AGO");
                 }
 
                 /// <summary>
                 /// Exactly 1 gives "COM_DAY_AGO", any other count "COM_DAYS_AGO".
                 /// </summary>
-                public static string GetDayAgo(int ile)
+                public static string GetDayAgo(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_DAY_AGO" : "COM_DAYS_AGO");
+                    return Localization.Localize(count == 1 ? "COM_DAY_AGO" : "COM_DAYS_AGO");
                 }
 
                 /// <summary>
                 /// Exactly 1 gives "COM_DAY_ROW", any other count "COM_DAYS_ROW".
                 /// </summary>
-                public static string GetDayRow(int ile)
+                public static string GetDayRow(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "COM_DAY_ROW" : "COM_DAYS_ROW");
+                    return Localization.Localize(count == 1 ? "COM_DAY_ROW" : "COM_DAYS_ROW");
                 }
             }
 
@@ -915,17 +915,17 @@ namespace UserInterface
                 /// <summary>
                 /// Exactly 1 gives "LVLUP_FEAT_CAR"; 0 and other counts use the plural key.
                 /// </summary>
-                public static string GetNewCar(int ile)
+                public static string GetNewCar(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "LVLUP_FEAT_CAR" : "LVLUP_FEAT_CARS");
+                    return Localization.Localize(count == 1 ? "LVLUP_FEAT_CAR" : "LVLUP_FEAT_CARS");
                 }
 
                 /// <summary>
                 /// Exactly 1 gives "LVLUP_FEAT_UPGRADE", otherwise "LVLUP_FEAT_UPGRADES".
                 /// </summary>
-                public static string GetUpgrade(int ile)
+                public static string GetUpgrade(int count)
                 {
-                    return Localization.Localize(ile == 1 ? "LVLUP_FEAT_UPGRADE" : "LVLUP_FEAT_UPGRADES");
+                    return Localization.Localize(count == 1 ? "LVLUP_FEAT_UPGRADE" : "LVLUP_FEAT_UPGRADES");
                 }
             }
         }
