@@ -57,22 +57,22 @@ namespace UserInterface
                 }
                 // True when the mode is still locked: its required level is above the player's
                 // level.
-                bool isReqLevel = reqLevel > Managers.Profiles.Player.PlayerLevel;
+                bool isLocked = reqLevel > Managers.Profiles.Player.PlayerLevel;
 
                 gameMode.Parent.SetActive(true);
                 // Puts back the position that SceneHelper.Reset moved the card to.
                 gameMode.Parent.transform.localPosition = gameMode.DefaultPosition;
                 gameMode.RequiresLevel.text = string.Format(GameLocalization.Game.Labels.ModeReq, reqLevel);
-                gameMode.Background.color = isReqLevel ? DisabledColor : gameMode.EnabledColor;
-                gameMode.RequiresLevel.gameObject.SetActive(isReqLevel);
-                gameMode.Glow.gameObject.SetActive(!isReqLevel);
+                gameMode.Background.color = isLocked ? DisabledColor : gameMode.EnabledColor;
+                gameMode.RequiresLevel.gameObject.SetActive(isLocked);
+                gameMode.Glow.gameObject.SetActive(!isLocked);
             }
         }
 
         private void GameModeTa(GameObject button)
         {
             if (!Clickable) return;
-            // Same lock rule as isReqLevel in Reset; RapidGameDev skips it.
+            // Same lock rule as isLocked in Reset; RapidGameDev skips it.
             if (!Managers.Runner.RapidGameDev && Managers.Profiles.Player.PlayerLevel < Managers.Runner.Config.Settings.GameModes.TimeAttackReqLevel)
             {
                 NGUITools.PlaySound(SoundError);
