@@ -149,7 +149,7 @@ namespace UserInterface
                 {
                     // HotRod starts with all upgrades at 3, matching its upgrades button being
                     // disabled in the bottom menu.
-                    bool isTNT = CarType == (int)AppRunner.CarType.HotRod;
+                    bool isHotRod = CarType == (int)AppRunner.CarType.HotRod;
 
                     // The new car starts with full fuel at upgrade level 0 values and owns only
                     // its default colour and rim set.
@@ -163,12 +163,12 @@ namespace UserInterface
                             RimsSetNr = Car.Parts.Wheels.DefaultSet,
                             OwnedColors = Car.Parts.Materials.DefaultBodyColorNr.ToString(),
                             OwnedRims = Car.Parts.Wheels.DefaultSet.ToString(),
-                            UpgradeAcceleration = isTNT ? 3 : 0,
-                            UpgradeBraking = isTNT ? 3 : 0,
-                            UpgradeDamage = isTNT ? 3 : 0,
-                            UpgradeFuel = isTNT ? 3 : 0,
-                            UpgradeSpeed = isTNT ? 3 : 0,
-                            UpgradeTurning = isTNT ? 3 : 0
+                            UpgradeAcceleration = isHotRod ? 3 : 0,
+                            UpgradeBraking = isHotRod ? 3 : 0,
+                            UpgradeDamage = isHotRod ? 3 : 0,
+                            UpgradeFuel = isHotRod ? 3 : 0,
+                            UpgradeSpeed = isHotRod ? 3 : 0,
+                            UpgradeTurning = isHotRod ? 3 : 0
                         });
 
                     // The bought car becomes the last used car and the car tutorial counts as
