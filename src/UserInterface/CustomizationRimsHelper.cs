@@ -244,30 +244,30 @@ namespace UserInterface
             tempClipRange.x = ScreenFixedWidth / 2;
             tempClipRange.z = ScreenFixedWidth;
             DraggablePanel.clipRange = tempClipRange;
-            var tempTilePos = DraggablePanel.transform.localPosition;
-            tempTilePos.x = (ScreenFixedWidth / -2);
-            DraggablePanel.transform.localPosition = tempTilePos;
+            var panelPosition = DraggablePanel.transform.localPosition;
+            panelPosition.x = (ScreenFixedWidth / -2);
+            DraggablePanel.transform.localPosition = panelPosition;
             var drag = DraggablePanel.GetComponent<UIDraggablePanel>();
             drag.ResetPosition();
             // The prefab tile is activated so that clones start active. It is destroyed once all
             // clones are made.
             PrefabTile.SetActive(true);
 
-            var selfTrans = Grid.transform;
+            var gridRoot = Grid.transform;
             for (var i = 0; i < Managers.Runner.Config.Customization.Rims.Length; i++)
             {
-                var hud = Instantiate(PrefabTile) as GameObject;
-                hud.transform.parent = selfTrans;
-                hud.name = "Item_" + i;
-                hud.transform.localPosition = new Vector3(Grid.cellWidth * i, 0, 0);
-                hud.transform.localScale = Vector3.one;
-                var repaintTile = hud.GetComponent<CustomizationRepaintTile>();
+                var instance = Instantiate(PrefabTile) as GameObject;
+                instance.transform.parent = gridRoot;
+                instance.name = "Item_" + i;
+                instance.transform.localPosition = new Vector3(Grid.cellWidth * i, 0, 0);
+                instance.transform.localScale = Vector3.one;
+                var repaintTile = instance.GetComponent<CustomizationRepaintTile>();
                 repaintTile.ColorNr = i;
                 repaintTile.UpdateImage(Managers.Runner.Config.Customization.Rims[i].AtlasName);
                 repaintTile.LockedIcon.SetActive(!_ownedRims.Contains(i));
                 if (i == AppRunner.CarInfo.Owned.RimsSetNr)
                 {
-                    CurrentTileIcon.parent = hud.transform;
+                    CurrentTileIcon.parent = instance.transform;
                     CurrentTileIcon.localPosition = _currentLocalPos;
                 }
                 _tiles.Add(repaintTile);
