@@ -93,8 +93,8 @@ namespace UserInterface
                 UpdateAcceptPanelAfterSwitchingColor();
                 StartCoroutine(AcceptPanel.Show(true));
 
-                UIDraggablePanel dd = DraggablePanel.GetComponent<UIDraggablePanel>();
-                dd.ResetPosition();
+                UIDraggablePanel drag = DraggablePanel.GetComponent<UIDraggablePanel>();
+                drag.ResetPosition();
                 // Scroll position is the selected index divided by the last index, e.g. colour 3
                 // of 7 tiles gives 3/6 = 0.5. With a single tile this divides by zero.
                 ScrollBar.value = _selectedColorNr * 1.0f / (_tiles.Count - 1);
@@ -208,8 +208,8 @@ namespace UserInterface
             localPosition.x = UserInterfaceHelper.ScreenFixedWidth / -2;
             DraggablePanel.transform.localPosition = localPosition;
 
-            UIDraggablePanel dd = DraggablePanel.GetComponent<UIDraggablePanel>();
-            dd.ResetPosition();
+            UIDraggablePanel drag = DraggablePanel.GetComponent<UIDraggablePanel>();
+            drag.ResetPosition();
 
             // The prefab is activated so its copies start active. It is destroyed after the loop,
             // so Initialize can run only once.
@@ -240,7 +240,7 @@ namespace UserInterface
 
             Destroy(PrefabTile);
             Grid.Reposition();
-            dd.ResetPosition();
+            drag.ResetPosition();
             DraggablePanel.widgetsAreStatic = true;
         }
 
