@@ -46,21 +46,20 @@ namespace UserInterface.Dragging
 					{
 						foreach (var controller in Controllers.Where(c => !c.Processed))
 						{
-							var rec = controller;
-							if (rec.ActivateOnDrag)
+							if (controller.ActivateOnDrag)
 							{
 								// Drag-activated controllers skip a finger already held by a
 								// controller that needs a direct touch.
-								if (Controllers.Any(c => !ReferenceEquals(c, rec) && !c.ActivateOnDrag && c.Active && c.TouchId == id)) continue;
-								if(hit.collider != null && hit.collider.gameObject == rec.ControllerObject)
+								if (Controllers.Any(c => !ReferenceEquals(c, controller) && !c.ActivateOnDrag && c.Active && c.TouchId == id)) continue;
+								if(hit.collider != null && hit.collider.gameObject == controller.ControllerObject)
 								{
 									// The same finger keeps moving it; a free controller is taken
 									// over by a finger dragged onto it.
-									if (rec.Active && rec.TouchId == id) rec.InputMove(touch.position, id);
-									else if (!rec.Active) rec.InputStart(touch.position, id);
+									if (controller.Active && controller.TouchId == id) controller.InputMove(touch.position, id);
+									else if (!controller.Active) controller.InputStart(touch.position, id);
 								}
 							}
-							else if (rec.Active && rec.TouchId == id) rec.InputMove(touch.position, id);
+							else if (controller.Active && controller.TouchId == id) controller.InputMove(touch.position, id);
 						}
 					}
 				}
