@@ -60,14 +60,12 @@ namespace Management.Advertisement
 					itemKey = RepairKey;
 					break;
 			}
-			var zone = ZoneId;
-			var reward = itemKey;
 			var option = new Dictionary<string, string>();
 			option.Add("openAnimated", OpenAnimated ? "true" : "false");
 			option.Add("noOfferScreen", NoOfferscreen ? "true" : "false");
 			option.Add("muteVideoSounds", Managers.Profiles.Options.Sound.MuteSound ? "true" : "false");
 			option.Add("useDeviceOrientationForVideo", VideoUsesDeviceOrientation ? "true" : "false");
-			ApplifierImpactMobile.showImpact(zone, reward, option);
+			ApplifierImpactMobile.showImpact(ZoneId, itemKey, option);
 		}
 
 		public void ApplifierImpactVideoCompleted(string rewardItemKey, bool skipped)
