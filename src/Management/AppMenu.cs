@@ -593,7 +593,7 @@ namespace Management
             // ServerUpdate is set to true at the end of ServerLoadUser, so returning to the menu
             // later does not reload the user. A failed request never sets it, so the load is tried
             // again on the next menu run.
-            if (!Managers.Runner.ServerUpdate && (int) Application.internetReachability != 0)
+            if (!Managers.Runner.ServerUpdate && Application.internetReachability != NetworkReachability.NotReachable)
             {
                 LoadingWindow.Show(UserInterface.GameLocalization.Game.Labels.ConnectingServer);
                 yield return 0;
