@@ -606,13 +606,13 @@ namespace Management
                     GA.SettingsGA.Build = Managers.Runner.BundleVersion;
                     if (FindObjectOfType(typeof (GA_SystemTracker)) == null)
                     {
-                        var gA_SystemTrackerGameObject = new GameObject("GA_SystemTracker");
-                        gA_SystemTrackerGameObject.AddComponent<GA_Gui>();
-                        gA_SystemTrackerGameObject.AddComponent<GA_SpecialEvents>();
-                        var gA_SystemTracker = gA_SystemTrackerGameObject.AddComponent<GA_SystemTracker>();
-                        gA_SystemTracker.FpsCriticalThreshold = 20;
-                        gA_SystemTracker.SubmitFpsCritical = false;
-                        gA_SystemTracker.SubmitFpsAverage = false;
+                        var trackerObject = new GameObject("GA_SystemTracker");
+                        trackerObject.AddComponent<GA_Gui>();
+                        trackerObject.AddComponent<GA_SpecialEvents>();
+                        var tracker = trackerObject.AddComponent<GA_SystemTracker>();
+                        tracker.FpsCriticalThreshold = 20;
+                        tracker.SubmitFpsCritical = false;
+                        tracker.SubmitFpsAverage = false;
                     }
                 }
             }
@@ -659,10 +659,10 @@ namespace Management
                     var notifyData = GoogleAndroid.InstantCheckForNotifications();
                     if (!string.IsNullOrEmpty(notifyData))
                     {
-                        var g2 = JsonExtensions.dictionaryFromJson(notifyData);
-                        if (g2.ContainsKey("a"))
+                        var notification = JsonExtensions.dictionaryFromJson(notifyData);
+                        if (notification.ContainsKey("a"))
                         {
-                            switch (g2["a"].ToString())
+                            switch (notification["a"].ToString())
                             {
                                 case "2":
                                 case "3":
@@ -676,19 +676,19 @@ namespace Management
                             // existing special offer for that car type. It is also written into
                             // the car config now. SetOrgValues runs before the overwrite, so it
                             // still sees the config prices.
-                            if (g2["a"].ToString() == "3")
+                            if (notification["a"].ToString() == "3")
                             {
                                 byte carType;
                                 // carType is parsed separately from carOffer.CarType so the
                                 // lambdas below use a local value. When "car" fails to parse, both
                                 // are 0.
-                                byte.TryParse(g2["car"].ToString(), out carType);
+                                byte.TryParse(notification["car"].ToString(), out carType);
                                 var carOffer = new ServerCarPrice();
-                                byte.TryParse(g2["car"].ToString(), out carOffer.CarType);
-                                int.TryParse(g2["sv"].ToString(), out carOffer.Stars);
-                                int.TryParse(g2["ss"].ToString(), out carOffer.StarsSkip);
-                                int.TryParse(g2["cv"].ToString(), out carOffer.Coins);
-                                int.TryParse(g2["cs"].ToString(), out carOffer.CoinsSkip);
+                                byte.TryParse(notification["car"].ToString(), out carOffer.CarType);
+                                int.TryParse(notification["sv"].ToString(), out carOffer.Stars);
+                                int.TryParse(notification["ss"].ToString(), out carOffer.StarsSkip);
+                                int.TryParse(notification["cv"].ToString(), out carOffer.Coins);
+                                int.TryParse(notification["cs"].ToString(), out carOffer.CoinsSkip);
 
                                 var curSpecialOffer = Managers.Runner.CarsSpecialOffers.FirstOrDefault(c => c.CarType == carType);
                                 if (curSpecialOffer != null)
@@ -710,14 +710,14 @@ namespace Management
                         // RewardValue is reset before parsing, so a missing or bad "b" leaves 0
                         // and no welcome-back screen is shown.
                         WelcomeBack.RewardValue = 0;
-                        if (g2.ContainsKey("b"))
+                        if (notification.ContainsKey("b"))
                         {
-                            int.TryParse(g2["b"].ToString(), out WelcomeBack.RewardValue);
+                            int.TryParse(notification["b"].ToString(), out WelcomeBack.RewardValue);
                         }
 
-                        if (g2.ContainsKey("d"))
+                        if (notification.ContainsKey("d"))
                         {
-                            GoogleAnalytics.SendEvent("notification", "run", "day_" + g2["d"].ToString(), 1);
+                            GoogleAnalytics.SendEvent("notification", "run", "day_" + notification["d"].ToString(), 1);
                         }
 
                         if (WelcomeBack.RewardValue > 0)
