@@ -937,7 +937,7 @@ namespace Management
 					return new AchievementCurrentProgress(player.Statistics.Totals.RefuelsAds + player.Statistics.Totals.RepairsAds, val);
 				case AchievementsTypes.CarFullyUpgraded:
 					// An upgrade level of 18 counts as a fully upgraded car.
-					return new AchievementCurrentProgress(player.UnlockedCars.Count(c => c.UpgradeLevel == 18), val);
+					return new AchievementCurrentProgress(player.UnlockedCars.Count(c => c.UpgradeLevel == ProfilePlayerCar.MaxCarUpgrades), val);
 				case AchievementsTypes.CarUpgrades:
 					return new AchievementCurrentProgress(player.UnlockedCars.Sum(c=>c.UpgradeLevel), val);
 				case AchievementsTypes.CarUnlocks:
