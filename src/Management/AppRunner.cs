@@ -974,7 +974,7 @@ namespace Management
 				case AchievementsTypes.ParkedTimesValetParking:
 					return new AchievementCurrentProgress(player.Statistics.Totals.GamesValetParking.Won, val);
 				case AchievementsTypes.ValetParkingStreak:
-					return new AchievementCurrentProgress((int)player.ValetParking.CurrentStreak, val);
+					return new AchievementCurrentProgress(player.ValetParking.CurrentStreak, val);
 				case AchievementsTypes.WorldRecordBreaker:
 					return new AchievementCurrentProgress(player.Statistics.Totals.WorldRecord, val);
 				case AchievementsTypes.FacebookConnect:
