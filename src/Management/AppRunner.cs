@@ -422,9 +422,7 @@ namespace Management
 				// coin gifts and 3 for car discounts.
 				var last = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 18, 0, 0);
 
-				var msg = string.Empty;
-			
-				msg = string.Format("Tap here to get {0} FREE {1}!", 30, "stars");
+				var msg = string.Format("Tap here to get {0} FREE {1}!", 30, "stars");
 				profiles.Options.Notifications.Add(GoogleAndroid.ScheduleNotification((long)(last.AddDays(2) - DateTime.Now).TotalSeconds, "We have a gift for you!",
 																					  msg, msg, new Dictionary<string, object>
 				                              {
