@@ -422,9 +422,7 @@ namespace Management
 				// coin gifts and 3 for car discounts.
 				var last = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 18, 0, 0);
 
-				var msg = string.Empty;
-			
-				msg = string.Format("Tap here to get {0} FREE {1}!", 30, "stars");
+				var msg = string.Format("Tap here to get {0} FREE {1}!", 30, "stars");
 				profiles.Options.Notifications.Add(GoogleAndroid.ScheduleNotification((long)(last.AddDays(2) - DateTime.Now).TotalSeconds, "We have a gift for you!",
 																					  msg, msg, new Dictionary<string, object>
 				                              {
@@ -937,7 +935,7 @@ namespace Management
 					return new AchievementCurrentProgress(player.Statistics.Totals.RefuelsAds + player.Statistics.Totals.RepairsAds, val);
 				case AchievementsTypes.CarFullyUpgraded:
 					// An upgrade level of 18 counts as a fully upgraded car.
-					return new AchievementCurrentProgress(player.UnlockedCars.Count(c => c.UpgradeLevel == 18), val);
+					return new AchievementCurrentProgress(player.UnlockedCars.Count(c => c.UpgradeLevel == ProfilePlayerCar.MaxCarUpgrades), val);
 				case AchievementsTypes.CarUpgrades:
 					return new AchievementCurrentProgress(player.UnlockedCars.Sum(c=>c.UpgradeLevel), val);
 				case AchievementsTypes.CarUnlocks:
@@ -974,7 +972,7 @@ namespace Management
 				case AchievementsTypes.ParkedTimesValetParking:
 					return new AchievementCurrentProgress(player.Statistics.Totals.GamesValetParking.Won, val);
 				case AchievementsTypes.ValetParkingStreak:
-					return new AchievementCurrentProgress((int)player.ValetParking.CurrentStreak, val);
+					return new AchievementCurrentProgress(player.ValetParking.CurrentStreak, val);
 				case AchievementsTypes.WorldRecordBreaker:
 					return new AchievementCurrentProgress(player.Statistics.Totals.WorldRecord, val);
 				case AchievementsTypes.FacebookConnect:
