@@ -83,7 +83,7 @@ namespace UserInterface
             var parent = Table.transform;
             // Budget of up to 3 levels shown as open: each played level with 0 points and each
             // unplayed level uses one; once it reaches 0, unplayed levels stay locked.
-            var champDriversCountForPlayerDisplay = 3;
+            var openLevelsLeft = 3;
 
             var count = Managers.Runner.GameMode == AppRunner.GameModeType.LostInAction ? xml.Maze.Count : xml.Levels.Count;
 
@@ -100,14 +100,14 @@ namespace UserInterface
 
                 if (level != null && level.ProgressPoints == 0)
                 {
-                    champDriversCountForPlayerDisplay--;
+                    openLevelsLeft--;
                 }
-                if (level == null && champDriversCountForPlayerDisplay > 0)
+                if (level == null && openLevelsLeft > 0)
                 {
                     // An empty progress record unlocks the tile without it being saved to the
                     // profile.
                     level = new ProfilePlayerLevel();
-                    champDriversCountForPlayerDisplay--;
+                    openLevelsLeft--;
                 }
 
                 // Modes other than time attack and lost in action never update the tile, so it
