@@ -30,13 +30,13 @@ namespace UserInterface
         public void Refresh(int progress)
         {
             var stars = (int)(progress / 3.0f);
-            var reminder = progress % 3.0f;
+            var remainder = progress % 3.0f;
 
-            Star1.fillAmount = stars >= 1 ? 1.0f : (stars == 0 ? reminder / 3.0f : 0.0f);
-            Star2.fillAmount = stars >= 2 ? 1.0f : (stars == 1 ? reminder / 3.0f : 0.0f);
-            Star3.fillAmount = stars >= 3 ? 1.0f : (stars == 2 ? reminder / 3.0f : 0.0f);
-            Star4.fillAmount = stars >= 4 ? 1.0f : (stars == 3 ? reminder / 3.0f : 0.0f);
-            Star5.fillAmount = stars >= 5 ? 1.0f : (stars == 4 ? reminder / 3.0f : 0.0f);
+            Star1.fillAmount = stars >= 1 ? 1.0f : (stars == 0 ? remainder / 3.0f : 0.0f);
+            Star2.fillAmount = stars >= 2 ? 1.0f : (stars == 1 ? remainder / 3.0f : 0.0f);
+            Star3.fillAmount = stars >= 3 ? 1.0f : (stars == 2 ? remainder / 3.0f : 0.0f);
+            Star4.fillAmount = stars >= 4 ? 1.0f : (stars == 3 ? remainder / 3.0f : 0.0f);
+            Star5.fillAmount = stars >= 5 ? 1.0f : (stars == 4 ? remainder / 3.0f : 0.0f);
         }
     }
 }
