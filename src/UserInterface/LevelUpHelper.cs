@@ -92,9 +92,9 @@ namespace UserInterface
 
 			// Counts unlockable cars whose required level falls within the levels gained, skipping
 			// cars the player already owns.
-			int finishedQuest = UserInterfaceHelper.Managers.Runner.Config.Settings.Cars.Count(c => c.Unlockable && c.RequiredLevel > e.Before && c.RequiredLevel <= e.After && !UserInterfaceHelper.Managers.Profiles.Player.UnlockedCars.Select(uc => uc.Type).Contains(c.Type));
-			if (finishedQuest > 0)
-				f += string.Concat("- ", finishedQuest, " ", GameLocalization.LevelUp.Feat.GetNewCar(finishedQuest), Environment.NewLine);
+			int newCars = UserInterfaceHelper.Managers.Runner.Config.Settings.Cars.Count(c => c.Unlockable && c.RequiredLevel > e.Before && c.RequiredLevel <= e.After && !UserInterfaceHelper.Managers.Profiles.Player.UnlockedCars.Select(uc => uc.Type).Contains(c.Type));
+			if (newCars > 0)
+				f += string.Concat("- ", newCars, " ", GameLocalization.LevelUp.Feat.GetNewCar(newCars), Environment.NewLine);
 
 			int upgraded = 0;
 			// Each gained level is checked by exact match, so an unlock whose required level was
