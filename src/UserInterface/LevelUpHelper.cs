@@ -88,13 +88,13 @@ namespace UserInterface
 			this.Title.text = string.Format(GameLocalization.LevelUp.Title, e.After);
 			this.Message.text = string.Format(GameLocalization.LevelUp.Message, _reward + " " + GameLocalization.Common.Currency.GetCoin(_reward));
 
-			string f = string.Empty;
+			string features = string.Empty;
 
 			// Counts unlockable cars whose required level falls within the levels gained, skipping
 			// cars the player already owns.
 			int newCars = UserInterfaceHelper.Managers.Runner.Config.Settings.Cars.Count(c => c.Unlockable && c.RequiredLevel > e.Before && c.RequiredLevel <= e.After && !UserInterfaceHelper.Managers.Profiles.Player.UnlockedCars.Select(uc => uc.Type).Contains(c.Type));
 			if (newCars > 0)
-				f += string.Concat("- ", newCars, " ", GameLocalization.LevelUp.Feat.GetNewCar(newCars), Environment.NewLine);
+				features += string.Concat("- ", newCars, " ", GameLocalization.LevelUp.Feat.GetNewCar(newCars), Environment.NewLine);
 
 			int upgraded = 0;
 			// Each gained level is checked by exact match, so an unlock whose required level was
@@ -102,13 +102,13 @@ namespace UserInterface
 			for (int lvl = e.Before + 1; lvl <= e.After; lvl++)
 			{
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.GameModes.TimeAttackReqLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.TimeAttack + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.TimeAttack + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.GameModes.FreeRideReqLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.FreeRide + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.FreeRide + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.GameModes.LostInActionReqLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.LostInAction + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.GameMode + ": " + GameLocalization.Game.GameModes.LostInAction + Environment.NewLine;
 
 				upgraded += CalculateUpgradesCount(UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.UpgradeSpeed, lvl);
 				upgraded += CalculateUpgradesCount(UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.UpgradeAcceleration, lvl);
@@ -118,29 +118,29 @@ namespace UserInterface
 				upgraded += CalculateUpgradesCount(UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.UpgradeDamage, lvl);
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.CustomPaint.RequiredLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.Painting + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.Painting + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.RimsSilver.RequiredLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.RimsS + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.RimsS + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.RimsBlack.RequiredLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.RimsB + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.RimsB + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.RimsChrome.RequiredLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.RimsC + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.RimsC + Environment.NewLine;
 
 				if (UserInterfaceHelper.Managers.Runner.Config.Settings.Costs.RimsGolden.RequiredLevel == lvl)
-					f += "- " + GameLocalization.LevelUp.Feat.RimsG + Environment.NewLine;
+					features += "- " + GameLocalization.LevelUp.Feat.RimsG + Environment.NewLine;
 			}
 
 			if (upgraded > 0)
-				f += string.Concat("- ", upgraded, " ", GameLocalization.LevelUp.Feat.GetUpgrade(upgraded), Environment.NewLine);
+				features += string.Concat("- ", upgraded, " ", GameLocalization.LevelUp.Feat.GetUpgrade(upgraded), Environment.NewLine);
 
 			// With nothing unlocked, the placeholder text replaces the empty list.
-			if (f.Length == 0)
-				f = GameLocalization.LevelUp.Feat.None;
+			if (features.Length == 0)
+				features = GameLocalization.LevelUp.Feat.None;
 
-			this.Features.text = string.Format(GameLocalization.LevelUp.Features, f);
+			this.Features.text = string.Format(GameLocalization.LevelUp.Features, features);
 
 			this.InfoHolder.SetActive(true);
 			this.GiftHolder.SetActive(false);
