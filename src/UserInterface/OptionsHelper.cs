@@ -116,9 +116,9 @@ namespace UserInterface
 
 			Facebook.SetActive(AppFacebooks.LoggedIn);
 			// StoryState 0 hides the publishing row. -1 shows Allow and 1 shows Disallow.
-			FacebookPublishing.SetActive(AppFacebooks.LoggedIn && AppFacebooks.StoryState != 0);
-			FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == -1);
-			FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == 1);
+			FacebookPublishing.SetActive(AppFacebooks.LoggedIn && AppFacebooks.StoryState != AppFacebooks.STORY_UNDEFINED);
+			FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_REJECTED);
+			FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_ACCEPTED);
 
 			if (LayoutAlpha != null)
 				LayoutAlpha.value = options.Graphics.LayoutAlpha;
@@ -290,26 +290,26 @@ namespace UserInterface
 		{
 			// For -1, the button stays hidden until the permission answer arrives, then the
 			// callback redraws both states. For 1, publishing reverts to -1 at once.
-			if (AppFacebooks.StoryState == -1)
+			if (AppFacebooks.StoryState == AppFacebooks.STORY_REJECTED)
 			{
 				button.SetActive(false);
 
 				AppFacebooks.PermisionQuestionCallback(delegate
 				{
-					FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == -1);
-					FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == 1);
+					FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_REJECTED);
+					FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_ACCEPTED);
 					button.SetActive(true);
 				});
 			}
-			else if (AppFacebooks.StoryState == 1)
+			else if (AppFacebooks.StoryState == AppFacebooks.STORY_ACCEPTED)
 			{
-				AppFacebooks.StoryState = -1;
+				AppFacebooks.StoryState = AppFacebooks.STORY_REJECTED;
 			}
 
 			// Immediate redraw. In the -1 case it still shows the old state until the callback
 			// runs.
-			FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == -1);
-			FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == 1);
+			FacebookPublishingAllow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_REJECTED);
+			FacebookPublishingDisallow.SetActive(AppFacebooks.StoryState == AppFacebooks.STORY_ACCEPTED);
 		}
 
 		private void ShowInfo(byte option)
