@@ -53,12 +53,12 @@ namespace UserInterface {
 
             // Each bar width is the stat divided by a fixed full-scale value; e.g. MaxSpeed 25
             // with BarWidth 200 gives 25 / 50 * 200 = 100.
-            Speed.Refresh(carProfile.UpgradeSpeed, calibration.MaxSpeed / 50 * BarWidth);
-            Acceleration.Refresh(carProfile.UpgradeAcceleration, calibration.AccelerationPower / 50 * BarWidth);
-            Brakes.Refresh(carProfile.UpgradeBraking, calibration.BrakingPower / 100 * BarWidth);
+            Speed.Refresh(carProfile.UpgradeSpeed, calibration.MaxSpeed / Profiles.ProfilePlayerCar.MaxUpgradeSpeed * BarWidth);
+            Acceleration.Refresh(carProfile.UpgradeAcceleration, calibration.AccelerationPower / Profiles.ProfilePlayerCar.MaxUpgradeAcceleration * BarWidth);
+            Brakes.Refresh(carProfile.UpgradeBraking, calibration.BrakingPower / Profiles.ProfilePlayerCar.MaxUpgradeBrakes * BarWidth);
             // Turning is inverted because a smaller radius is better; radius 4.0 gives (6.5 - 4.0)
             // / 2.5 = 1.0, a full bar, and radii above 6.5 go negative.
-            Turning.Refresh(carProfile.UpgradeTurning, (6.5f - calibration.MaxTurningRadius) / 2.5f * BarWidth);
+            Turning.Refresh(carProfile.UpgradeTurning, (Profiles.ProfilePlayerCar.MaxUpgradeTurning - calibration.MaxTurningRadius) / 2.5f * BarWidth);
             Fuel.Refresh(carProfile.UpgradeFuel, calibration.GasPoints / 20 * BarWidth);
             Damage.Refresh(carProfile.UpgradeDamage, calibration.DamagePoints / 25 * BarWidth);
             
@@ -70,7 +70,7 @@ namespace UserInterface {
                 calibration.BrakingPower +
                 calibration.GasPoints +
                 calibration.DamagePoints +
-                Mathf.RoundToInt((6.5f - calibration.MaxTurningRadius) * 10) +
+                Mathf.RoundToInt((Profiles.ProfilePlayerCar.MaxUpgradeTurning - calibration.MaxTurningRadius) * 10) +
                 (AppRunner.CarInfo.Prefab.Multiplier - 1) * 100;
 
             CarPoints.text = string.Format(GameLocalization.Garage.Upgrades.CarPoints, points);
@@ -105,22 +105,22 @@ namespace UserInterface {
             switch (upgradeType)
             {
                 case AppRunner.UpgradeType.Speed:
-                    Speed.Refresh(calibrationNew.MaxSpeed / 50 * BarWidth);
+                    Speed.Refresh(calibrationNew.MaxSpeed / Profiles.ProfilePlayerCar.MaxUpgradeSpeed * BarWidth);
                     difference = calibrationNew.MaxSpeed + calibrationNew.MaxReverseSpeed - (calibrationOld.MaxSpeed + calibrationOld.MaxReverseSpeed);
                     break;
                 case AppRunner.UpgradeType.Acceleration:
-                    Acceleration.Refresh(calibrationNew.AccelerationPower / 50 * BarWidth);
+                    Acceleration.Refresh(calibrationNew.AccelerationPower / Profiles.ProfilePlayerCar.MaxUpgradeAcceleration * BarWidth);
                     difference = calibrationNew.AccelerationPower - calibrationOld.AccelerationPower;
                     break;
                 case AppRunner.UpgradeType.Brakes:
-                    Brakes.Refresh(calibrationNew.BrakingPower / 100 * BarWidth);
+                    Brakes.Refresh(calibrationNew.BrakingPower / Profiles.ProfilePlayerCar.MaxUpgradeBrakes * BarWidth);
                     difference = calibrationNew.BrakingPower - calibrationOld.BrakingPower;
                     break;
                 case AppRunner.UpgradeType.Turning:
-                    Turning.Refresh((6.5f - calibrationNew.MaxTurningRadius) / 2.5f * BarWidth);
+                    Turning.Refresh((Profiles.ProfilePlayerCar.MaxUpgradeTurning - calibrationNew.MaxTurningRadius) / 2.5f * BarWidth);
                     // Uses the same tenths scale as the total points, so the gain matches the
                     // change in CarPoints.
-                    difference = (6.5f - calibrationNew.MaxTurningRadius) * 10 - (6.5f - calibrationOld.MaxTurningRadius) * 10;
+                    difference = (Profiles.ProfilePlayerCar.MaxUpgradeTurning - calibrationNew.MaxTurningRadius) * 10 - (Profiles.ProfilePlayerCar.MaxUpgradeTurning - calibrationOld.MaxTurningRadius) * 10;
                     break;
                 case AppRunner.UpgradeType.FuelPoints:
                     Fuel.Refresh(calibrationNew.GasPoints / 20 * BarWidth);
