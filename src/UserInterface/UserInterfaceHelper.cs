@@ -420,7 +420,7 @@ namespace UserInterface
 			};
 
 			// NOTE: used static fallback upgrades multiplier
-			p.UpgradesTotal = p.CarsTotal * 18;
+			p.UpgradesTotal = p.CarsTotal * ProfilePlayerCar.MaxCarUpgrades;
 
 			// some sanity check for zero values
 			float carsProgress = p.CarsTotal > 0 ? p.CarsOwned / p.CarsTotal : 0;
@@ -452,7 +452,7 @@ namespace UserInterface
 			float levelPoints = Managers.Profiles.Player.Levels.Where( l => l.Car == car ).Sum( l => l.ProgressPoints );
 			// Uses the same per-car cap of 18 as GetGameProgress but has no guard, so a sum above
 			// 18 pushes the result past 100.
-			float upgradesProgress = upgradesOwned / 18f;
+			float upgradesProgress = upgradesOwned / ProfilePlayerCar.MaxCarUpgrades;
 			float levelsProgress = AppRunner.TotalProgressPoints > 0 ? levelPoints / AppRunner.TotalProgressPoints : 0;
 
 			// The weights 80 and 20 sum to 100. For example, 9 upgrades and half the level points
