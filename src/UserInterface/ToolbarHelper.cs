@@ -169,11 +169,11 @@ namespace UserInterface
 			floatObject.Value.text = string.Format("{0} {1}{2:#,##0}", currencyIcon, value > 0 ? "+" : string.Empty, value);
 			// Each gain animates a fresh copy of the float, so several gains can overlap. Every
 			// copy is destroyed after 2 seconds.
-			GameObject st = NGUITools.AddChild(floatObject.Float.transform.parent.gameObject, floatObject.Float);
-			st.transform.localPosition = floatObject.Float.transform.localPosition;
-			st.SetActive(true);
+			GameObject floatCopy = NGUITools.AddChild(floatObject.Float.transform.parent.gameObject, floatObject.Float);
+			floatCopy.transform.localPosition = floatObject.Float.transform.localPosition;
+			floatCopy.SetActive(true);
 			yield return new WaitForSeconds(2f);
-			Destroy(st);
+			Destroy(floatCopy);
 		}
 
 		public void AchievementsCompleted(List<ToolbarAchievementWrapper> newAchiWrapper)
