@@ -73,8 +73,8 @@ namespace UserInterface
             var pos = DraggablePanel.transform.localPosition;
             pos.y = 0;
             DraggablePanel.transform.localPosition = pos;
-            var d = DraggablePanel.GetComponent<UIDraggablePanel>();
-            d.ResetPosition();
+            var draggable = DraggablePanel.GetComponent<UIDraggablePanel>();
+            draggable.ResetPosition();
             var msg = PrefabTile.GetComponent<UIButtonMessage>();
             // In a running game, picking a level switches it in place instead of starting a new
             // game.
@@ -126,7 +126,7 @@ namespace UserInterface
             }
 
             PrefabTile.SetActive(false);
-            d.ResetPosition();
+            draggable.ResetPosition();
         }
 
         private void TileSelect(GameObject button)

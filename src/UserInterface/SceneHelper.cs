@@ -70,8 +70,8 @@ namespace UserInterface
             yield return StartCoroutine(base.Show(visible));
             if (visible)
             {
-                var dd = DraggablePanel.GetComponent<UIDraggablePanel>();
-                dd.ResetPosition();
+                var draggable = DraggablePanel.GetComponent<UIDraggablePanel>();
+                draggable.ResetPosition();
                 // Toggling the root off and on after the base show makes NGUI rebuild the widgets
                 // at the reset scroll position.
                 InterfaceObject.SetActive(false);
@@ -100,8 +100,8 @@ namespace UserInterface
             pos.x = (ScreenFixedWidth - 40) / -2;
             DraggablePanel.transform.localPosition = pos;
 
-            var dd = DraggablePanel.GetComponent<UIDraggablePanel>();
-            dd.ResetPosition();
+            var draggable = DraggablePanel.GetComponent<UIDraggablePanel>();
+            draggable.ResetPosition();
 
             // The prefab is inactive after Start; it is switched on so the clones come out active,
             // and it is destroyed after the loop.
@@ -124,7 +124,7 @@ namespace UserInterface
 
             Destroy(PrefabTile);
             Grid.Reposition();
-            dd.ResetPosition();
+            draggable.ResetPosition();
         }
 
         private void Reset()
@@ -141,9 +141,9 @@ namespace UserInterface
                 tile.UpdateTile(Managers.Runner.Config.Settings.Stages.FirstOrDefault(s => s.GameMode == tile.GameMode && s.Type == tile.Stage));
             }
 
-            var dd = DraggablePanel.GetComponent<UIDraggablePanel>();
+            var draggable = DraggablePanel.GetComponent<UIDraggablePanel>();
             Grid.Reposition();
-            dd.ResetPosition();
+            draggable.ResetPosition();
         }
 
         private void BtnStage(GameObject button)
