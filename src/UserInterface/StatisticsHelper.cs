@@ -1,6 +1,5 @@
 using Management;
 using UnityEngine;
-using UserInterface;
 
 namespace UserInterface {
 
