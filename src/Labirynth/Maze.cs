@@ -107,12 +107,12 @@ namespace Labirynth
           } while(brandom && s.dir!=15);
 
           s.dir |= merge_dir_rand;
-          // The tests below use the Direction values only as the numbers 1, 2, 4, 8, for left,
-          // right, up and down. They are separate from the N and W passage bits.
+          // The tests below use the numbers 1, 2, 4, 8 for left, right, up and down. They are
+          // separate from the N and W passage bits.
           index = GetCellIndex(s.x, s.y);
 
           // merge left
-          if(merge_dir_rand == (int)Direction.N && s.x > 0) 
+          if(merge_dir_rand == 1 && s.x > 0) 
           {
             dirindex = GetCellIndex(s.x-1, s.y);
             // Cells are joined only when they are in different sets, so no loop is ever opened.
@@ -129,7 +129,7 @@ namespace Labirynth
             }
           }
           //merge right
-          if(merge_dir_rand == (int)Direction.N * 2 && s.x < _mazeSizeX-1) 
+          if(merge_dir_rand == 2 && s.x < _mazeSizeX-1) 
           {
             dirindex = GetCellIndex(s.x+1, s.y);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
@@ -143,7 +143,7 @@ namespace Labirynth
           }
 
           // merge top
-          if(merge_dir_rand == (int)Direction.W * 2 && s.y > 0) 
+          if(merge_dir_rand == 4 && s.y > 0) 
           {
             dirindex = GetCellIndex(s.x, s.y-1);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
@@ -156,7 +156,7 @@ namespace Labirynth
             }
           }
           // merge bottom
-          if(merge_dir_rand == (int)Direction.W * 4 && s.y < _mazeSizeY - 1) 
+          if(merge_dir_rand == 8 && s.y < _mazeSizeY - 1) 
           {
             dirindex = GetCellIndex(s.x, s.y+1);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
