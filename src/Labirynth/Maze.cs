@@ -273,7 +273,7 @@ namespace Labirynth
         bool found =false;
  
         // north
-        if(cury>0 && found==false && mazeDist[curx,cury-1] == (d-1) && (_mazeData[curx,cury] & 1) != 0) 
+        if(cury>0 && found==false && mazeDist[curx,cury-1] == (d-1) && (_mazeData[curx,cury] & (int)Direction.N) != 0) 
         {
           cury--;
           found = true;
@@ -281,7 +281,7 @@ namespace Labirynth
         }
 				
         // west
-        if(curx>0 && found==false && mazeDist[curx-1,cury] == (d-1) && (_mazeData[curx,cury] & 2) != 0) 
+        if(curx>0 && found==false && mazeDist[curx-1,cury] == (d-1) && (_mazeData[curx,cury] & (int)Direction.W) != 0) 
         {
           curx--;
           found = true;
@@ -289,7 +289,7 @@ namespace Labirynth
         }
 				
         // south
-        if(cury<_mazeSizeY-1 && found==false && mazeDist[curx,cury+1] == (d-1) && (_mazeData[curx,cury+1] & 1) != 0) 
+        if(cury<_mazeSizeY-1 && found==false && mazeDist[curx,cury+1] == (d-1) && (_mazeData[curx,cury+1] & (int)Direction.N) != 0) 
         {
           cury++;
           found = true;
@@ -297,7 +297,7 @@ namespace Labirynth
         }
 				
         // east
-        if(curx<_mazeSizeX-1 && found==false && mazeDist[curx+1,cury] == (d-1) && (_mazeData[curx+1,cury] & 2) != 0) 
+        if(curx<_mazeSizeX-1 && found==false && mazeDist[curx+1,cury] == (d-1) && (_mazeData[curx+1,cury] & (int)Direction.W) != 0) 
         {
           curx++;
           found = true;
