@@ -24,9 +24,9 @@ namespace Stages
     /// <summary>
     /// Packs flags into a 0/1 string, so (true, false, true) gives "101".
     /// </summary>
-    private string BS(params bool[] b)
+    private string ToBitString(params bool[] flags)
     {
-      return b.Aggregate(string.Empty, (current, b1) => current + (b1 ? "1" : "0"));
+      return flags.Aggregate(string.Empty, (current, flag) => current + (flag ? "1" : "0"));
     }
 
     /// <summary>
