@@ -521,7 +521,7 @@ namespace Stages
       prefab.Object.GetComponent<BoxCollider>().size = Vector3.one * _mazeWallWidth;
       // Two waypoints are added past the maze exit, in the finish pocket cells (0, SizeY) and (0,
       // SizeY+1); the point count includes them.
-      path.Add(new MazeCellPosition(0, (int)MazeLevel.SizeY));
+      path.Add(new MazeCellPosition(0, MazeLevel.SizeY));
       path.Add(new MazeCellPosition(0, MazeLevel.SizeY + 1));
       MazePointCount = path.Count;
 
@@ -584,11 +584,9 @@ namespace Stages
 
       foreach (Vector2 pos in _addRewardsPositions)
       {
-        float tmpPosX = pos.x;
-        float tmpPosY = pos.y;
         // Stars sit in the middle of a cell; they leave out the maze start offset, which is always
         // 0 here.
-        GameObject star = Instantiate(prefab.Object, new Vector3(tmpPosX * _mazeWallWidth + offset, 0, tmpPosY * _mazeWallWidth + offset), Quaternion.Euler(0.0f, 0.0f, 0.0f)) as GameObject;
+        GameObject star = Instantiate(prefab.Object, new Vector3(pos.x * _mazeWallWidth + offset, 0, pos.y * _mazeWallWidth + offset), Quaternion.Euler(0.0f, 0.0f, 0.0f)) as GameObject;
         star.transform.parent = _tmpHolder;
 
         Obstacle targetTag = (star.GetComponent(typeof(Obstacle))) as Obstacle;
