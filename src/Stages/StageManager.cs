@@ -227,7 +227,7 @@ namespace Stages
       }
       _tmpObjects.Clear();
 
-      float tmp = _mazeWallWidth;
+      float savedWidth = _mazeWallWidth;
       _mazeWallWidth += _mazeWallWidth * 0.1f;
       PrepareMazeGround();
       // The stored maze layout is reused, so the path and the walls keep their shape and only the
@@ -235,7 +235,7 @@ namespace Stages
       InstantiateWalls(_lastMaze.GetLastMaze());
       DrawPath(_lastMaze.Solve(MazeLevel.SizeX - 1, 0, 0, MazeLevel.SizeY - 1));
       CreateAddRewards();
-      _mazeWallWidth = tmp;
+      _mazeWallWidth = savedWidth;
     }
 
     public int GetCurrentLevelByGameMode()
