@@ -175,8 +175,8 @@ namespace Stages
         {
             if (_appRunner.GameMode == AppRunner.GameModeType.TimeAttack)
             {
-                int i = _stageManager.GetCurrentLevelByGameMode();
-                GA.API.Design.NewEvent(string.Format("Crash:{0}:Level_{1:000}:{2}", _appRunner.Stage, i, (AppRunner.CarType) _carPrefab.CarType), position);
+                int level = _stageManager.GetCurrentLevelByGameMode();
+                GA.API.Design.NewEvent(string.Format("Crash:{0}:Level_{1:000}:{2}", _appRunner.Stage, level, (AppRunner.CarType) _carPrefab.CarType), position);
             }
         }
 
