@@ -122,9 +122,9 @@ namespace Stages
       }
       else
       {
-        var rr = AppRunner.CarInfo.Parts.gameObject.AddComponent(typeof(CarReflection)) as CarReflection;
-        AppRunner.CarInfo.Parts.SetCubemap(rr.Initialize(ReflectionsCullingMask, ReflectionsCubemapSize, gameGui.Managers.Profiles.Options.Graphics.RealReflections == 1));
-        rr.Run();
+        var reflection = AppRunner.CarInfo.Parts.gameObject.AddComponent(typeof(CarReflection)) as CarReflection;
+        AppRunner.CarInfo.Parts.SetCubemap(reflection.Initialize(ReflectionsCullingMask, ReflectionsCubemapSize, gameGui.Managers.Profiles.Options.Graphics.RealReflections == 1));
+        reflection.Run();
       }
 
       AppRunner.CarInfo.Parts.SetQuality(gameGui.Managers.Profiles.Options.Graphics.HighQuality);
