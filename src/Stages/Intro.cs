@@ -6,7 +6,7 @@ namespace Stages
   {
     public string MainMenuSceneName;
     public GUIText Loading;
-    private AsyncOperation _tmpAsync;
+    private AsyncOperation _loadOperation;
 
     private void Start()
     {
@@ -16,13 +16,13 @@ namespace Stages
 
     private System.Collections.IEnumerator ShowBack()
     {
-      _tmpAsync = Application.LoadLevelAsync(MainMenuSceneName);
+      _loadOperation = Application.LoadLevelAsync(MainMenuSceneName);
 
-      while (!_tmpAsync.isDone)
+      while (!_loadOperation.isDone)
       {
         // Unity's async load progress stops at 0.9 before activation, so 0.9 and above is shown as
         // 100%.
-        Loading.text = string.Format("LOADING {0:0}%", (int)((_tmpAsync.progress >= 0.9f ? 1f : _tmpAsync.progress) * 100));
+        Loading.text = string.Format("LOADING {0:0}%", (int)((_loadOperation.progress >= 0.9f ? 1f : _loadOperation.progress) * 100));
         yield return null;
       }
 
