@@ -236,11 +236,11 @@ namespace Cars
 
             // The low quality body gets the same colour with its HSV value scaled by 0.58, e.g. v
             // = 1.0 becomes 0.58, and stays fully opaque.
-            ColorHSV tmp = new ColorHSV(LowQuality.Body.color);
-            tmp.v *= 0.58f;
-            Color tmp2 = tmp.ToColor();
-            tmp2.a = 1f;
-            LowQuality.Body.color = tmp2;
+            ColorHSV hsv = new ColorHSV(LowQuality.Body.color);
+            hsv.v *= 0.58f;
+            Color lowQualityColor = hsv.ToColor();
+            lowQualityColor.a = 1f;
+            LowQuality.Body.color = lowQualityColor;
         }
     }
 
