@@ -847,7 +847,7 @@ namespace Stages
                 else
                 {
                     Parked = true;
-                    ProfilePlayerLevel newLevel = _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.Level.Number + 1);
+                    _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.Level.Number + 1);
                     runInfo.ParkAction = GameRunInfo.ParkActionType.Parked;
                 }
 
@@ -946,7 +946,7 @@ namespace Stages
             else
             {
                 Parked = true;
-                ProfilePlayerLevel newLevel = _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.MazeLevel.Number + 1);
+                _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.MazeLevel.Number + 1);
                 runInfo.ParkAction = GameRunInfo.ParkActionType.Parked;
             }
 
