@@ -57,11 +57,11 @@ namespace Cameras
 
             // Offsets are added to the target's rotation: target pitch plus StartAngle.y, target
             // yaw plus StartAngle.x.
-            float getY = Target.eulerAngles.x + StartAngle.y;
-            float getX = Target.eulerAngles.y + StartAngle.x;
+            float pitch = Target.eulerAngles.x + StartAngle.y;
+            float yaw = Target.eulerAngles.y + StartAngle.x;
 
-            float fixedX = ToEulerAngle(getY);
-            float fixedY = ToEulerAngle(getX);
+            float fixedX = ToEulerAngle(pitch);
+            float fixedY = ToEulerAngle(yaw);
 
             // LerpAngle takes the short way around 360, so damping never spins the long way.
             float x = Mathf.LerpAngle(_transform.eulerAngles.x, fixedX, RotationDamping*Time.deltaTime);

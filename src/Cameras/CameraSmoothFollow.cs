@@ -305,11 +305,11 @@ namespace Cameras
             {
                 #region Calculate final angles
 
-                float getY = Target.eulerAngles.x + StartAngle.y;
-                float getX = Target.eulerAngles.y + StartAngle.x;
+                float pitch = Target.eulerAngles.x + StartAngle.y;
+                float yaw = Target.eulerAngles.y + StartAngle.x;
 
-                float fixedX = ToEulerAngle(getY);
-                float fixedY = ToEulerAngle(getX);
+                float fixedX = ToEulerAngle(pitch);
+                float fixedY = ToEulerAngle(yaw);
 
                 float x = Mathf.LerpAngle(_transform.eulerAngles.x, fixedX, RotationDamping*Time.deltaTime);
                 float y = Mathf.LerpAngle(_transform.eulerAngles.y, fixedY, RotationDamping*Time.deltaTime);
