@@ -115,9 +115,9 @@ namespace Cars
             }
         }
 
-        public void Initialize(ProfileOptions optionsManager, ControlsHelper controls, Camera guiCamera)
+        public void Initialize(ProfileOptions options, ControlsHelper controls, Camera guiCamera)
         {
-            _options = optionsManager;
+            _options = options;
             _controls = controls;
             _firstPhase = true;
 
