@@ -870,7 +870,7 @@ namespace Stages
 
             // A tooltip shows at 3, 6, 9 and 12 parks. It is skipped at 15, where the completion
             // window shows instead.
-            if (_parkedInRow > 0 && _parkedInRow < 15 && _parkedInRow % 3 == 0)
+            if (_parkedInRow > 0 && _parkedInRow < FreeRideParkedInRowMax && _parkedInRow % 3 == 0)
             {
                 StartCoroutine(_gameGui.Toolbar.ShowFreeRideTooltip());
             }
