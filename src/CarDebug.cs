@@ -38,11 +38,11 @@ public class CarDebug : MonoBehaviour
         if (_selectedPrefab == null || _selectedParts == null)
             return;
 
-        var angle1 = _steer < 0 ? _calibration.InnerWheelMaxAngle : _calibration.OuterWheelMaxAngle;
-        var angle1_grad = angle1 * _steer;
+        var leftMaxAngle = _steer < 0 ? _calibration.InnerWheelMaxAngle : _calibration.OuterWheelMaxAngle;
+        var leftAngle = leftMaxAngle * _steer;
 
-        var angle2 = _steer > 0 ? _calibration.InnerWheelMaxAngle : _calibration.OuterWheelMaxAngle;
-        var angle2_grad = angle2 * _steer;
+        var rightMaxAngle = _steer > 0 ? _calibration.InnerWheelMaxAngle : _calibration.OuterWheelMaxAngle;
+        var rightAngle = rightMaxAngle * _steer;
 
         _pivotPosition = new Vector3(_selectedPrefab.DataSheet.TrackRear * 0.5f * _steer,
                                        _selectedParts.PivotPoint.localPosition.y,
@@ -55,8 +55,8 @@ public class CarDebug : MonoBehaviour
         _selectedPrefab.transform.Translate(_frontVector * (speed * _direction));
         _selectedPrefab.transform.RotateAround(_selectedParts.PivotPoint.parent.TransformPoint(_pivotPosition), _upVector, _angle);
 
-        _selectedParts.Wheels.FL.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FL.Wheel.localEulerAngles.x, angle1_grad, _selectedParts.Wheels.FL.Wheel.localEulerAngles.z);
-        _selectedParts.Wheels.FR.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FR.Wheel.localEulerAngles.x, angle2_grad, _selectedParts.Wheels.FR.Wheel.localEulerAngles.z);
+        _selectedParts.Wheels.FL.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FL.Wheel.localEulerAngles.x, leftAngle, _selectedParts.Wheels.FL.Wheel.localEulerAngles.z);
+        _selectedParts.Wheels.FR.Wheel.localEulerAngles = new Vector3(_selectedParts.Wheels.FR.Wheel.localEulerAngles.x, rightAngle, _selectedParts.Wheels.FR.Wheel.localEulerAngles.z);
 
         var wheelbase = _selectedPrefab.DataSheet.Wheelbase;
         var trackWidth = _selectedPrefab.DataSheet.TrackFront;
@@ -76,7 +76,7 @@ public class CarDebug : MonoBehaviour
         Debug.DrawLine(_selectedParts.Wheels.RL.Rotation.position, _selectedParts.Wheels.RL.Rotation.position + _selectedParts.Wheels.RL.Rotation.up, Color.yellow);
 
         // With no steer there is no turn centre to draw.
-        if (angle1_grad == 0) return;
+        if (leftAngle == 0) return;
 
         var outer = _steer > 0 ? _selectedParts.Wheels.FL.Rotation : _selectedParts.Wheels.FR.Rotation;
         var inner = _steer > 0 ? _selectedParts.Wheels.FR.Rotation : _selectedParts.Wheels.FL.Rotation;
