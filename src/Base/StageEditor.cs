@@ -161,12 +161,12 @@ namespace Base
             {
                 // Prefab IDs are also used as tag names; an ID not defined as a tag makes
                 // FindGameObjectsWithTag throw.
-                foreach (GameObject go2 in GameObject.FindGameObjectsWithTag(objects.ID))
+                foreach (GameObject prefabObject in GameObject.FindGameObjectsWithTag(objects.ID))
                 {
-                    Vector3 position = new Vector3(go2.transform.localPosition.x, go2.transform.localPosition.y,
-                        go2.transform.localPosition.z);
-                    Vector3 angles = new Vector3(go2.transform.localEulerAngles.x, go2.transform.localEulerAngles.y,
-                        go2.transform.localEulerAngles.z);
+                    Vector3 position = new Vector3(prefabObject.transform.localPosition.x, prefabObject.transform.localPosition.y,
+                        prefabObject.transform.localPosition.z);
+                    Vector3 angles = new Vector3(prefabObject.transform.localEulerAngles.x, prefabObject.transform.localEulerAngles.y,
+                        prefabObject.transform.localEulerAngles.z);
 
                     level.StagePrefabs.Add(new SerialPrefabObject(position, angles, objects.ID));
                 }
