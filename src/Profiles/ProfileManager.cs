@@ -116,23 +116,23 @@ namespace Profiles
             {
                 Player.TutorialCarDone = Player.UnlockedCars.Count > 0;
 
-                foreach (var x in Player.UnlockedCars)
+                foreach (var car in Player.UnlockedCars)
                 {
-                    x.MaxFuel += 3;
-                    x.MaxDamage += 3;
-                    x.CurrentFuel = x.MaxFuel;
-                    x.CurrentDamage = 0;
+                    car.MaxFuel += 3;
+                    car.MaxDamage += 3;
+                    car.CurrentFuel = car.MaxFuel;
+                    car.CurrentDamage = 0;
                 }
             }
 
             if (Player.Version < 7)
             {
-                foreach (var x in Player.UnlockedCars)
+                foreach (var car in Player.UnlockedCars)
                 {
-                    var fuel = x.MaxFuel;
-                    var damage = x.MaxDamage;
+                    var fuel = car.MaxFuel;
+                    var damage = car.MaxDamage;
 
-                    switch ((AppRunner.CarType)x.Type)
+                    switch ((AppRunner.CarType)car.Type)
                     {
                         case AppRunner.CarType.Listek:
                             fuel = 8;
@@ -192,9 +192,9 @@ namespace Profiles
                             break;
                     }
 
-                    x.MaxFuel = fuel + x.UpgradeFuel;
-                    x.MaxDamage = damage + x.UpgradeDamage;
-                    x.CurrentFuel = x.MaxFuel;
+                    car.MaxFuel = fuel + car.UpgradeFuel;
+                    car.MaxDamage = damage + car.UpgradeDamage;
+                    car.CurrentFuel = car.MaxFuel;
                 }
             }
 
