@@ -107,12 +107,12 @@ namespace Labirynth
           } while(brandom && s.dir!=15);
 
           s.dir |= merge_dir_rand;
-          // The tests below use the Direction values only as the numbers 1, 2, 4, 8, for left,
-          // right, up and down. They are separate from the N and W passage bits.
+          // The tests below use the numbers 1, 2, 4, 8 for left, right, up and down. They are
+          // separate from the N and W passage bits.
           index = GetCellIndex(s.x, s.y);
 
           // merge left
-          if(merge_dir_rand == (int)Direction.N && s.x > 0) 
+          if(merge_dir_rand == 1 && s.x > 0) 
           {
             dirindex = GetCellIndex(s.x-1, s.y);
             // Cells are joined only when they are in different sets, so no loop is ever opened.
@@ -129,7 +129,7 @@ namespace Labirynth
             }
           }
           //merge right
-          if(merge_dir_rand == (int)Direction.N * 2 && s.x < _mazeSizeX-1) 
+          if(merge_dir_rand == 2 && s.x < _mazeSizeX-1) 
           {
             dirindex = GetCellIndex(s.x+1, s.y);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
@@ -143,7 +143,7 @@ namespace Labirynth
           }
 
           // merge top
-          if(merge_dir_rand == (int)Direction.W * 2 && s.y > 0) 
+          if(merge_dir_rand == 4 && s.y > 0) 
           {
             dirindex = GetCellIndex(s.x, s.y-1);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
@@ -156,7 +156,7 @@ namespace Labirynth
             }
           }
           // merge bottom
-          if(merge_dir_rand == (int)Direction.W * 4 && s.y < _mazeSizeY - 1) 
+          if(merge_dir_rand == 8 && s.y < _mazeSizeY - 1) 
           {
             dirindex = GetCellIndex(s.x, s.y+1);
             if(GetBaseCell(index) != GetBaseCell(dirindex)) 
@@ -273,7 +273,7 @@ namespace Labirynth
         bool found =false;
  
         // north
-        if(cury>0 && found==false && mazeDist[curx,cury-1] == (d-1) && (_mazeData[curx,cury] & 1) != 0) 
+        if(cury>0 && found==false && mazeDist[curx,cury-1] == (d-1) && (_mazeData[curx,cury] & (int)Direction.N) != 0) 
         {
           cury--;
           found = true;
@@ -281,7 +281,7 @@ namespace Labirynth
         }
 				
         // west
-        if(curx>0 && found==false && mazeDist[curx-1,cury] == (d-1) && (_mazeData[curx,cury] & 2) != 0) 
+        if(curx>0 && found==false && mazeDist[curx-1,cury] == (d-1) && (_mazeData[curx,cury] & (int)Direction.W) != 0) 
         {
           curx--;
           found = true;
@@ -289,7 +289,7 @@ namespace Labirynth
         }
 				
         // south
-        if(cury<_mazeSizeY-1 && found==false && mazeDist[curx,cury+1] == (d-1) && (_mazeData[curx,cury+1] & 1) != 0) 
+        if(cury<_mazeSizeY-1 && found==false && mazeDist[curx,cury+1] == (d-1) && (_mazeData[curx,cury+1] & (int)Direction.N) != 0) 
         {
           cury++;
           found = true;
@@ -297,7 +297,7 @@ namespace Labirynth
         }
 				
         // east
-        if(curx<_mazeSizeX-1 && found==false && mazeDist[curx+1,cury] == (d-1) && (_mazeData[curx+1,cury] & 2) != 0) 
+        if(curx<_mazeSizeX-1 && found==false && mazeDist[curx+1,cury] == (d-1) && (_mazeData[curx+1,cury] & (int)Direction.W) != 0) 
         {
           curx++;
           found = true;

@@ -175,8 +175,8 @@ namespace Stages
         {
             if (_appRunner.GameMode == AppRunner.GameModeType.TimeAttack)
             {
-                int i = _stageManager.GetCurrentLevelByGameMode();
-                GA.API.Design.NewEvent(string.Format("Crash:{0}:Level_{1:000}:{2}", _appRunner.Stage, i, (AppRunner.CarType) _carPrefab.CarType), position);
+                int level = _stageManager.GetCurrentLevelByGameMode();
+                GA.API.Design.NewEvent(string.Format("Crash:{0}:Level_{1:000}:{2}", _appRunner.Stage, level, (AppRunner.CarType) _carPrefab.CarType), position);
             }
         }
 
@@ -847,7 +847,7 @@ namespace Stages
                 else
                 {
                     Parked = true;
-                    ProfilePlayerLevel newLevel = _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.Level.Number + 1);
+                    _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.Level.Number + 1);
                     runInfo.ParkAction = GameRunInfo.ParkActionType.Parked;
                 }
 
@@ -870,7 +870,7 @@ namespace Stages
 
             // A tooltip shows at 3, 6, 9 and 12 parks. It is skipped at 15, where the completion
             // window shows instead.
-            if (_parkedInRow > 0 && _parkedInRow < 15 && _parkedInRow % 3 == 0)
+            if (_parkedInRow > 0 && _parkedInRow < FreeRideParkedInRowMax && _parkedInRow % 3 == 0)
             {
                 StartCoroutine(_gameGui.Toolbar.ShowFreeRideTooltip());
             }
@@ -946,7 +946,7 @@ namespace Stages
             else
             {
                 Parked = true;
-                ProfilePlayerLevel newLevel = _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.MazeLevel.Number + 1);
+                _profileManager.Player.GetLevel((byte)_appRunner.GameMode, (byte)_appRunner.Stage, _carPrefab.CarType, _stageManager.MazeLevel.Number + 1);
                 runInfo.ParkAction = GameRunInfo.ParkActionType.Parked;
             }
 
